@@ -1,0 +1,14 @@
+using System.Resources;
+using DogTracks.Controls;
+using DogTracks.Resources1.Localization;
+
+namespace DogTracks.Account;
+
+public partial class ResetPasswordPage : ContentPage
+{
+    public ResetPasswordPage(ResetPasswordPageViewModel resetPasswordPageViewModel)
+    {
+        InitializeComponent();
+        BindingContext = resetPasswordPageViewModel;
+    }
+}

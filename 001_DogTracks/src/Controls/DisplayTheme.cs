@@ -1,0 +1,7 @@
+namespace DogTracks.Controls;
+
+public enum DisplayTheme
+{
+    Light,
+    Dark
+}

@@ -1,0 +1,12 @@
+using DogTracks.Resources1.Localization;
+
+namespace DogTracks.Account;
+
+public partial class SubscriptionPage : ContentPage
+{
+    public SubscriptionPage(SubscriptionPageViewModel subscriptionPageViewModel)
+    {
+        InitializeComponent();
+        BindingContext = subscriptionPageViewModel;
+    }
+}

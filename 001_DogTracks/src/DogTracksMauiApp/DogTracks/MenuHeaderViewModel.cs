@@ -1,0 +1,46 @@
+using DogTracks.Resources1.Localization;
+using DogTracks.Services;
+using BrilaTix.Shared;
+using Microsoft.Toolkit.Mvvm.ComponentModel;
+using Microsoft.Toolkit.Mvvm.Input;
+
+namespace DogTracks
+{
+    public partial class MenuHeaderViewModel : ObservableObject
+    {
+        private readonly IMessageService _messageService;
+
+        public MenuHeaderViewModel(IUserViewModel userViewModel, IMessageService messageService)
+        {
+            _messageService = messageService;
+            User = userViewModel;
+        }
+
+        public IUserViewModel User { get; }
+
+        [ICommand]
+        async Task SignOut()
+        {
+            var result = await _messageService.ConfirmAsync(AppRes.LeftMenu_LogoutPopupTitle, AppRes.LeftMenu_LogoutPopupMessage);
+
+            if (result)
+                User.SignOut();
+
+            return;
+        }
+
+        [ICommand]
+        async Task SignIn()
+        {
+            Shell.Current.FlyoutIsPresented = false;
+            await Shell.Current.GoToAsync("LoginPage");
+        }
+
+        [ICommand]
+        async Task EditProfile()
+        {
+            Shell.Current.FlyoutIsPresented = false;
+            await Shell.Current.GoToAsync("EditProfilePage");
+        }
+    }
+}

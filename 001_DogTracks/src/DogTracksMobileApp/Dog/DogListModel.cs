@@ -1,0 +1,15 @@
+using Microsoft.Toolkit.Mvvm.ComponentModel;
+
+namespace DogTracks.Dog;
+
+public partial class DogListModel : ObservableObject
+{
+    [ObservableProperty]
+    public int dogId;
+
+    [ObservableProperty]
+    public string? dogName;
+
+    [ObservableProperty]
+    public string? imageUrl;
+}

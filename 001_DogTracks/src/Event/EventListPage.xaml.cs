@@ -1,0 +1,11 @@
+namespace TorvaTix.Event;
+
+[XamlCompilation(XamlCompilationOptions.Compile)]
+public partial class EventListPage : ContentPage
+{
+	public EventListPage( EventListViewModel eventListViewModel )
+	{
+		InitializeComponent();
+		BindingContext = eventListViewModel;
+	}
+}

@@ -1,0 +1,18 @@
+using DogTracks.Models;
+using DogTracks.Resources1.Localization;
+using DogTracks.ViewModels;
+using BrilaTix.Models;
+using Microsoft.Maui.Controls;
+using Microsoft.Maui.Controls.Xaml;
+
+namespace DogTracks.Friends
+{
+    public partial class FriendListPage : ContentPage
+    {
+        public FriendListPage(FriendListViewModel friendListViewModel)
+        {
+            InitializeComponent();
+            BindingContext = friendListViewModel;
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace DogTracks.Messages;
+
+public enum Tabs
+{
+    Laid,
+    Feed,
+    MyTracks
+}

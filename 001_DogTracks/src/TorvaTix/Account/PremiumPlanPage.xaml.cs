@@ -1,0 +1,10 @@
+namespace TorvaTix.Account;
+
+public partial class PremiumPlanPage
+{
+	public PremiumPlanPage(PremiumPlanPageViewModel premiumPlanPageViewModel)
+	{
+		InitializeComponent();
+		this.BindingContext = premiumPlanPageViewModel;
+	}
+}

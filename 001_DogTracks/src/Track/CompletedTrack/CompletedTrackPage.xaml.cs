@@ -1,0 +1,8 @@
+using DogTracks.TrackPlayback;
+
+namespace DogTracks.Track.CompletedTrack;
+
+[XamlCompilation(XamlCompilationOptions.Compile)]
+public partial class CompletedTrackPage : ContentPage
+{
+}

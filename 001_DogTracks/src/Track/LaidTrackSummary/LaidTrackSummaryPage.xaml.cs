@@ -1,0 +1,18 @@
+using DogTracks.Controls;
+using DogTracks.Converters;
+using BrilaTix.Enums;
+using DogTracks.Resources1.Localization;
+
+namespace DogTracks.Track.LaidTrackSummary;
+
+public partial class LaidTrackSummaryPage : ContentPage
+{
+    #region -   Life Cycle   -
+
+    public LaidTrackSummaryPage()
+    {
+        InitializeComponent();
+    }
+
+    #endregion
+}

@@ -1,0 +1,7 @@
+namespace BrilaTix.ApiServices.Models.Request
+{
+    public class DeleteAccountRequest
+    {
+        public string Password { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace BrilaTix.ApiServices.Models.Request
+{
+    public class SignOutRequest
+    {
+        public string AccessToken { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace BrilaTix.ApiServices.Models.Response
+{
+    public class GenericCountResponse : Response
+    {
+        public int Count { get; set; }
+    }
+}

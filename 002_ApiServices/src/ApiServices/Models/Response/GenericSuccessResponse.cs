@@ -1,0 +1,7 @@
+namespace BrilaTix.ApiServices.Models.Response
+{
+    public class GenericSuccessResponse : Response
+    {
+        public bool Success { get; set; }
+    }
+}

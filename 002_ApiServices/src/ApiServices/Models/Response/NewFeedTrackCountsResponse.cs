@@ -1,0 +1,7 @@
+namespace BrilaTix.ApiServices.Models.Response
+{
+    public class NewFeedTrackCountsResponse : Response
+    {
+        public int? NewTracks;
+    }
+}

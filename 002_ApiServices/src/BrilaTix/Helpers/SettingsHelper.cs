@@ -1,0 +1,185 @@
+using Microsoft.Maui.Storage;
+
+namespace BrilaTix.Helpers;
+public static class SettingsHelper
+{
+	public static string BaseUrlDefault = "https://api.example/";
+	public static string BaseUrlTest = "https://api-test.example/";
+
+	private static readonly string SettingsDeviceTokenDefault = string.Empty;
+    private static readonly string SettingsTokenDefault = string.Empty;
+    private static readonly string SettingsRefreshTokenDefault = string.Empty;
+    private static readonly string SettingsUsernameDefault = string.Empty;
+    private static readonly string SettingsLastLoginNameDefault = string.Empty;
+    private static readonly string SettingsOwnerIdDefault = string.Empty;
+    private static readonly bool SettingsDeveloperDefault = false;
+    public static readonly string SettingsBaseUrlDefault = BaseUrlDefault;
+    private static readonly bool SettingsNeverShowAgainDefault = false;
+    private static readonly bool SettingsUseTestApiDefault = false;
+    private static readonly bool SettingsUseMetricDefault = true;
+    private static readonly bool SettingsUsePacesDefault = false;
+    private static readonly string SettingsMapViewModeDefault = KEY_SETTINGS_MAPVIEWMODE_STANDARD;
+    private static readonly bool SettingsBlindTrackPopupDefault = bool.Parse(KEY_SETTINGS_BLINDTRACKPOPUP_STANDARD);
+    public static readonly int SettingsProximityDistanceLimitDefault = 5;
+    public static readonly int SettingsProximityTimeLimitDefault = 10;
+    private static readonly DateTime NotSignedInDateTimeDefault = DateTime.UtcNow;
+    private static readonly int NotSignedInCounterDefault = 0;
+
+    private const string KEY_DEVICETOKEN = "key_devicetoken";
+    private const string KEY_REGISTEREDDEVICETOKEN = "key_registereddevicetoken";
+    private const string KEY_TOKEN = "key_token";
+    private const string KEY_REFRESHTOKEN = "key_refreshtoken";
+    private const string KEY_USERNAME = "key_username";
+    private const string KEY_LASTLOGINNAME = "key_lastloginname";
+    private const string KEY_OWNERID = "key_ownerid";
+    private const string KEY_DEVELOPER = "key_developer";
+    private const string KEY_BASEURL = "key_baseurl";
+    private const string KEY_PROFILEIMAGE = "key_profileimage";
+    private const string KEY_NEVERSHOWAGAIN = "key_nevershowagain";
+    private const string KEY_USETESTAPI = "key_usetestapi";
+    public const string KEY_SETTINGS_DIST_USEMETRIC = "key_usemetricorimperial";
+    public const string KEY_SETTINGS_DIST_USEPACES = "key_uselenghtorpaces";
+    public const string KEY_SETTINGS_MAPVIEWMODE = "key_mapviewmode";
+    public const string KEY_SETTINGS_MAPVIEWMODE_STANDARD = "Standard";
+    public const string KEY_SETTINGS_MAPVIEWMODE_SATELLITE = "Satellite";
+    public const string KEY_SETTINGS_MAPVIEWMODE_HYBRID = "Hybrid";
+    public const string KEY_SETTINGS_BLINDTRACKPOPUP = "key_blindtrackpopup";
+    public const string KEY_SETTINGS_BLINDTRACKPOPUP_STANDARD = "true";
+    public const string KEY_SETTINGS_PROXIMITY_DISTANCE_LIMIT = "key_proximitydistancelimit";
+    public const string KEY_SETTINGS_PROXIMITY_TIME_LIMIT = "key_proximitytimelimit";
+    private const string KEY_NOT_SIGNED_IN_DATETIME = "key_notsignedindatetime";
+    private const string KEY_NOT_SIGNED_IN_COUNTER = "key_notsignedincounter";
+
+    public static string DeviceToken
+    {
+        get => Preferences.Get(KEY_DEVICETOKEN, SettingsDeviceTokenDefault);
+        set => Preferences.Set(KEY_DEVICETOKEN, value);
+    }
+
+    public static string RegisteredDeviceToken
+    {
+        get => Preferences.Get(KEY_REGISTEREDDEVICETOKEN, SettingsDeviceTokenDefault);
+        set => Preferences.Set(KEY_REGISTEREDDEVICETOKEN, value);
+    }
+
+    public static string Token
+    {
+        get => Preferences.Get(KEY_TOKEN, SettingsTokenDefault);
+        set => Preferences.Set(KEY_TOKEN, value);
+    }
+
+    public static string RefreshToken
+    {
+        get => Preferences.Get(KEY_REFRESHTOKEN, SettingsRefreshTokenDefault);
+        set => Preferences.Set(KEY_REFRESHTOKEN, value);
+    }
+
+    public static string Username
+    {
+        get => Preferences.Get(KEY_USERNAME, SettingsUsernameDefault);
+        set => Preferences.Set(KEY_USERNAME, value);
+    }
+
+    public static string LastLoginName
+    {
+        get => Preferences.Get(KEY_LASTLOGINNAME, SettingsLastLoginNameDefault);
+        set => Preferences.Set(KEY_LASTLOGINNAME, value);
+    }
+
+    public static string ProfileImage
+    {
+        get => Preferences.Get(KEY_PROFILEIMAGE, null);
+        set => Preferences.Set(KEY_PROFILEIMAGE, value);
+    }
+
+    public static string OwnerId
+    {
+        get => Preferences.Get(KEY_OWNERID, SettingsOwnerIdDefault);
+        set => Preferences.Set(KEY_OWNERID, value);
+    }
+
+
+    public static bool Developer
+    {
+        get => Preferences.Get(KEY_DEVELOPER, SettingsDeveloperDefault);
+        set => Preferences.Set(KEY_DEVELOPER, value);
+    }
+
+    public static string BaseUrl
+    {
+        get => Preferences.Get(KEY_BASEURL, SettingsBaseUrlDefault);
+        set => Preferences.Set(KEY_BASEURL, value);
+    }
+
+    public static bool NeverShowAgain
+    {
+        get => Preferences.Get(KEY_NEVERSHOWAGAIN, SettingsNeverShowAgainDefault);
+        set => Preferences.Set(KEY_NEVERSHOWAGAIN, value);
+    }
+
+    public static bool UseTestApi
+    {
+        get => Preferences.Get(KEY_USETESTAPI, SettingsUseTestApiDefault);
+        set => Preferences.Set(KEY_USETESTAPI, value);
+    }
+
+    public static bool UseMetric
+    {
+        get => Preferences.Get(KEY_SETTINGS_DIST_USEMETRIC, SettingsUseMetricDefault);
+        set => Preferences.Set(KEY_SETTINGS_DIST_USEMETRIC, value);
+    }
+
+    public static bool UsePaces
+    {
+        get => Preferences.Get(KEY_SETTINGS_DIST_USEPACES, SettingsUsePacesDefault);
+        set => Preferences.Set(KEY_SETTINGS_DIST_USEPACES, value);
+    }
+
+    public static bool UseMapStandard
+    {
+        get => Preferences.Get(KEY_SETTINGS_MAPVIEWMODE, SettingsMapViewModeDefault) == KEY_SETTINGS_MAPVIEWMODE_STANDARD;
+        set => Preferences.Set(KEY_SETTINGS_MAPVIEWMODE, KEY_SETTINGS_MAPVIEWMODE_STANDARD);
+    }
+
+    public static bool UseMapSatellite
+    {
+        get => Preferences.Get(KEY_SETTINGS_MAPVIEWMODE, SettingsMapViewModeDefault) == KEY_SETTINGS_MAPVIEWMODE_SATELLITE;
+        set => Preferences.Set(KEY_SETTINGS_MAPVIEWMODE, KEY_SETTINGS_MAPVIEWMODE_SATELLITE);
+    }
+
+    public static bool UseMapHybrid
+    {
+        get => Preferences.Get(KEY_SETTINGS_MAPVIEWMODE, SettingsMapViewModeDefault) == KEY_SETTINGS_MAPVIEWMODE_HYBRID;
+        set => Preferences.Set(KEY_SETTINGS_MAPVIEWMODE, KEY_SETTINGS_MAPVIEWMODE_HYBRID);
+    }
+
+    public static bool UseBlindTrackPopup
+    {
+        get => Preferences.Get(KEY_SETTINGS_BLINDTRACKPOPUP, SettingsBlindTrackPopupDefault);
+        set => Preferences.Set(KEY_SETTINGS_BLINDTRACKPOPUP, value);
+    }
+
+    public static int ProximityDistanceLimit
+    {
+        get => Preferences.Get(KEY_SETTINGS_PROXIMITY_DISTANCE_LIMIT, SettingsProximityDistanceLimitDefault);
+        set => Preferences.Set(KEY_SETTINGS_PROXIMITY_DISTANCE_LIMIT, value);
+    }
+
+    public static int ProximityTimeLimit
+    {
+        get => Preferences.Get(KEY_SETTINGS_PROXIMITY_TIME_LIMIT, SettingsProximityTimeLimitDefault);
+        set => Preferences.Set(KEY_SETTINGS_PROXIMITY_TIME_LIMIT, value);
+    }
+
+    public static DateTime NotSignedInDateTime
+    {
+        get => Preferences.Get(KEY_NOT_SIGNED_IN_DATETIME, NotSignedInDateTimeDefault);
+        set => Preferences.Set(KEY_NOT_SIGNED_IN_DATETIME, value);
+    }
+
+    public static int NotSignedInCounter
+    {
+        get => Preferences.Get(KEY_NOT_SIGNED_IN_COUNTER, NotSignedInCounterDefault);
+        set => Preferences.Set(KEY_NOT_SIGNED_IN_COUNTER, value);
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+namespace BrilaTix.ShareServices
+{
+    public class InvalidJsonFileFormatException : Exception
+    {
+        public InvalidJsonFileFormatException()
+        {
+        }
+    }
+}

@@ -1,0 +1,101 @@
+using System;
+using System.IO;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Converters;
+using BrilaTix.DbServices.Models;
+using Newtonsoft.Json.Schema;
+using System.Collections.Generic;
+using BrilaTix.ShareServices.Models;
+
+namespace BrilaTix.ShareServices
+{
+    public static class ShareTrackManager
+    {
+        private const string DATE_FORMAT = "yyyy'-'MM'-'dd'T'HH':'mm':'ss'.'fffZ";
+        private const string DATE_FORMAT2 = "yyyy-MM-ddTHH.mm.ss.fffZ";
+
+        public static string Serialize(Track track, bool shareAsBlindTrack)
+        {
+            track.Visibility = shareAsBlindTrack ? Enums.eTrackVisibility.BlindTrack : Enums.eTrackVisibility.Normal;
+
+            var file = new TrackFile(track);
+
+            var settings = new JsonSerializerSettings() { NullValueHandling = NullValueHandling.Ignore };
+            settings.Converters.Add(new IsoDateTimeConverter() { DateTimeFormat = DATE_FORMAT });
+
+            return JsonConvert.SerializeObject(file, Formatting.None, settings);
+        }
+
+        private static bool ValidateJsonFormat(TrackFile file, out int targetVersionId)
+        {
+            targetVersionId = TrackFile.VERSION_ID;
+
+            // Common validation not working well with versioning where manditory fields could be added...
+            return true;
+        }
+
+        public static Track Deserialize(string trackFile)
+        {
+            string schemaJson = "{\r\n\t  \t\t\t'description': 'A person',\r\n\t   \t\t\t'type': 'object',\r\n\t   \t\t\t'properties': {\r\n\t     \t\t\t\t'name': {'type':'string'},\r\n\t     \t\t\t\t'hobbies': {\r\n\t       \t\t\t\t\t'type': 'array',\r\n\t       \t\t\t\t\t'items': {'type':'string'}\r\n\t    \t\t\t\t}\r\n\t\t  \t\t\t}\r\n\t\t\t\t}";
+
+            JsonValidatingReader jsonReader = new JsonValidatingReader(new JsonTextReader(new StringReader(trackFile)));
+            jsonReader.Schema = JsonSchema.Parse(schemaJson);
+
+            IList<string> messages = new List<string>();
+            jsonReader.ValidationEventHandler += (o, a) => messages.Add(a.Message);
+
+            if (messages.Count != 0)
+            {
+                throw new InvalidJsonFileFormatException();
+            }
+
+            TrackFile file = null;
+
+            try
+            {
+                // Problem is -> "DateCreated": "2023-04-19T15.37.22.026Z" or "DateCreated": "2023-04-19T15:37:22.026Z" 
+
+                JsonSerializer serializer = new JsonSerializer();
+                serializer.Converters.Add(new MyIsoDateTimeConverter() { DateTimeFormat = DATE_FORMAT });
+                file = serializer.Deserialize<TrackFile>(jsonReader);
+            }
+            catch (FormatException)
+            {
+                JsonSerializer serializer = new JsonSerializer();
+                serializer.Converters.Add(new MyIsoDateTimeConverter() { DateTimeFormat = DATE_FORMAT2 });
+                file = serializer.Deserialize<TrackFile>(jsonReader);
+            }
+
+            int targetVersionId = 0;
+            if (!ValidateJsonFormat(file, out targetVersionId))
+            {
+                throw new InvalidJsonFileVersionException(targetVersionId, file.Version);
+            }
+
+            return file.Track;
+        }
+
+        public class MyIsoDateTimeConverter : IsoDateTimeConverter
+        {
+            public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
+            {
+                if (reader.Value is DateTime)
+                {
+                    return base.ReadJson(reader, objectType, existingValue, serializer);
+                }
+
+                string value = reader.Value as string;
+
+                string rest = value.Substring(0, 19).Replace(".", ":");
+                string near = value.Substring(19);
+
+                return DateTime.Parse(rest + near);
+            }
+
+            public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
+            {
+                base.WriteJson(writer, value, serializer);
+            }
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using BrilaTix.ApiServices.Models.Response;
+namespace BrilaTix.Models;
+
+public class EventModel
+{
+    public int Id { get; set; }
+    public bool Acknowledged { get; set; }
+    public DateTime Created { get; set; }
+    public EventType Type { get; set; }
+    public OwnerResponse Source { get; set; }
+    public string Message { get; set; }
+    public EventPayloadBase Payload { get; set; }
+}
+
+public class EventPayloadBase
+{
+    public EventPayloadBase() { }
+}
