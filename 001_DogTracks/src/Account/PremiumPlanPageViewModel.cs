@@ -1,4 +1,4 @@
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Input;
 using BrilaTix.Services;
 using DogTracks.Shared;
 
@@ -16,19 +16,19 @@ namespace DogTracks.Account
             _firebaseAnalyticsService = firebaseAnalyticsService;
         }
 
-        [ICommand]
+        [RelayCommand]
         private async void Register()
         {
             await Shell.Current.GoToAsync("SubscriptionPage");
         }
 
-        [ICommand]
+        [RelayCommand]
         private async void SignIn()
         {
             await Shell.Current.GoToAsync("LoginPage");
         }
 
-        [ICommand]
+        [RelayCommand]
         private async void Cancel()
         {
             await Shell.Current.GoToAsync("..");

@@ -1,6 +1,6 @@
 using CommunityToolkit.Maui.Core.Extensions;
-using Microsoft.Toolkit.Mvvm.ComponentModel;
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Input;
 using DogTracks.Services;
 using DogTracks.Shared;
 using BrilaTix.Enums;
@@ -77,7 +77,7 @@ public partial class SubscriptionPageViewModel : BasePageViewModel
             await NavigateToRegistrationPage();
     }
 
-    [ICommand]
+    [RelayCommand]
     private async Task OnSubscriptionSelected(SubscriptionModel? subscription)
     {
         if (subscription == null)
@@ -130,7 +130,7 @@ public partial class SubscriptionPageViewModel : BasePageViewModel
         }
     }
 
-    [ICommand]
+    [RelayCommand]
     public async Task Cancel()
     {
         if (User.SignedIn)

@@ -6,8 +6,8 @@ using BrilaTix.Enums;
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Devices.Sensors;
 using Microsoft.Maui.Maps;
-using Microsoft.Toolkit.Mvvm.ComponentModel;
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Input;
 
 namespace DogTracks.Track
 {
@@ -46,7 +46,7 @@ namespace DogTracks.Track
         [ObservableProperty]public bool showFullWarningMsg;
         [ObservableProperty]public MapType mapType;
         
-        [ICommand]
+        [RelayCommand]
         public void ToggleWarningMsg(TrackListViewModel selectedTrack)
         {
             // Run on UI thread to prevent error ("must create Dependency Object on UI thread)

@@ -1,4 +1,4 @@
-namespace TorvaTix.Event;
+namespace DogTracks.Event;
 
 [XamlCompilation(XamlCompilationOptions.Compile)]
 public partial class EventListPage : ContentPage

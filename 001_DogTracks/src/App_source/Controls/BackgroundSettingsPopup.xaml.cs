@@ -1,7 +1,7 @@
-using TorvaTix.Services;
+using DogTracks.Services;
 using System.Timers;
 
-namespace TorvaTix.Controls;
+namespace DogTracks.Controls;
 public partial class BackgroundSettingsPopup : CommunityToolkit.Maui.Views.Popup
 {
 	private BackgroundSettingsService _backgroundSettingsService;

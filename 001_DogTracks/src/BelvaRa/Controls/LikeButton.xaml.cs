@@ -1,11 +1,11 @@
 using System.Collections;
 using System.Windows.Input;
-using TorvaTix.Shared;
+using DogTracks.Shared;
 using BrilaTix.ApiServices.Models.Response;
 using BrilaTix.Infrastructure;
 using BrilaTix.Shared;
 
-namespace TorvaTix.Controls;
+namespace DogTracks.Controls;
 
 public partial class LikeButton : ContentView
 {

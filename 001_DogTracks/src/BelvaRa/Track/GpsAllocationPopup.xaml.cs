@@ -1,6 +1,6 @@
 using CommunityToolkit.Maui.Core;
 using CommunityToolkit.Maui.Views;
-using TorvaTix.Helper;
+using DogTracks.Helper;
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Devices;
 using Microsoft.Maui.Dispatching;
@@ -9,7 +9,7 @@ using System;
 using System.Timers;
 using static Microsoft.Maui.ApplicationModel.Permissions;
 
-namespace TorvaTix.Track;
+namespace DogTracks.Track;
 
 public partial class GpsAllocationPopup : Popup
 {

@@ -1,7 +1,7 @@
 using BrilaTix.Helpers;
 using BrilaTix.Shared;
 using Microsoft.Maui.Devices;
-using Microsoft.Toolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.ComponentModel;
 using System;
 using System.IdentityModel.Tokens.Jwt;
 using System.Linq;
@@ -20,11 +20,11 @@ namespace DogTracks.Shared
         }
 
         [ObservableProperty]
-        [AlsoNotifyChangeFor(nameof(NotSignedIn))]
+        [NotifyPropertyChangedFor(nameof(NotSignedIn))]
         public bool signedIn;
 
         [ObservableProperty]
-        [AlsoNotifyChangeFor(nameof(HasEvents))]
+        [NotifyPropertyChangedFor(nameof(HasEvents))]
         public int eventCount;
 
         public bool HasEvents => this.EventCount > 0;
@@ -32,11 +32,11 @@ namespace DogTracks.Shared
         public bool NotSignedIn => !this.signedIn;
 
         [ObservableProperty]
-        [AlsoNotifyChangeFor(nameof(FullName))]
+        [NotifyPropertyChangedFor(nameof(FullName))]
         public string firstName;
 
         [ObservableProperty]
-        [AlsoNotifyChangeFor(nameof(FullName))]
+        [NotifyPropertyChangedFor(nameof(FullName))]
         public string lastName;
 
         public string FullName => $"{this.FirstName} {this.LastName}";

@@ -11,8 +11,8 @@ using BrilaTix.ApiServices.Models.Request;
 using BrilaTix.Enums;
 using BrilaTix.Models;
 using BrilaTix.Services;
-using Microsoft.Toolkit.Mvvm.ComponentModel;
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Input;
 
 namespace DogTracks.Account;
 
@@ -47,7 +47,7 @@ public partial class RegisterPageViewModel : BasePageViewModel
         return base.Init();
     }
 
-    [ICommand]
+    [RelayCommand]
     public async Task Register()
     {
         KeyboardHelper.HideKeyboard();
@@ -109,7 +109,7 @@ public partial class RegisterPageViewModel : BasePageViewModel
         }
     }
 
-    [ICommand]
+    [RelayCommand]
     public async void OpenDefaultEmailApp()
     {
         if (!EmailHelper.TryOpenDefaultEmailApplication())

@@ -2,7 +2,7 @@ using CommunityToolkit.Mvvm.Messaging;
 using DogTracks.Controls;
 using BrilaTix.Helpers;
 using Microsoft.Maui.Maps;
-using Microsoft.Toolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.ComponentModel;
 
 namespace DogTracks.Settings;
 public partial class SettingsModel : ObservableObject

@@ -1,8 +1,8 @@
 using DogTracks.Resources1.Localization;
 using DogTracks.Services;
 using BrilaTix.Shared;
-using Microsoft.Toolkit.Mvvm.ComponentModel;
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Input;
 
 namespace DogTracks
 {
@@ -18,7 +18,7 @@ namespace DogTracks
 
         public IUserViewModel User { get; }
 
-        [ICommand]
+        [RelayCommand]
         async Task SignOut()
         {
             var result = await _messageService.ConfirmAsync(AppRes.LeftMenu_LogoutPopupTitle, AppRes.LeftMenu_LogoutPopupMessage);
@@ -29,14 +29,14 @@ namespace DogTracks
             return;
         }
 
-        [ICommand]
+        [RelayCommand]
         async Task SignIn()
         {
             Shell.Current.FlyoutIsPresented = false;
             await Shell.Current.GoToAsync("LoginPage");
         }
 
-        [ICommand]
+        [RelayCommand]
         async Task EditProfile()
         {
             Shell.Current.FlyoutIsPresented = false;

@@ -1,5 +1,5 @@
-using Microsoft.Toolkit.Mvvm.ComponentModel;
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Input;
 using DogTracks.Messages;
 using DogTracks.Shared;
 using BrilaTix.DbServices.Models;
@@ -9,7 +9,7 @@ using Microsoft.Maui.Media;
 using DogTracks.Services;
 using Microsoft.Maui.Storage;
 using System.Diagnostics;
-using Microsoft.Toolkit.Mvvm.Messaging;
+using CommunityToolkit.Mvvm.Messaging;
 
 namespace DogTracks.Dog;
 
@@ -31,19 +31,19 @@ public partial class DogEditViewModel : BasePageViewModel, IQueryAttributable
     [ObservableProperty]
     public bool showBottomSheetBool;
     #region Commands
-    [ICommand]
+    [RelayCommand]
     public void ShowBottomSheet()
     {
         ShowBottomSheetBool = !ShowBottomSheetBool;
     }
 
-    [ICommand]
+    [RelayCommand]
     public void HideBottomSheet()
     {
         ShowBottomSheetBool = false;
     }
 
-    [ICommand]
+    [RelayCommand]
     public async void Save()
     {
         var validatedResult = await ValidateFormAsync();
@@ -76,7 +76,7 @@ public partial class DogEditViewModel : BasePageViewModel, IQueryAttributable
         Loading = false;
     }
 
-    [ICommand]
+    [RelayCommand]
     public async void Delete()
     {
         var validatedResult = await ValidateDeleteAsync();
@@ -100,7 +100,7 @@ public partial class DogEditViewModel : BasePageViewModel, IQueryAttributable
         Loading = false;
     }
 
-    [ICommand]
+    [RelayCommand]
     public async void UploadImage()
     {
         Loading = true;
@@ -112,7 +112,7 @@ public partial class DogEditViewModel : BasePageViewModel, IQueryAttributable
         Loading = false;
     }
 
-    [ICommand]
+    [RelayCommand]
     public async void TakeNewImage()
     {
         try

@@ -1,4 +1,4 @@
-namespace TorvaTix.Account;
+namespace DogTracks.Account;
 
 public partial class PremiumPlanPage
 {

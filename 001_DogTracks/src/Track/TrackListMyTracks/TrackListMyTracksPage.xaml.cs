@@ -1,4 +1,4 @@
-namespace TorvaTix.Track.TrackListMyTracks
+namespace DogTracks.Track.TrackListMyTracks
 {
     public partial class TrackListMyTracksPage : ContentPage
     {

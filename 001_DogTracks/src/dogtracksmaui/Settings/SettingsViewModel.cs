@@ -1,5 +1,5 @@
-using Microsoft.Toolkit.Mvvm.ComponentModel;
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Input;
 using DogTracks.Shared;
 using BrilaTix.Services;
 using BrilaTix.Shared;
@@ -57,7 +57,7 @@ public partial class SettingsViewModel : BasePageViewModel
         };
     }
 
-    [ICommand]
+    [RelayCommand]
     public async Task Developer()
     {
         if (_userViewModel.Developer == true)
@@ -76,7 +76,7 @@ public partial class SettingsViewModel : BasePageViewModel
         _userViewModel.Developer = true;
     }
 
-    [ICommand]
+    [RelayCommand]
     public void ChangeUrlProd()
     {
         SettingsHelper.BaseUrl = SettingsHelper.BaseUrlDefault;
@@ -86,7 +86,7 @@ public partial class SettingsViewModel : BasePageViewModel
         SettingsModel.Custom = false;
     }
 
-    [ICommand]
+    [RelayCommand]
     public void ChangeUrlTest()
     {
         SettingsHelper.BaseUrl = SettingsHelper.BaseUrlTest;
@@ -96,7 +96,7 @@ public partial class SettingsViewModel : BasePageViewModel
         SettingsModel.Custom = false;
     }
 
-    [ICommand]
+    [RelayCommand]
     public async Task ChangeUrlCustom()
     {
         var baseUrl = await _messageService.InputAsync("Custom url", "Enter your custom url", SettingsHelper.BaseUrl, SettingsHelper.BaseUrlDefault);
@@ -115,7 +115,7 @@ public partial class SettingsViewModel : BasePageViewModel
         }
     }
 
-    [ICommand]
+    [RelayCommand]
     public async Task DeleteAccount()
     {
         string username = null;

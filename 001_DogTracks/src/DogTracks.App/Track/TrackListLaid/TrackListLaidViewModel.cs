@@ -7,8 +7,8 @@ using DogTracks.Track.NewTrackSummary;
 using BrilaTix.Enums;
 using BrilaTix.Services;
 using BrilaTix.Shared;
-using Microsoft.Toolkit.Mvvm.ComponentModel;
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Input;
 using System.Collections.ObjectModel;
 
 namespace DogTracks.Track.TrackListLaid;
@@ -57,7 +57,7 @@ public partial class TrackListLaidViewModel : BasePageViewModel, IRecipient<Laid
         Loading = false;
     }
 
-    [ICommand]
+    [RelayCommand]
     public async Task Refresh()
     {
         if (_loadingTracks)
@@ -98,7 +98,7 @@ public partial class TrackListLaidViewModel : BasePageViewModel, IRecipient<Laid
         _layTimeTimer.Start();
     }
 
-    [ICommand]
+    [RelayCommand]
     public async Task SelectedTrackTapped(TrackListViewModel selectedTrack)
     {
         if (selectedTrack is null)
@@ -115,7 +115,7 @@ public partial class TrackListLaidViewModel : BasePageViewModel, IRecipient<Laid
             : $"{nameof(LaidTrackPage)}?trackId={trackId}");
     }
 
-    [ICommand]
+    [RelayCommand]
     public async Task LoadMoreTracks()
     {
         if (_loadingTracks)
@@ -139,7 +139,7 @@ public partial class TrackListLaidViewModel : BasePageViewModel, IRecipient<Laid
         }
     }
 
-    [ICommand]
+    [RelayCommand]
     public async Task NewTrack()
     {
         if (await _backgroundSettingsService.ShowAndConfirmPolicy())
@@ -148,32 +148,32 @@ public partial class TrackListLaidViewModel : BasePageViewModel, IRecipient<Laid
         }
     }
 
-    [ICommand]
+    [RelayCommand]
     public async Task ShowFriends()
     {
         await Shell.Current.GoToAsync($"{nameof(FriendListPage)}");
     }
 
-    [ICommand]
+    [RelayCommand]
     public async Task ShowEvents()
     {
         await Shell.Current.GoToAsync($"{nameof(EventListPage)}");
     }
 
-    [ICommand]
+    [RelayCommand]
     public void ShowBottomSheet(TrackListViewModel track)
     {
         ShowBottomSheetBool = true;
         _trackToShare = track;
     }
     
-    [ICommand]
+    [RelayCommand]
     public void HideBottomSheet()
     {
         ShowBottomSheetBool = false;
     }
     
-    [ICommand]
+    [RelayCommand]
     public async Task ShareNormalTrack()
     {
         if (_trackToShare is null)
@@ -182,7 +182,7 @@ public partial class TrackListLaidViewModel : BasePageViewModel, IRecipient<Laid
         HideBottomSheet();
     }
 
-    [ICommand]
+    [RelayCommand]
     public async Task ShareBlindTrack()
     {
         if (_trackToShare is null)
@@ -191,7 +191,7 @@ public partial class TrackListLaidViewModel : BasePageViewModel, IRecipient<Laid
         HideBottomSheet();
     }
     
-    [ICommand]
+    [RelayCommand]
     public async Task CloneTrack()
     {
         if (_trackToShare is null)
@@ -199,7 +199,7 @@ public partial class TrackListLaidViewModel : BasePageViewModel, IRecipient<Laid
         await CloneTrack(_trackToShare);
     }
 
-    [ICommand]
+    [RelayCommand]
     public void CloneTrackComplete()
     {
         HideBottomSheet();

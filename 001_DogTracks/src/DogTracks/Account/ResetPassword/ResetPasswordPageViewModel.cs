@@ -1,6 +1,6 @@
 using System.Diagnostics.CodeAnalysis;
-using Microsoft.Toolkit.Mvvm.ComponentModel;
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Input;
 using DogTracks.Helper;
 using DogTracks.Platforms;
 using DogTracks.Resources1.Localization;
@@ -47,7 +47,7 @@ public partial class ResetPasswordPageViewModel : BasePageViewModel, IQueryAttri
 	}
 
 
-	[ICommand]
+	[RelayCommand]
 	public async Task ResetPassword()
 	{
 		if (Loading)
@@ -106,7 +106,7 @@ public partial class ResetPasswordPageViewModel : BasePageViewModel, IQueryAttri
 		Loading = false;
 	}
 
-	[ICommand]
+	[RelayCommand]
 	public async Task SignInButton()
 	{
 		Loading = true;

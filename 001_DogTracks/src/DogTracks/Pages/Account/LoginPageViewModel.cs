@@ -2,8 +2,8 @@ using BrilaTix.Shared;
 using BrilaTix.DbServices.Models;
 using Microsoft.Maui.Controls;
 using System.Collections.Generic;
-using Microsoft.Toolkit.Mvvm.ComponentModel;
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Input;
 using System;
 using System.Threading.Tasks;
 using BrilaTix.Helpers;
@@ -101,7 +101,7 @@ namespace DogTracks.Account
         [ObservableProperty]
         public string password;
 
-        [ICommand]
+        [RelayCommand]
         public async Task SignIn()
         {
             KeyboardHelper.HideKeyboard();
@@ -203,13 +203,13 @@ namespace DogTracks.Account
             await _trackService.SetTrackOwner(ownerId);
         }
 
-        [ICommand]
+        [RelayCommand]
         public async Task Register()
         {
             await Shell.Current.GoToAsync("SubscriptionPage");
         }
 
-        [ICommand]
+        [RelayCommand]
         public async Task ForgotPassword()
         {
             await Shell.Current.GoToAsync("ForgotPasswordPage");

@@ -10,8 +10,8 @@ using BrilaTix.Services;
 using BrilaTix.Shared;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Maps;
-using Microsoft.Toolkit.Mvvm.ComponentModel;
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Input;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -75,14 +75,14 @@ public partial class TrimTrackViewModel : BasePageViewModel, IQueryAttributable
         this.TrackId = trackId;
     }
 
-    [ICommand]
+    [RelayCommand]
     public void ZoomToExtent()
     {
         _hasManuallyPanned = false;
         ZoomToExtentCounter += 1;
     }
 
-    [ICommand]
+    [RelayCommand]
     public void ToggleMapType()
     {
         switch (this.MapType)
@@ -99,7 +99,7 @@ public partial class TrimTrackViewModel : BasePageViewModel, IQueryAttributable
         }
     }
 
-    [ICommand]
+    [RelayCommand]
     public async void TrimTrack()
     {
         var confirm = await this._messageService.ConfirmAsync(_localizer.GetString("Track_TrimTrack_ConfirmTrimTitle"),

@@ -1,5 +1,5 @@
-using Microsoft.Toolkit.Mvvm.ComponentModel;
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Input;
 using DogTracks.Platforms;
 using DogTracks.Resources1.Localization;
 using DogTracks.Services;
@@ -27,7 +27,7 @@ public partial class ForgotPasswordPageViewModel : BasePageViewModel
         _messageService = messageService;
     }
 
-    [ICommand]
+    [RelayCommand]
     public async Task ResetPassword()
     {
         if (Loading)

@@ -1,7 +1,7 @@
 using System;
 using System.IO;
-using Microsoft.Toolkit.Mvvm.ComponentModel;
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Input;
 using BrilaTix.Helpers;
 using BrilaTix.Services;
 using System.Threading.Tasks;
@@ -59,19 +59,19 @@ public partial class EditProfileViewModel : BasePageViewModel
     }
 
     #region ----- Commands -----
-    [ICommand]
+    [RelayCommand]
     public void ShowBottomSheet()
     {
         ShowBottomSheetBool = !ShowBottomSheetBool;
     }
 
-    [ICommand]
+    [RelayCommand]
     public void HideBottomSheet()
     {
         ShowBottomSheetBool = false;
     }
 
-    [ICommand]
+    [RelayCommand]
     public async Task Refresh()
     {
         Loading = true;
@@ -82,7 +82,7 @@ public partial class EditProfileViewModel : BasePageViewModel
         Loading = false;
     }
 
-    [ICommand]
+    [RelayCommand]
     public async Task Save()
     {
         if (!await ValidateForm())
@@ -106,7 +106,7 @@ public partial class EditProfileViewModel : BasePageViewModel
         }
     }
 
-    [ICommand]
+    [RelayCommand]
     public async void UploadImage()
     {
         FileResult file = await MediaPicker.PickPhotoAsync();
@@ -115,7 +115,7 @@ public partial class EditProfileViewModel : BasePageViewModel
         ShowBottomSheetBool = false;
     }
 
-    [ICommand]
+    [RelayCommand]
     public async void TakeNewImage()
     {
         try

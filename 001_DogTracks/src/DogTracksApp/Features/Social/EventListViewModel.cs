@@ -1,6 +1,6 @@
 using CommunityToolkit.Maui.Core.Extensions;
-using Microsoft.Toolkit.Mvvm.ComponentModel;
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Input;
 using DogTracks.Shared;
 using BrilaTix.Models;
 using BrilaTix.Services;
@@ -52,7 +52,7 @@ public partial class EventListViewModel : BasePageViewModel
         Error = false;
     }
     
-    [ICommand]
+    [RelayCommand]
     public async Task Refresh()
     {
         IsRefreshing = true;
@@ -63,7 +63,7 @@ public partial class EventListViewModel : BasePageViewModel
         IsRefreshing = false;
     }
 
-    [ICommand]
+    [RelayCommand]
     public async Task SelectedEvent(EventViewModel selectedEvent)
     {
         if (selectedEvent?.Url == null)

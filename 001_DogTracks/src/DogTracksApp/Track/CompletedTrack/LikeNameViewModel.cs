@@ -1,7 +1,7 @@
 namespace DogTracks.Track.CompletedTrack
 {
     using BrilaTix.Models;
-    using global::Microsoft.Toolkit.Mvvm.ComponentModel;
+    using global::CommunityToolkit.Mvvm.ComponentModel;
 
     // ReSharper disable once ClassNeverInstantiated.Global
     public partial class LikeNameViewModel : ObservableObject

@@ -1,5 +1,5 @@
 using Microsoft.Maui.Controls.Maps;
-using Microsoft.Toolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.ComponentModel;
 
 namespace DogTracks.Track;
 

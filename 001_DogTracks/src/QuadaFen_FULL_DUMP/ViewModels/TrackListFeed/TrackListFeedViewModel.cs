@@ -1,22 +1,22 @@
-using TorvaTix.Helper;
-using TorvaTix.Messages;
-using TorvaTix.Services;
-using TorvaTix.Shared;
-using TorvaTix.Track.TrackList.CompletedTrack;
+using DogTracks.Helper;
+using DogTracks.Messages;
+using DogTracks.Services;
+using DogTracks.Shared;
+using DogTracks.Track.TrackList.CompletedTrack;
 using BrilaTix;
 using BrilaTix.ApiServices.Models.Response;
 using BrilaTix.DbServices.Models;
 using BrilaTix.Services;
 using BrilaTix.Shared;
 using CommunityToolkit.Maui.Core.Extensions;
-using Microsoft.Toolkit.Mvvm.ComponentModel;
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Input;
 using System.Collections.ObjectModel;
 using CommunityToolkit.Mvvm.Messaging;
-using TorvaTix.Resources1.Localization;
+using DogTracks.Resources1.Localization;
 
 
-namespace TorvaTix.Track.TrackListFeed;
+namespace DogTracks.Track.TrackListFeed;
 
 public partial class TrackListFeedViewModel : BasePageViewModel,
     IRecipient<TrackDeletedMessage> //IRecipient is for the message sent when a track is deleted
@@ -84,7 +84,7 @@ public partial class TrackListFeedViewModel : BasePageViewModel,
         Loading = false;
     }
 
-    [ICommand]
+    [RelayCommand]
     public async Task SelectedTrackTapped(TrackListViewModel currentSelectedTrack)
     {
         Loading = true;
@@ -103,7 +103,7 @@ public partial class TrackListFeedViewModel : BasePageViewModel,
         Loading = false;
     }
 
-    [ICommand]
+    [RelayCommand]
     public async Task SelectedTrackLiked(object currentSelectedTrackId)
     {
         var track = tracks.FirstOrDefault(t => t.WebTrackId == (long)currentSelectedTrackId);
@@ -132,7 +132,7 @@ public partial class TrackListFeedViewModel : BasePageViewModel,
             await _messageService.AlertAsync(AppRes.Core_ErrorTitleLabel, AppRes.Core_ErrorMessageLabel);
     }
 
-    [ICommand]
+    [RelayCommand]
     public async Task Refresh()
     {
         if (!User.ValidSubscription)
@@ -160,7 +160,7 @@ public partial class TrackListFeedViewModel : BasePageViewModel,
         }
     }
 
-    [ICommand]
+    [RelayCommand]
     public async Task LoadMoreTracks()
     {
         if (!User.ValidSubscription)
@@ -194,20 +194,20 @@ public partial class TrackListFeedViewModel : BasePageViewModel,
         }
     }
 
-    [ICommand]
+    [RelayCommand]
     public async Task NewTrack()
     {
         if (await _backgroundSettingsService.ShowAndConfirmPolicy())
             await Shell.Current.GoToAsync("NewTrackPage");
     }
 
-    [ICommand]
+    [RelayCommand]
     public async Task ShowFriends()
     {
         await Shell.Current.GoToAsync(nameof(FriendListPage));
     }
 
-    [ICommand]
+    [RelayCommand]
     public async Task ShowEvents()
     {
         await Shell.Current.GoToAsync(nameof(EventListPage));

@@ -18,7 +18,7 @@ using BrilaTix.Weather;
 using System.Timers;
 using Newtonsoft.Json.Linq;
 using DogTracks.Track.FindClosest;
-using Microsoft.Toolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.ComponentModel;
 
 namespace DogTracks.Track.LaidTrackSummary;
 

@@ -1,16 +1,16 @@
 using CommunityToolkit.Maui.Core.Extensions;
-using Microsoft.Toolkit.Mvvm.ComponentModel;
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
-using TorvaTix.Services;
-using TorvaTix.Helper;
-using TorvaTix.Messages;
-using TorvaTix.Shared;
+using DogTracks.Services;
+using DogTracks.Helper;
+using DogTracks.Messages;
+using DogTracks.Shared;
 using BrilaTix.Services;
 using BrilaTix.Shared;
 using System.Collections.ObjectModel;
 
-namespace TorvaTix.Track.TrackListMyTracks;
+namespace DogTracks.Track.TrackListMyTracks;
 
 public partial class TrackListMyTracksViewModel : BasePageViewModel, IRecipient<CompletedTrackAddedMessage>, IRecipient<TrackDeletedMessage>, IRecipient<TracksUpdatedMessage>
 {
@@ -67,7 +67,7 @@ public partial class TrackListMyTracksViewModel : BasePageViewModel, IRecipient<
         Loading = false;
     }
 
-    [ICommand]
+    [RelayCommand]
     public async Task SelectedTrackTapped(TrackListViewModel currentSelectedTrack)
     {
         if (currentSelectedTrack is null)
@@ -79,7 +79,7 @@ public partial class TrackListMyTracksViewModel : BasePageViewModel, IRecipient<
         await Shell.Current.GoToAsync($"{nameof(CompletedTrackPage)}?trackId={currentSelectedTrack.TrackId}&webTrackId={currentSelectedTrack.WebTrackId}");
     }
 
-    [ICommand]
+    [RelayCommand]
     public async Task Refresh()
     {
         if (_loadingTracks) return;
@@ -98,7 +98,7 @@ public partial class TrackListMyTracksViewModel : BasePageViewModel, IRecipient<
         }
     }
 
-    [ICommand]
+    [RelayCommand]
     public async Task LoadMoreTracks()
     {
         if (_loadingTracks) return;
@@ -120,7 +120,7 @@ public partial class TrackListMyTracksViewModel : BasePageViewModel, IRecipient<
         }
     }
 
-    [ICommand]
+    [RelayCommand]
     public async Task NewTrack()
     {
         if (await _backgroundSettingsService.ShowAndConfirmPolicy())
@@ -129,13 +129,13 @@ public partial class TrackListMyTracksViewModel : BasePageViewModel, IRecipient<
         }
     }
 
-    [ICommand]
+    [RelayCommand]
     public async Task ShowFriends()
     {
         await Shell.Current.GoToAsync(nameof(FriendListPage));
     }
 
-    [ICommand]
+    [RelayCommand]
     public async Task ShowEvents()
     {
         await Shell.Current.GoToAsync(nameof(EventListPage));

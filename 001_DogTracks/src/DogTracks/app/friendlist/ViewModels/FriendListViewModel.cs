@@ -1,7 +1,7 @@
 using System.Collections.ObjectModel;
 using CommunityToolkit.Maui.Core.Extensions;
-using Microsoft.Toolkit.Mvvm.ComponentModel;
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Input;
 using DogTracks.Shared;
 using BrilaTix.Services;
 using DogTracks.Services;
@@ -53,7 +53,7 @@ public partial class FriendListViewModel(IUserViewModel userViewModel, IMessageS
     }
 
 
-    [ICommand]
+    [RelayCommand]
     async Task OnFriendActionFollow(FriendViewModel friend)
     {
         var result = await _friendService.SendFriendRequest(friend.FriendId);
@@ -61,7 +61,7 @@ public partial class FriendListViewModel(IUserViewModel userViewModel, IMessageS
     }
 
 
-    [ICommand]
+    [RelayCommand]
     async Task OnFriendActionUnFollow(FriendViewModel friend)
     {
         var result = await _friendService.RemoveRequest(friend.FriendId);
@@ -69,7 +69,7 @@ public partial class FriendListViewModel(IUserViewModel userViewModel, IMessageS
     }
 
 
-    [ICommand]
+    [RelayCommand]
     async Task OnFriendActionAccept(FriendViewModel friend)
     {
         var result = await _friendService.AcceptRequest(friend.FriendId);
@@ -77,7 +77,7 @@ public partial class FriendListViewModel(IUserViewModel userViewModel, IMessageS
     }
 
 
-    [ICommand]
+    [RelayCommand]
     async Task OnFriendActionReject(FriendViewModel friend)
     {
         var result = await _friendService.RejectRequest(friend.FriendId);
@@ -85,7 +85,7 @@ public partial class FriendListViewModel(IUserViewModel userViewModel, IMessageS
     }
 
 
-    [ICommand]
+    [RelayCommand]
     async Task OnFriendActionCancel(FriendViewModel friend)
     {
         var result = await _friendService.RemoveRequest(friend.FriendId);
@@ -93,7 +93,7 @@ public partial class FriendListViewModel(IUserViewModel userViewModel, IMessageS
     }
 
 
-    [ICommand]
+    [RelayCommand]
     public async Task Refresh()
     {
         if (_isLoadingFriends)
@@ -109,7 +109,7 @@ public partial class FriendListViewModel(IUserViewModel userViewModel, IMessageS
     }
 
 
-    [ICommand]
+    [RelayCommand]
     public async Task TextChanged()
     {
         _nofLoadedFriends = 0;
@@ -118,7 +118,7 @@ public partial class FriendListViewModel(IUserViewModel userViewModel, IMessageS
     }
 
 
-    [ICommand]
+    [RelayCommand]
     public async Task PerformSearch()
     {
         try
@@ -150,7 +150,7 @@ public partial class FriendListViewModel(IUserViewModel userViewModel, IMessageS
     }
 
 
-    [ICommand]
+    [RelayCommand]
     public async Task LoadMoreFriends()
     {
         if (_isLoadingFriends)

@@ -1,4 +1,4 @@
-using Microsoft.Toolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.ComponentModel;
 using BrilaTix.Models;
 using BrilaTix.Services;
 
@@ -12,11 +12,11 @@ public partial class FriendViewModel : ObservableObject
     string friendId;
 
     [ObservableProperty]
-    [AlsoNotifyChangeFor(nameof(FriendName))]
+    [NotifyPropertyChangedFor(nameof(FriendName))]
     string friendFirstName;
 
     [ObservableProperty]
-    [AlsoNotifyChangeFor(nameof(FriendName))]
+    [NotifyPropertyChangedFor(nameof(FriendName))]
     string friendLastName;
 
     [ObservableProperty]

@@ -1,6 +1,6 @@
 using Microsoft.Maui.Controls;
-using Microsoft.Toolkit.Mvvm.ComponentModel;
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Input;
 using DogTracks.Services;
 using DogTracks.Shared;
 using BrilaTix.Services;
@@ -60,7 +60,7 @@ public partial class ImportTrackViewModel : BasePageViewModel
         }
     }
 
-    [ICommand]
+    [RelayCommand]
     public void ShowAdvanced()
     {
         ShowAdjustToLocalTime = !ShowAdjustToLocalTime;
@@ -90,7 +90,7 @@ public partial class ImportTrackViewModel : BasePageViewModel
         Track = track;
     }
 
-    [ICommand]
+    [RelayCommand]
     public async Task Import()
     {
         try
@@ -107,7 +107,7 @@ public partial class ImportTrackViewModel : BasePageViewModel
         }
     }
 
-    [ICommand]
+    [RelayCommand]
     public async Task Cancel()
     {
         await Shell.Current.GoToAsync("..");

@@ -1,4 +1,4 @@
-using Microsoft.Toolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.ComponentModel;
 using BrilaTix.DbServices.Models;
 using System.Collections.ObjectModel;
 using BrilaTix.Services;

@@ -6,8 +6,8 @@ using DogTracks.Services;
 using DogTracks.Shared;
 using BrilaTix.DbServices.Models;
 using BrilaTix.Services;
-using Microsoft.Toolkit.Mvvm.ComponentModel;
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Input;
 using System.Threading.Tasks;
 
 namespace DogTracks.Track.NewTrackSummary
@@ -48,7 +48,7 @@ namespace DogTracks.Track.NewTrackSummary
             _localizer = localizer;
         }
 
-        [ICommand]
+        [RelayCommand]
         public async void Save()
         {
             Loading = true;
@@ -74,14 +74,14 @@ namespace DogTracks.Track.NewTrackSummary
             }
         }
         
-        [ICommand]
+        [RelayCommand]
         public void SelectedArticleTapped()
         {
             if (SelectedArticle == null) return;
             ShowBottomSheetBool = true;
         }
 
-        [ICommand]
+        [RelayCommand]
         public void DeleteSelectedArticle()
         {
             this.ShowBottomSheetBool = false;
@@ -98,13 +98,13 @@ namespace DogTracks.Track.NewTrackSummary
             ShowEndArticleButton = !TrackHasEndArticle() && _endArticle != null;
         }
 
-        [ICommand]
+        [RelayCommand]
         public void HideBottomSheet()
         {
             this.ShowBottomSheetBool = false;
         }
 
-        [ICommand]
+        [RelayCommand]
         public void AddEndArticle()
         {
             NewTrackSummaryModel.Articles.Add(_endArticle);
