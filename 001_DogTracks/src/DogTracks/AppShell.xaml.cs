@@ -137,7 +137,7 @@ namespace DogTracks
             catch (Exception ex)
             {
                 var messageService = new MessageService();
-                await messageService.AlertAsync(AppRes.LeftMenu_PrivacyPolicyErrorTitle, string.Format(AppRes.LeftMenu_PrivacyPolicyErrorMessage, AppRes.Menu_PrivacyPolicyUrl), AppRes.Core_OkButton);
+                await messageService.AlertAsync(AppRes.LeftMenu_PrivacyPolicyErrorTitle, string.Format(AppRes.LeftMenu_PrivacyPolicyErrorMessage, AppRes.LeftMenu_PrivacyPolicyUrl), AppRes.Core_OkButton);
             }
         }
 

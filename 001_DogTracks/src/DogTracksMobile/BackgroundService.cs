@@ -137,7 +137,7 @@ public class BackgroundService
                 {
                     if (await _messageService.ConfirmAsync(AppRes.Account_Subscription_ExpiredTitle, AppRes.Account_Subscription_ExpiredMessage))
                     {
-                        await Shell.Current.GoToAsync(nameof(DogTracks.Pages.SubscriptionPage));
+                        await Shell.Current.GoToAsync(nameof(DogTracks.Account.SubscriptionPage));
                     }
                 });
             }
@@ -270,7 +270,7 @@ public class BackgroundService
         {
             if (await _messageService.ConfirmAsync(AppRes.Account_Subscription_NotSignedInTitle, AppRes.Account_Subscription_NotSignedInMessage))
             {
-                await Shell.Current.GoToAsync(nameof(DogTracks.Pages.LoginPage));
+                await Shell.Current.GoToAsync(nameof(DogTracks.Account.LoginPage));
             }
         });
     }

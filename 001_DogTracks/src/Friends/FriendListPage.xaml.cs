@@ -1,6 +1,4 @@
-using DogTracks.Models;
 using DogTracks.Resources1.Localization;
-using DogTracks.ViewModels;
 using BrilaTix.Models;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.Xaml;

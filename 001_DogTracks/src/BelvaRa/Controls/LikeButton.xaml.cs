@@ -60,7 +60,7 @@ public partial class LikeButton : ContentView
         control.UpdateControl();
     }
 
-    public static BindableProperty LikesProperty = BindableProperty.Create(nameof(Likes), typeof(IEnumerable), typeof(SocialControl),
+    public static BindableProperty LikesProperty = BindableProperty.Create(nameof(Likes), typeof(IEnumerable), typeof(LikeButton),
         new List<LikeResponse>(), propertyChanged: OnLikesChanged);
 
     public IEnumerable<LikeResponse>? Likes { get; set; }
@@ -143,9 +143,9 @@ public partial class LikeButton : ContentView
         User = ServiceProvider.Current.GetService<IUserViewModel>();
 
         _iconLike = ImageSource.FromFile(Application.Current.RequestedTheme == AppTheme.Dark ?
-            ConstantImages.ic_likes_dark : ConstantImages.ic_likes_dark);
+            ConstantImages.ic_likes_dark : ConstantImages.ic_likes_light);
         _iconNoLike = ImageSource.FromFile(Application.Current.RequestedTheme == AppTheme.Dark ?
-            ConstantImages.ic_likesnot_dark : ConstantImages.ic_likesnot_dark);
+            ConstantImages.ic_likesnot_dark : ConstantImages.ic_likesnot_light);
 
         likeButton.Clicked += OnLikeClicked;
     }

@@ -25,22 +25,22 @@ namespace DogTracks.Controls
         {
             InitializeComponent();
 
-            User = Shared.ServiceProvider.Current.GetService<IUserViewModel>();
+            User = ServiceProvider.Current.GetService<IUserViewModel>();
         }
 
         public async void PurchaseSubscriptionButton_Clicked(object sender, System.EventArgs e)
         {
-            await Shell.Current.GoToAsync(nameof(Pages.Subscription.SubscriptionPage));
+            await Shell.Current.GoToAsync(nameof(Account.SubscriptionPage));
         }
 
         public async void SignInButton_Clicked(object sender, System.EventArgs e)
         {
-            await Shell.Current.GoToAsync(nameof(Pages.Account.LoginPage));
+            await Shell.Current.GoToAsync(nameof(Account.LoginPage));
         }
 
         public async void RegisterButton_Clicked(object sender, System.EventArgs e)
         {
-            await Shell.Current.GoToAsync(nameof(Pages.Subscription.SubscriptionPage));
+            await Shell.Current.GoToAsync(nameof(Account.SubscriptionPage));
         }
     }
 }

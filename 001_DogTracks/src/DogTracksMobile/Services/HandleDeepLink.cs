@@ -1,4 +1,5 @@
-using DogTracks.Pages;
+using DogTracks.Account;
+using DogTracks.Track.ImportTrack;
 
 namespace DogTracks.Services;
 

@@ -1,5 +1,3 @@
-using DogTracks.TrackPlayback;
-
 namespace DogTracks.Track.CompletedTrack;
 
 [XamlCompilation(XamlCompilationOptions.Compile)]

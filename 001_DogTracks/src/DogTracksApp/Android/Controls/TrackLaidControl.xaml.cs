@@ -7,7 +7,7 @@ namespace DogTracks.Controls
         public static BindableProperty TrackProperty = BindableProperty.Create(
             "Track",
             typeof(DogTracks.Track.TrackListViewModel),
-            typeof(TrackControl),
+            typeof(TrackLaidControl),
             null,
             BindingMode.OneWay);
 

@@ -2,7 +2,7 @@ using DogTracks.Helper;
 using DogTracks.Messages;
 using DogTracks.Services;
 using DogTracks.Shared;
-using DogTracks.Track.TrackList.CompletedTrack;
+using DogTracks.Track.CompletedTrack;
 using BrilaTix;
 using BrilaTix.ApiServices.Models.Response;
 using BrilaTix.DbServices.Models;

@@ -1,8 +1,10 @@
+using Android.App;
+using Android.Content.PM;
+using Android.OS;
 using Android.Provider;
 using Android.Views;
 using AndroidX.Core.App;
 using AndroidX.Core.Content;
-using DogTracks.Services.Api;
 using Microsoft.Maui.Platform;
 using System.Runtime.CompilerServices;
 
