@@ -24,6 +24,11 @@ public static class SettingsHelper
     public static readonly int SettingsProximityTimeLimitDefault = 10;
     private static readonly DateTime NotSignedInDateTimeDefault = DateTime.UtcNow;
     private static readonly int NotSignedInCounterDefault = 0;
+    private static readonly bool SettingsUseCentigradesDefault = true;
+    private static readonly int SettingsAudioIntervalDefault = 0;
+    private static readonly bool ShowBackgroundPolicyPopupDefault = true;
+    private static readonly int ShownReviewCounterDefault = 0;
+    private static readonly int ReviewTrackCounterDefault = 0;
 
     private const string KEY_DEVICETOKEN = "key_devicetoken";
     private const string KEY_REGISTEREDDEVICETOKEN = "key_registereddevicetoken";
@@ -49,6 +54,11 @@ public static class SettingsHelper
     public const string KEY_SETTINGS_PROXIMITY_TIME_LIMIT = "key_proximitytimelimit";
     private const string KEY_NOT_SIGNED_IN_DATETIME = "key_notsignedindatetime";
     private const string KEY_NOT_SIGNED_IN_COUNTER = "key_notsignedincounter";
+    public const string KEY_SETTINGS_TEMP_USECENTIGRADES = "key_usecentigrades";
+    public const string KEY_SETTINGS_AUDIO_INTERVAL = "key_audiointerval";
+    private const string KEY_SHOW_BACKGROUND_POLICY_POPUP = "key_showbackgroundpolicypopup";
+    private const string KEY_SHOWN_REVIEW_COUNTER = "key_shownreviewcounter";
+    private const string KEY_REVIEW_TRACK_COUNTER = "key_reviewtrackcounter";
 
     public static string DeviceToken
     {
@@ -181,5 +191,54 @@ public static class SettingsHelper
     {
         get => Preferences.Get(KEY_NOT_SIGNED_IN_COUNTER, NotSignedInCounterDefault);
         set => Preferences.Set(KEY_NOT_SIGNED_IN_COUNTER, value);
+    }
+
+    public static bool UseCentigrades
+    {
+        get => Preferences.Get(KEY_SETTINGS_TEMP_USECENTIGRADES, SettingsUseCentigradesDefault);
+        set => Preferences.Set(KEY_SETTINGS_TEMP_USECENTIGRADES, value);
+    }
+
+    /// <summary>Distance in metres between spoken distance alerts; 0 = off</summary>
+    public static int AudioInterval
+    {
+        get => Preferences.Get(KEY_SETTINGS_AUDIO_INTERVAL, SettingsAudioIntervalDefault);
+        set => Preferences.Set(KEY_SETTINGS_AUDIO_INTERVAL, value);
+    }
+
+    public static bool AudioIntervalOff
+    {
+        get => AudioInterval == 0;
+        set => AudioInterval = 0;
+    }
+
+    public static bool AudioInterval50
+    {
+        get => AudioInterval == 50;
+        set => AudioInterval = 50;
+    }
+
+    public static bool AudioInterval100
+    {
+        get => AudioInterval == 100;
+        set => AudioInterval = 100;
+    }
+
+    public static bool ShowBackgroundPolicyPopup
+    {
+        get => Preferences.Get(KEY_SHOW_BACKGROUND_POLICY_POPUP, ShowBackgroundPolicyPopupDefault);
+        set => Preferences.Set(KEY_SHOW_BACKGROUND_POLICY_POPUP, value);
+    }
+
+    public static int ShownReviewCounter
+    {
+        get => Preferences.Get(KEY_SHOWN_REVIEW_COUNTER, ShownReviewCounterDefault);
+        set => Preferences.Set(KEY_SHOWN_REVIEW_COUNTER, value);
+    }
+
+    public static int ReviewTrackCounter
+    {
+        get => Preferences.Get(KEY_REVIEW_TRACK_COUNTER, ReviewTrackCounterDefault);
+        set => Preferences.Set(KEY_REVIEW_TRACK_COUNTER, value);
     }
 }

@@ -136,7 +136,7 @@ public class DogService
                 {
                     // Update the local dog image path to the synced one from the API
                     // Note: isLocalFile = false
-                    await _dogDbService.UpdateDogImageUrl((long)dog.WebDogId!, newDog.ImageUrl, false);
+                    await _dogDbService.UpdateDogImageUrl((long)dog.DogId!, newDog.ImageUrl, false);
                 }
             }
             catch (Exception)
@@ -311,14 +311,14 @@ public class DogService
             return null;
         }
 
-        return new Dog
+        return await AddDog(new Dog
         {
-            DogId = dogResponse.Id,
+            WebDogId = dogResponse.Id,
             Name = dogResponse.Name,
             ImagePath = dogResponse.ImageUrl,
             ModifiedUtc = dogResponse.Modified,
             DeletedUtc = dogResponse.Deleted
-        };
+        });
     }
 
     public void PurgeOnlineData()

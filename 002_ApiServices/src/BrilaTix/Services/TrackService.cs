@@ -10,6 +10,7 @@ using Microsoft.Maui.Devices.Sensors;
 using Microsoft.Maui.Storage;
 using static BrilaTix.DbServices.Models.TrackLocation;
 using static BrilaTix.DbServices.Models.FlagLocation;
+using Location = Microsoft.Maui.Devices.Sensors.Location;
 
 namespace BrilaTix.Services;
 
@@ -117,7 +118,7 @@ public class TrackService
 
     public async Task<List<Track>> GetAllLocalTracks(bool includeDeleted = false)
     {
-	    var tracks = await _trackDbService.GetAllTracks(false);
+	    var tracks = await _trackDbService.GetAllTracks(includeDeleted);
         tracks = await MountDogs(tracks);
         return tracks;
     }
@@ -568,6 +569,60 @@ public class TrackService
     public Track GetTrackFromTrx(string trxData)
     {
         return ShareTrackManager.Deserialize(trxData);
+    }
+
+    public Track GetTrackFromGpx(string gpxData)
+    {
+        return GpxTrackManager.Deserialize(gpxData);
+    }
+
+    public async Task<int> GetTracksCount()
+    {
+        return await _trackDbService.GetTracksCount();
+    }
+
+    public async Task<long> CloneTrack(long trackId, string trackName)
+    {
+        var track = await _trackDbService.GetTrack(trackId);
+        track.WebTrackId = null;
+        track.Name = string.Format(trackName, track.Name);
+        track.Flags.ForEach(f => f.Status = eFlagStatus.NotFound);
+        return (await AddTrack(track)).TrackId;
+    }
+
+    public DbServices.Models.FlagLocation CreateNewFlagLocation(DbServices.Models.TrackLocation location, double distanceFromStart)
+    {
+        return new DbServices.Models.FlagLocation(location.TimeStampUtc, distanceFromStart)
+        {
+            TrackId = location.TrackId,
+            Status = eFlagStatus.Undefined,
+            Latitude = location.Latitude,
+            Longitude = location.Longitude,
+            Altitude = location.Altitude,
+            Speed = location.Speed,
+            Bearing = location.Bearing,
+            GpsAccuracy = location.GpsAccuracy
+        };
+    }
+
+    public async Task SetTrackLocations(long trackId, double distancePerson, List<DbServices.Models.TrackLocation> personTrack,
+        double distanceDog, List<DbServices.Models.TrackLocation> dogTrack)
+    {
+        await _trackDbService.DeleteTrackLocations(trackId);
+        await _trackDbService.AddTrackLocations(trackId, personTrack);
+        await _trackDbService.AddTrackLocations(trackId, dogTrack);
+        await _trackDbService.UpdateTrackLengthPerson(trackId, distancePerson);
+        await _trackDbService.UpdateTrackLengthDog(trackId, distanceDog);
+    }
+
+    public async Task SetPersonTrackEndTime(long trackId, DateTime endTimeUtc)
+    {
+        await _trackDbService.SetPersonTrackEndTime(trackId, endTimeUtc);
+    }
+
+    public async Task SetDogTrackEndTime(long trackId, DateTime endTimeUtc)
+    {
+        await _trackDbService.SetDogTrackEndTime(trackId, endTimeUtc);
     }
 
     private async Task UpdateLocalTrack(TrackingSessionResponse newTrack, DbServices.Models.Track localTrack)

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Android.OS;
-using Android.Views;
 using BrilaTix.Enums;
 using BrilaTix.Services;
 using Firebase.Analytics;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 using BrilaTix.DbServices.Models;
 
@@ -100,6 +101,78 @@ namespace BrilaTix.ShareServices
             namePoint.InnerText = $"Flag {flag.Sequence + 1}";
 
             return point;
+        }
+
+        public static Track Deserialize(string gpxData)
+        {
+            var doc = new XmlDocument();
+            doc.LoadXml(gpxData);
+            var gpx = doc.DocumentElement;
+            var track = new Track { Name = gpx["metadata"]?["name"]?.InnerText };
+
+            foreach (XmlElement trk in gpx.GetElementsByTagName("trk"))
+            {
+                var isDog = trk["name"]?.InnerText == "Dog";
+                var set = isDog ? track.DogTrack : track.PersonTrack;
+                foreach (XmlElement point in trk.GetElementsByTagName("trkpt"))
+                {
+                    var location = new TrackLocation
+                    {
+                        TrackType = isDog ? TrackLocation.eTrackType.Dog : TrackLocation.eTrackType.Person,
+                        Sequence = set.TrackLocations.Count,
+                        Latitude = ParseDouble(point.GetAttribute("lat")).Value,
+                        Longitude = ParseDouble(point.GetAttribute("lon")).Value,
+                        Altitude = ParseDouble(point["ele"]?.InnerText),
+                        TimeStampUtc = DateTime.Parse(point["time"].InnerText, CultureInfo.CurrentCulture,
+                            DateTimeStyles.AssumeLocal | DateTimeStyles.AdjustToUniversal)
+                    };
+                    set.Length += set.LastTrackLocation?.DistanceTo(location) ?? 0;
+                    set.AddLocation(location);
+                }
+
+                set.StartTimeUtc = set.FirstLocation?.TimeStampUtc;
+                set.EndTimeUtc = set.LastTrackLocation?.TimeStampUtc;
+            }
+
+            foreach (XmlElement point in gpx.GetElementsByTagName("wpt"))
+            {
+                var latitude = ParseDouble(point.GetAttribute("lat")).Value;
+                var longitude = ParseDouble(point.GetAttribute("lon")).Value;
+                var (nearest, distanceFromStart) = FindNearest(track.PersonTrack.TrackLocations, latitude, longitude);
+                track.AddFlag(new FlagLocation(nearest?.TimeStampUtc ?? DateTime.UtcNow, distanceFromStart)
+                {
+                    Sequence = track.GetFlagCount(),
+                    Status = FlagLocation.eFlagStatus.NotFound,
+                    Latitude = latitude,
+                    Longitude = longitude,
+                    Altitude = ParseDouble(point["ele"]?.InnerText)
+                });
+            }
+
+            return track;
+        }
+
+        private static double? ParseDouble(string value)
+        {
+            return string.IsNullOrWhiteSpace(value) ? null : double.Parse(value, CultureInfo.InvariantCulture);
+        }
+
+        // The track point nearest to a flag, and its distance from the start along the track
+        private static (TrackLocation, double) FindNearest(List<TrackLocation> locations, double latitude, double longitude)
+        {
+            TrackLocation nearest = null;
+            double fromStart = 0, nearestFromStart = 0, nearestDistance = double.MaxValue;
+            for (var i = 0; i < locations.Count; i++)
+            {
+                fromStart += i > 0 ? locations[i].DistanceTo(locations[i - 1]) : 0;
+                var distance = locations[i].DistanceTo(latitude, longitude);
+                if (distance < nearestDistance)
+                {
+                    (nearest, nearestDistance, nearestFromStart) = (locations[i], distance, fromStart);
+                }
+            }
+
+            return (nearest, nearestFromStart);
         }
 
         public class GpxDocument

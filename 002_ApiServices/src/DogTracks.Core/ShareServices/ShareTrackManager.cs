@@ -16,7 +16,7 @@ namespace BrilaTix.ShareServices
 
         public static string Serialize(Track track, bool shareAsBlindTrack)
         {
-            track.Visibility = shareAsBlindTrack ? Enums.eTrackVisibility.BlindTrack : Enums.eTrackVisibility.Normal;
+            track.Visibility = shareAsBlindTrack ? Enums.eTrackVisibility.Blind : Enums.eTrackVisibility.Normal;
 
             var file = new TrackFile(track);
 

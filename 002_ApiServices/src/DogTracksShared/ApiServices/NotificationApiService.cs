@@ -21,8 +21,8 @@ namespace BrilaTix.ApiServices
             return await _httpService.Post<GenericSuccessResponse, GenericErrorResponse>(
                 $"{Path}/RegisterDevice", new AddDeviceRequest
                 {
-                    Device = deviceName,
-                    DeviceToken = token,
+                    Name = deviceName,
+                    Token = token,
                     DeviceType = deviceType
                 });
         }

@@ -45,7 +45,7 @@ namespace BrilaTix.ApiServices
             System.DateTime fromDateTime)
         {
             return await _httpService.Get<NewFeedTrackCountsResponse, GenericErrorResponse>(
-                $"{Path}/GetNewTracksCount?fromTimeStamp={fromDateTime}");
+                $"{Path}/GetNewTracksCount?fromTimeStamp=" + DateHelper.FormatDateTime(fromDateTime, true));
         }
 
         public async Task<(IEnumerable<TrackingSessionResponse>, GenericErrorResponse)> GetCompleteTracks(

@@ -21,6 +21,8 @@ namespace BrilaTix.DbServices.Models
         public const string COLUMN_NAME_LONGITUDE = "LONGITUDE";
         public const string COLUMN_NAME_DISTANCE_FLAG = "DISTANCE_FLAG";
 
+        public const string TABLE = TABLE_NAME, TRACKID = COLUMN_NAME_TRACKID, FLAGSTATUS = COLUMN_NAME_STATUS;
+
         [JsonProperty("TimeStamp")]
         public DateTime TimeStampLocal { 
             get { 
@@ -38,7 +40,8 @@ namespace BrilaTix.DbServices.Models
         public enum eFlagStatus
         {
             NotFound,
-            Found
+            Found,
+            Undefined
         }
        
         public long Id;         /* Row ID */

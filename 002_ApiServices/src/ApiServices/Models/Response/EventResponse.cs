@@ -5,8 +5,6 @@ using System;
 
 namespace BrilaTix.ApiServices.Models.Response
 {
-    [JsonConverter(typeof(JsonSubtypes))] 
-    [JsonSubtypes.KnownSubTypeWithProperty(typeof(TrackEventPayloadModel), "TrackId")]
     public class EventResponse : Response
     {
         public int Id { get; set; }

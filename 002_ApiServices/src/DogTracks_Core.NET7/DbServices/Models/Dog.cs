@@ -15,6 +15,9 @@ namespace BrilaTix.DbServices.Models
         public const string COLUMN_NAME_MODIFIED_UTC = "MODIFIED_UTC";
         public const string COLUMN_NAME_DELETED_UTC = "DELETED_UTC";
 
+        public const string TABLE = TABLE_NAME, ID = COLUMN_NAME_ID, WEBID = COLUMN_NAME_WEBID, NAME = COLUMN_NAME_NAME, IMAGE = COLUMN_NAME_IMAGE,
+            ISDELETED = COLUMN_NAME_ISDELETED, MODIFIED_UTC = COLUMN_NAME_MODIFIED_UTC, DELETED_UTC = COLUMN_NAME_DELETED_UTC;
+
 
         [Column(COLUMN_NAME_ID)]
         public long? DogId { get; set; }

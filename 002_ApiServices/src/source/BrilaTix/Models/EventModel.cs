@@ -12,6 +12,8 @@ public class EventModel
     public EventPayloadBase Payload { get; set; }
 }
 
+[Newtonsoft.Json.JsonConverter(typeof(JsonSubTypes.JsonSubtypes))]
+[JsonSubTypes.JsonSubtypes.KnownSubTypeWithProperty(typeof(TrackEventPayloadModel), "TrackId")]
 public class EventPayloadBase
 {
     public EventPayloadBase() { }

@@ -77,6 +77,11 @@ namespace BrilaTix.DbServices
             return await GetTrackList(sql);
         }
 
+        public async Task<int> GetTracksCount()
+        {
+            return (int)await ExecuteScalarAsync("SELECT COUNT(*) FROM TRACK WHERE DELETED_UTC IS NULL;");
+        }
+
         public async Task<List<Track>> GetAllDeletedTracks()
         {
             string sql = $@"SELECT * FROM TRACK WHERE DELETED_UTC IS NOT NULL " +
@@ -942,7 +947,7 @@ WHERE
 
                         while (reader.Read())
                         {
-                            var location = new FlagLocation(DateHelper.FormatDateTime(reader.GetString(timestamp)) ?? DateTime.MinValue, reader.GetDouble(dist))
+                            var location = new FlagLocation(DateHelper.FormatDateTimeZ(reader.GetString(timestamp)) ?? DateTime.MinValue, reader.GetDouble(dist))
                             {
                                 Id = reader.GetInt64(id),
                                 TrackId = reader.GetInt64(colTrackId),

@@ -1,0 +1,6 @@
+namespace BrilaTix.ApiServices.Models.Response
+{
+    public interface IEventResponseModel
+    {
+    }
+}

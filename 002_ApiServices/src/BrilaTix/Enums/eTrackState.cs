@@ -1,0 +1,10 @@
+namespace BrilaTix.Enums;
+
+public enum eTrackState
+{
+    New,
+    Laying,
+    Laid,
+    Taking,
+    Completed
+}

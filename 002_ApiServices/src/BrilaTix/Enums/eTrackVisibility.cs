@@ -1,0 +1,7 @@
+namespace BrilaTix.Enums;
+
+public enum eTrackVisibility
+{
+    Normal,
+    Blind
+}

@@ -1,0 +1,12 @@
+namespace BrilaTix.Models;
+
+public enum EventType
+{
+    NewComment,
+    NewLike,
+    FriendRequest,
+    FriendAccept,
+    NewTrack,
+    NewWebTrack,
+    FriendAdded
+}

@@ -1,0 +1,9 @@
+namespace BrilaTix.Models;
+
+public enum FriendStatus
+{
+    None,
+    Unfollow,
+    RequestReceived,
+    RequestSent
+}
