@@ -1,0 +1,71 @@
+using System.ComponentModel;
+using System.Globalization;
+using System.Runtime.CompilerServices;
+using BrilaTix.ApiServices;
+using BrilaTix.DbServices;
+using BrilaTix.Services;
+using BrilaTix.Shared;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Maui;
+using Microsoft.Maui.Storage;
+
+namespace DogTracks.Tests;
+
+// The core library's services as the app joins them, on a temp data folder (one per test run)
+public static class CoreSetup
+{
+    [ModuleInitializer]
+    internal static void UseTempDataFolder()
+    {
+        FileSystem.AppDataDirectory = Path.Combine(Path.GetTempPath(), "dogtracks-tests-" + Guid.NewGuid().ToString("N"));
+        // a phone's culture is a user culture that the code may change (DbServiceBase.ConvertLocalTimeToUTC does)
+        CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CurrentCulture = (CultureInfo)CultureInfo.CurrentCulture.Clone();
+    }
+
+    private static readonly Lazy<IServiceProvider> Provider = new(() =>
+    {
+        var services = new ServiceCollection()
+            .AddSingleton<IUserViewModel, CoreTestUser>()
+            .AddSingleton(_ => new SubscriptionService(null))
+            .AddSingleton<IHttpService, HttpService>()
+            .AddSingleton<TrackApiService>()
+            .AddSingleton<DogApiService>()
+            .AddSingleton<IDogDbService, DogDbService>()
+            .AddSingleton<ITrackDbService, TrackDbService>()
+            .AddSingleton<DogService>()
+            .AddSingleton<TrackService>()
+            .BuildServiceProvider();
+        _ = new CoreTestApp(services); // DbServiceBase reaches the container through MauiApplication.Current
+        return services;
+    });
+
+    public static T Get<T>() => Provider.Value.GetRequiredService<T>();
+
+    private class CoreTestApp : MauiApplication
+    {
+        public CoreTestApp(IServiceProvider services) => Services = services;
+    }
+}
+
+// A signed-out user (the app's UserViewModel lives in the app)
+public class CoreTestUser : IUserViewModel
+{
+    public event PropertyChangedEventHandler PropertyChanged;
+    public string AccessToken { get; set; }
+    public string RefreshToken { get; set; }
+    public string Id { get; set; }
+    public string FirstName { get; set; }
+    public string LastName { get; set; }
+    public string Email { get; set; }
+    public string ImageUrl { get; set; }
+    public bool SignedIn { get; set; }
+    public bool NotSignedIn => !SignedIn;
+    public bool Developer { get; set; }
+    public DateTime SubscriptionValidUntil => DateTime.MinValue;
+    public bool ValidSubscription => false;
+    public int EventCount { get; set; }
+    public bool HasEvents => EventCount > 0;
+    public bool SyncingDogs { get; set; }
+    public bool SyncingTracks { get; set; }
+    public void SignOut() => SignedIn = false;
+}
