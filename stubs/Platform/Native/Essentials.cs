@@ -114,10 +114,10 @@ namespace Microsoft.Maui.ApplicationModel
 
         public static List<Item> Items { get; } = new();
 
-        /// <summary>Where handed files are kept (default: a folder in the temp directory).</summary>
+        /// <summary>Where handed files are kept (default: "outbox" in the phone's data folder).</summary>
         public static string FilesFolder
         {
-            get => _filesFolder ??= Path.Combine(Path.GetTempPath(), $"phone-outbox-{Environment.ProcessId}");
+            get => _filesFolder ?? Path.Combine(Microsoft.Maui.Storage.FileSystem.AppDataDirectory, "outbox");
             set => _filesFolder = value;
         }
 
