@@ -224,7 +224,7 @@ namespace Android.Content
         }
 
         public override string ToString() =>
-            $"{Action ?? ComponentType?.Name} {DataString} {string.Join(" ", Categories)} {(Flags == 0 ? "" : Flags)}".Trim();
+            string.Join(" ", new[] { Action ?? ComponentType?.Name, DataString, Flags == 0 ? null : Flags.ToString() }.Concat(Categories).Where(p => p != null));
     }
 }
 

@@ -79,7 +79,7 @@ namespace Microsoft.Maui.ApplicationModel.Communication
     {
         public static Task ComposeAsync(EmailMessage message)
         {
-            PhoneOutbox.Hand("email", $"to {string.Join(", ", message.To)}: {message.Subject} | {message.Body}", message,
+            PhoneOutbox.Hand("email", $"{(message.To.Count > 0 ? $"to {string.Join(", ", message.To)}: " : "")}{message.Subject} | {message.Body}", message,
                 message.Attachments.Select(a => a.FullPath).ToArray());
             return Task.CompletedTask;
         }

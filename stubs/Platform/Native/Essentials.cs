@@ -222,3 +222,18 @@ namespace Microsoft.Maui.Devices.Sensors
         public static IGeolocation Default { get; } = new GeolocationImplementation();
     }
 }
+
+namespace Microsoft.Maui.Devices.Sensors
+{
+    public partial class Location
+    {
+        public static double CalculateDistance(Location locationStart, Location locationEnd, DistanceUnits units) =>
+            CalculateDistance(locationStart.Latitude, locationStart.Longitude, locationEnd, units);
+    }
+
+    public static partial class LocationExtensions
+    {
+        public static double CalculateDistance(this Location locationStart, Location locationEnd, DistanceUnits units) =>
+            Location.CalculateDistance(locationStart, locationEnd, units);
+    }
+}
