@@ -6,7 +6,7 @@ using LocationManager = Android.Locations.LocationManager;
 namespace Microsoft.Maui.ApplicationModel
 {
     /// <summary>Runs code on the phone's UI loop. The host sets <see cref="Post"/> (and <see cref="IsOnLoop"/>); without them everything runs inline.</summary>
-    public static class MainThread
+    public static partial class MainThread
     {
         /// <summary>Host hook: queues an action on the UI loop. Null: there is no loop, actions run inline.</summary>
         public static Action<Action> Post { get; set; }
@@ -52,7 +52,7 @@ namespace Microsoft.Maui.ApplicationModel
     public enum PermissionStatus { Unknown, Denied, Disabled, Granted, Restricted, Limited }
 
     /// <summary>The phone's user grants every permission the app asks for.</summary>
-    public static class Permissions
+    public static partial class Permissions
     {
         public abstract class BasePermission
         {
@@ -60,8 +60,8 @@ namespace Microsoft.Maui.ApplicationModel
             public virtual Task<PermissionStatus> RequestAsync() => CheckStatusAsync();
         }
 
-        public class LocationWhenInUse : BasePermission { }
-        public class LocationAlways : BasePermission { }
+        public partial class LocationWhenInUse : BasePermission { }
+        public partial class LocationAlways : BasePermission { }
 
         public static Task<PermissionStatus> CheckStatusAsync<TPermission>() where TPermission : BasePermission, new() =>
             new TPermission().CheckStatusAsync();
@@ -72,7 +72,7 @@ namespace Microsoft.Maui.ApplicationModel
 
     public enum AppTheme { Unspecified, Light, Dark }
 
-    public class FeatureNotSupportedException : NotSupportedException
+    public partial class FeatureNotSupportedException : NotSupportedException
     {
         public FeatureNotSupportedException() { }
         public FeatureNotSupportedException(string message) : base(message) { }
@@ -85,14 +85,14 @@ namespace Microsoft.Maui.ApplicationModel
         void ShowSettingsUI();
     }
 
-    public class AppInfoImplementation : IAppInfo
+    public partial class AppInfoImplementation : IAppInfo
     {
         public string PackageName => "se.milalix.dogtracks";
         public string VersionString => "1.0";
         public void ShowSettingsUI() => PhoneOutbox.Hand("settings", $"app settings of {PackageName}", this);
     }
 
-    public static class AppInfo
+    public static partial class AppInfo
     {
         public static IAppInfo Current { get; } = new AppInfoImplementation();
     }
@@ -106,7 +106,7 @@ namespace Microsoft.Maui.ApplicationModel
     /// What the app hands to the rest of the phone (browser, mail, share sheet, settings, other activities, rating, speech):
     /// each request is printed and kept in <see cref="Items"/>; the files it carries are copied to <see cref="FilesFolder"/>.
     /// </summary>
-    public static class PhoneOutbox
+    public static partial class PhoneOutbox
     {
         public record Item(string Kind, string Text, object Request, IReadOnlyList<string> Files);
 
@@ -162,13 +162,13 @@ namespace Microsoft.Maui.Devices
         DisplayInfo MainDisplayInfo { get; }
     }
 
-    public class DeviceDisplayImplementation : IDeviceDisplay
+    public partial class DeviceDisplayImplementation : IDeviceDisplay
     {
         /// <summary>The phone's screen in pixels (settable by the host).</summary>
         public DisplayInfo MainDisplayInfo { get; set; } = new(1080, 2400, 2.75);
     }
 
-    public static class DeviceDisplay
+    public static partial class DeviceDisplay
     {
         public static IDeviceDisplay Current { get; } = new DeviceDisplayImplementation();
     }
@@ -178,7 +178,7 @@ namespace Microsoft.Maui.Devices.Sensors
 {
     public enum GeolocationAccuracy { Default, Lowest, Low, Medium, High, Best }
 
-    public class GeolocationRequest
+    public partial class GeolocationRequest
     {
         public GeolocationRequest() { }
 
@@ -199,7 +199,7 @@ namespace Microsoft.Maui.Devices.Sensors
     }
 
     /// <summary>Reads the phone's one GPS source: the fixes the host pushes through <see cref="LocationManager.PushFix"/>.</summary>
-    public class GeolocationImplementation : IGeolocation
+    public partial class GeolocationImplementation : IGeolocation
     {
         public Task<Location> GetLastKnownLocationAsync() => Task.FromResult(ToLocation(LocationManager.LastFix));
 
@@ -217,7 +217,7 @@ namespace Microsoft.Maui.Devices.Sensors
         };
     }
 
-    public static class Geolocation
+    public static partial class Geolocation
     {
         public static IGeolocation Default { get; } = new GeolocationImplementation();
     }
