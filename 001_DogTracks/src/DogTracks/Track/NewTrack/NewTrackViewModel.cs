@@ -20,6 +20,7 @@ using static BrilaTix.DbServices.Models.TrackLocation;
 using DogTracks.Resources1.Localization;
 using System.Collections.ObjectModel;
 using Microsoft.Maui.Devices.Sensors;
+using Location = Microsoft.Maui.Devices.Sensors.Location;
 
 namespace DogTracks.Track.NewTrack;
 

@@ -2,6 +2,7 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using BrilaTix.DbServices.Models;
 using System.Collections.ObjectModel;
 using BrilaTix.Services;
+using Location = Microsoft.Maui.Devices.Sensors.Location;
 
 namespace DogTracks.Track.LaidTrack;
 

@@ -1,3 +1,6 @@
+using Android.App;
+using Android.Content;
+using Android.OS;
 using AndroidX.Core.App;
 using DogTracks.Resources1.Localization;
 using System.Runtime.CompilerServices;

@@ -7,6 +7,7 @@ using DogTracks.Helper;
 using DogTracks.Locations;
 using BrilaTix.DbServices.Models;
 using Microsoft.Maui.Devices.Sensors;
+using Location = Microsoft.Maui.Devices.Sensors.Location;
 
 namespace DogTracks.Track.CompletedTrack;
 
