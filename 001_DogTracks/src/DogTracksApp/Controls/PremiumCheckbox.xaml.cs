@@ -1,4 +1,5 @@
 using BrilaTix.Shared;
+using DogTracks.Account;
 namespace DogTracks.Controls;
 public partial class PremiumCheckbox : ContentView
 {

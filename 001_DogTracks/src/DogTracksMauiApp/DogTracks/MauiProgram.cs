@@ -23,6 +23,7 @@ using BrilaTix.ApiServices;
 using BrilaTix.DbServices;
 using BrilaTix.Services;
 using BrilaTix.Shared;
+using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using Microsoft.Maui.Handlers;
 using Microsoft.Maui.LifecycleEvents;
@@ -100,7 +101,7 @@ public static class MauiProgram
         builder.Services.AddSingleton<TrackListMyTracksPage>();
         builder.Services.AddSingleton<TrackListMyTracksViewModel>();
 
-        // Pages
+        // Pages (the view models of DogListPage, LaidTrackSummaryPage, CompletedTrackPage and EditProfilePage come with issues 6, 8, 9 and 5)
         builder.Services.AddTransient<LoginPage>();
         builder.Services.AddTransient<LoginPageViewModel>();
         builder.Services.AddTransient<RegisterPage>();
@@ -114,7 +115,6 @@ public static class MauiProgram
         builder.Services.AddTransient<PremiumPlanPage>();
         builder.Services.AddTransient<PremiumPlanPageViewModel>();
         builder.Services.AddTransient<EditProfilePage>();
-        builder.Services.AddTransient<EditProfileViewModel>();
         builder.Services.AddTransient<ImportTrackPage>();
         builder.Services.AddTransient<ImportTrackViewModel>();
         builder.Services.AddTransient<NewTrackPage>();
@@ -124,13 +124,10 @@ public static class MauiProgram
         builder.Services.AddTransient<LaidTrackPage>();
         builder.Services.AddTransient<LaidTrackViewModel>();
         builder.Services.AddTransient<LaidTrackSummaryPage>();
-        builder.Services.AddTransient<LaidTrackSummaryViewModel>();
         builder.Services.AddTransient<CompletedTrackPage>();
-        builder.Services.AddTransient<CompletedTrackViewModel>();
         builder.Services.AddTransient<TrimTrackPage>();
         builder.Services.AddTransient<TrimTrackViewModel>();
         builder.Services.AddTransient<DogListPage>();
-        builder.Services.AddTransient<DogListViewModel>();
         builder.Services.AddTransient<DogEditPage>();
         builder.Services.AddTransient<DogEditViewModel>();
         builder.Services.AddTransient<SettingsPage>();

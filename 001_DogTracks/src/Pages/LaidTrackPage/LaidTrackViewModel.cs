@@ -14,6 +14,9 @@ using DogTracks.Resources1.Localization;
 using DogTracks.Shared;
 using Microsoft.Maui.ApplicationModel.DataTransfer;
 using Location = Microsoft.Maui.Devices.Sensors.Location;
+using TrackHelper = DogTracks.Helper.TrackHelper;
+using DogTracks.Track.LaidTrackSummary;
+using DogTracks.Track.NewTrackSummary;
 using Microsoft.Maui.Maps;
 using Microsoft.Maui.Storage;
 using System.Timers;
@@ -605,7 +608,7 @@ public partial class LaidTrackViewModel : BasePageViewModel, IQueryAttributable,
 
     private bool IsWithinRange(Location dogLocation, Location flagLocation)
     {
-        return DistanceBetweenLocations(dogLocation, flagLocation) <= this._proximityDistanceLimit;
+        return LocationService.DistanceBetweenLocations(dogLocation, flagLocation) <= this._proximityDistanceLimit;
     }
 
     private bool HasBeenInRangeLongEnough(DateTime timeStamp)

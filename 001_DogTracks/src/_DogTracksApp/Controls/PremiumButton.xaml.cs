@@ -1,4 +1,5 @@
 using BrilaTix.Shared;
+using DogTracks.Account;
 using System.Diagnostics.CodeAnalysis;
 using System.Windows.Input;
 namespace DogTracks.Controls;

@@ -13,8 +13,8 @@ namespace BrilaTix.Services
         Task<(bool, RegisterErrorResponse)> Register(RegisterRequest model);
         Task<(bool, SignInErrorResponse)> ConfirmAccount(string email, string token, bool signIn);
         Task<(bool, DeleteAccountErrorResponse)> DeleteAccount(string email, string password);
-        Task<(bool, SignInErrorResponse)> VerifySubscription(string token, string productId);
-        Task<(bool, SignInErrorResponse)> RefreshSubscription(string token, string productId);
+        Task<(bool success, SignInErrorResponse error)> VerifySubscription(string token, string productId);
+        Task<(bool success, SignInErrorResponse error)> RefreshSubscription(string token, string productId);
         Task<(bool, GenericErrorResponse)> ForgotPassword(string email);
         Task<(bool, GenericErrorResponse)> ResetPassword(ResetPasswordRequest model);
         Task<bool> UpdateProfileImage(string path);

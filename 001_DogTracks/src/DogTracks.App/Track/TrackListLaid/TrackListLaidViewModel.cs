@@ -4,6 +4,10 @@ using DogTracks.Helper;
 using DogTracks.Messages;
 using DogTracks.Shared;
 using DogTracks.Track.NewTrackSummary;
+using DogTracks.Track.NewTrack;
+using DogTracks.Track.LaidTrack;
+using DogTracks.Friends;
+using DogTracks.Event;
 using BrilaTix.Enums;
 using BrilaTix.Services;
 using BrilaTix.Shared;
@@ -209,8 +213,8 @@ public partial class TrackListLaidViewModel : BasePageViewModel, IRecipient<Laid
     {
         if (!EmailHelper.IsEmailClientAvailableAsync())
         {
-            await _messageService.AlertAsync(Resources.Localization.AppRes.Track_TrackListLaid_NoEmailClientTitle,
-                Resources.Localization.AppRes.Track_TrackListLaid_NoEmailClientMessage);
+            await _messageService.AlertAsync(Resources1.Localization.AppRes.Track_TrackListLaid_NoEmailClientTitle,
+                Resources1.Localization.AppRes.Track_TrackListLaid_NoEmailClientMessage);
             return;
         }
 
@@ -220,11 +224,11 @@ public partial class TrackListLaidViewModel : BasePageViewModel, IRecipient<Laid
         await File.WriteAllTextAsync(filePath,xml);
 
         var subject = shareAsBlindTrack
-            ? Resources.Localization.AppRes.Track_TrackListLaid_BlindTrackEmailSubject
-            : Resources.Localization.AppRes.Track_TrackListLaid_NormalTrackEmailSubject;
+            ? Resources1.Localization.AppRes.Track_TrackListLaid_BlindTrackEmailSubject
+            : Resources1.Localization.AppRes.Track_TrackListLaid_NormalTrackEmailSubject;
         var body = shareAsBlindTrack
-            ? Resources.Localization.AppRes.Track_TrackListLaid_BlindTrackEmailBody
-            : Resources.Localization.AppRes.Track_TrackListLaid_NormalTrackEmailBody;
+            ? Resources1.Localization.AppRes.Track_TrackListLaid_BlindTrackEmailBody
+            : Resources1.Localization.AppRes.Track_TrackListLaid_NormalTrackEmailBody;
         await EmailHelper.CreateEmail(subject, body, filePath);
         
         _firebaseAnalyticsService.Log(EventName.select_content, ParamName.content_type, "success");
@@ -232,7 +236,7 @@ public partial class TrackListLaidViewModel : BasePageViewModel, IRecipient<Laid
     
     private async Task CloneTrack(TrackListViewModel track)
     {
-        long newTrackId = await _trackService.CloneTrack(track.trackId.Value,DogTracks.Resources.Localization.AppRes.Track_TrackListLaid_CloneTrackName);
+        long newTrackId = await _trackService.CloneTrack(track.trackId.Value,DogTracks.Resources1.Localization.AppRes.Track_TrackListLaid_CloneTrackName);
         var clonedTrack = await _trackService.GetTrack(newTrackId);
         Tracks.Add(TrackHelper.ConvertToTrackFeedViewModel<TrackListViewModel>(clonedTrack));
         _loaded = Tracks.Count;
@@ -242,7 +246,7 @@ public partial class TrackListLaidViewModel : BasePageViewModel, IRecipient<Laid
 
     private async Task LoadTracks()
     {
-        List<BrilaTix.DbServices.Models.UserTrackSummary> userTrackSummaries = await _trackService.GetMyLaidTracks(0, 10);
+        List<BrilaTix.DbServices.Models.Track> userTrackSummaries = await _trackService.GetMyLaidTracks(0, 10);
         List<TrackListViewModel> trackListviewModels = TrackHelper.ConvertToTrackFeedViewModels<TrackListViewModel>(userTrackSummaries);
         TrackHelper.SetMyTrackFeedViewModelDetails(User, trackListviewModels);
         Tracks = trackListviewModels.ToObservableCollection();

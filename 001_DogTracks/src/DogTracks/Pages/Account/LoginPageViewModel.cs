@@ -69,7 +69,7 @@ namespace DogTracks.Account
                 }
                 else
                 {
-                    List<Track> unsyncedTracks = (await _trackService.GetAllLocalTracks(true)).Where(t => !t.WebTrackId.HasValue).ToList();
+                    List<BrilaTix.DbServices.Models.Track> unsyncedTracks = (await _trackService.GetAllLocalTracks(true)).Where(t => !t.WebTrackId.HasValue).ToList();
 
                     if (unsyncedTracks.Count == 0)
                     {
@@ -117,7 +117,7 @@ namespace DogTracks.Account
                 else
                 {
                     // Is there any local tracks that has not been sync to Server ?
-                    List<Track> unsyncedTracks = (await _trackService.GetAllLocalTracks(true)).Where(t => !t.WebTrackId.HasValue).ToList();
+                    List<BrilaTix.DbServices.Models.Track> unsyncedTracks = (await _trackService.GetAllLocalTracks(true)).Where(t => !t.WebTrackId.HasValue).ToList();
                     if (unsyncedTracks.Count == 0)
                     {
                         await SignInAsync(true);

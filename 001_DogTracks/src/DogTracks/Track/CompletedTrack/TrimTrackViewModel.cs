@@ -6,6 +6,7 @@ using DogTracks.Shared;
 using BrilaTix.ApiServices.Models.Response;
 using BrilaTix.DbServices.Models;
 using BrilaTix.Helpers;
+using TrackHelper = BrilaTix.Helpers.TrackHelper;
 using BrilaTix.Services;
 using BrilaTix.Shared;
 using Microsoft.Maui.Controls;

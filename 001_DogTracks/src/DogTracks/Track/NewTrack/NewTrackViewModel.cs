@@ -21,6 +21,8 @@ using DogTracks.Resources1.Localization;
 using System.Collections.ObjectModel;
 using Microsoft.Maui.Devices.Sensors;
 using Location = Microsoft.Maui.Devices.Sensors.Location;
+using TrackHelper = DogTracks.Helper.TrackHelper;
+using DogTracks.Track.NewTrackSummary;
 
 namespace DogTracks.Track.NewTrack;
 

@@ -2,6 +2,8 @@ using CommunityToolkit.Maui.Core.Extensions;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using DogTracks.Shared;
+using DogTracks.Track.CompletedTrack;
+using DogTracks.Friends;
 using BrilaTix.Models;
 using BrilaTix.Services;
 using BrilaTix.Shared;

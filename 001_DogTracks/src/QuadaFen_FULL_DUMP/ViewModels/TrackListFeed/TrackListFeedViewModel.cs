@@ -3,6 +3,8 @@ using DogTracks.Messages;
 using DogTracks.Services;
 using DogTracks.Shared;
 using DogTracks.Track.CompletedTrack;
+using DogTracks.Friends;
+using DogTracks.Event;
 using BrilaTix;
 using BrilaTix.ApiServices.Models.Response;
 using BrilaTix.DbServices.Models;
@@ -117,9 +119,9 @@ public partial class TrackListFeedViewModel : BasePageViewModel,
         var isSuccessful = false;
         
         if (!track.ILike) 
-            isSuccessful = await _socialService.AddLike((int)track.WebTrackId.Value);
+            isSuccessful = await _socialService.AddLike((int)track.WebTrackId.Value) != null;
         else
-            isSuccessful = await _socialService.DeleteLike((int)track.WebTrackId.Value);
+            isSuccessful = await _socialService.DeleteLike((int)track.WebTrackId.Value) != null;
             
         if (isSuccessful)
         {
