@@ -101,7 +101,11 @@ namespace Microsoft.Maui.Controls
         protected virtual void OnParentSet()
         {
             RefreshTreeBindings(this);
-            if (_parent is VisualElement { IsLoaded: true } && this is VisualElement ve && !ve.IsLoaded) ve.SendLoaded();
+            if (_parent is VisualElement { IsLoaded: true } && this is VisualElement ve && !ve.IsLoaded)
+            {
+                ve.SendLoaded();
+                Microsoft.Maui.Platform.ElementExtensions.AttachHandlers(this);
+            }
         }
 
         static void RefreshTreeBindings(Element e)

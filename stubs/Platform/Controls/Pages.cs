@@ -128,6 +128,7 @@ namespace Microsoft.Maui.Controls
             if (HasAppeared) return;
             HasAppeared = true;
             SendLoaded();
+            Microsoft.Maui.Platform.ElementExtensions.AttachHandlers(this);
             OnAppearing();
             Appearing?.Invoke(this, EventArgs.Empty);
         }

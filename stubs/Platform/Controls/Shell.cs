@@ -4,6 +4,12 @@ using System.Collections.ObjectModel;
 using System.Reflection;
 using Microsoft.Maui.Graphics;
 
+namespace Microsoft.Maui
+{
+    public interface IToolbar : IElement { }
+    public interface IToolbarElement { IToolbar Toolbar { get; } }
+}
+
 namespace Microsoft.Maui.Controls
 {
     public static class Routing
@@ -162,8 +168,6 @@ namespace Microsoft.Maui.Controls
         }
     }
 
-    public interface IToolbar { }
-    public interface IToolbarElement { IToolbar Toolbar { get; } }
 
     /// <summary>The shell's toolbar: the title and toolbar items of the page on top.</summary>
     public class Toolbar : Element, IToolbar
