@@ -353,7 +353,7 @@ namespace Microsoft.Maui.Controls
             var source = absolute ? (targetItem != CurrentItem ? ShellNavigationSource.ShellItemChanged
                     : targetSection != section ? ShellNavigationSource.ShellSectionChanged : ShellNavigationSource.PopToRoot)
                 : pushes.Count > 0 ? ShellNavigationSource.Push
-                : pops > 0 && pops == section.Stack.Count ? ShellNavigationSource.PopToRoot : ShellNavigationSource.Pop;
+                : ShellNavigationSource.Pop;
             if (pushes.Count > 0 && absolute && targetSection == section && section.Stack.Count == 0) source = ShellNavigationSource.Push;
 
             var previous = CurrentState;

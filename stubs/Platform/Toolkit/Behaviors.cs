@@ -56,7 +56,7 @@ namespace CommunityToolkit.Maui.Behaviors
             if (View == null || string.IsNullOrEmpty(EventName)) return;
             _event = View.GetType().GetEvent(EventName) ?? throw new ArgumentException($"EventToCommandBehavior: couldn't resolve the event {EventName}");
             var invoke = _event.EventHandlerType.GetMethod("Invoke");
-            var method = GetType().GetMethod(nameof(OnTriggerHandled), BindingFlags.Instance | BindingFlags.NonPublic);
+            var method = typeof(EventToCommandBehavior).GetMethod(nameof(OnEvent), BindingFlags.Instance | BindingFlags.NonPublic);
             _handler = Delegate.CreateDelegate(_event.EventHandlerType, this, method.MakeGenericMethod(invoke.GetParameters()[1].ParameterType));
             _source = View;
             _event.AddEventHandler(View, _handler);
@@ -68,7 +68,7 @@ namespace CommunityToolkit.Maui.Behaviors
             _event = null; _handler = null; _source = null;
         }
 
-        void OnTriggerHandled<TArgs>(object sender, TArgs eventArgs) => OnTriggerHandled(sender, (object)eventArgs);
+        void OnEvent<TArgs>(object sender, TArgs eventArgs) => OnTriggerHandled(sender, eventArgs);
 
         protected virtual void OnTriggerHandled(object sender = null, object eventArgs = null)
         {

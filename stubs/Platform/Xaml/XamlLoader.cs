@@ -68,15 +68,15 @@ namespace Microsoft.Maui.Controls.Xaml
         }
 
         /// <summary>Called by the generated InitializeComponent: builds the XAML resource onto root.</summary>
-        public static void Load(object root, Assembly assembly, string resourceName)
+        public static NameScope Load(object root, Assembly assembly, string resourceName)
         {
             using var stream = assembly.GetManifestResourceStream(resourceName)
                 ?? throw new XamlParseException($"XAML resource '{resourceName}' not found in {assembly.GetName().Name}");
             using var reader = new StreamReader(stream);
-            LoadText(root, reader.ReadToEnd(), assembly, resourceName);
+            return LoadText(root, reader.ReadToEnd(), assembly, resourceName);
         }
 
-        internal static void LoadText(object root, string xaml, Assembly assembly, string resourceName)
+        internal static NameScope LoadText(object root, string xaml, Assembly assembly, string resourceName)
         {
             var doc = XDocument.Parse(xaml);
             var ctx = new Context { Assembly = assembly, ResourcePath = resourceName, Root = root, Scope = new NameScope() };
@@ -90,6 +90,7 @@ namespace Microsoft.Maui.Controls.Xaml
             {
                 throw new XamlParseException($"{resourceName}: {ex.Message}", ex);
             }
+            return ctx.Scope;
         }
 
         internal sealed class Context
