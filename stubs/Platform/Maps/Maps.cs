@@ -83,6 +83,10 @@ namespace Microsoft.Maui.Maps
         MapSpan VisibleRegion { get; set; }
     }
 
+}
+
+namespace Microsoft.Maui.Maps.Handlers
+{
     public interface IMapHandler : IViewHandler
     {
         new MapView PlatformView { get; }
@@ -93,10 +97,7 @@ namespace Microsoft.Maui.Maps
     {
         new MarkerOptions PlatformView { get; }
     }
-}
 
-namespace Microsoft.Maui.Maps.Handlers
-{
     /// <summary>Connects a Map to a MapView/GoogleMap: pins become markers, regions move the camera.</summary>
     public partial class MapHandler : ViewHandler<IMap, MapView>, IMapHandler
     {

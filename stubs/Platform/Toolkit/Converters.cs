@@ -119,3 +119,22 @@ namespace CommunityToolkit.Maui.Core.Extensions
 
 namespace CommunityToolkit.Maui.Alerts { internal static class NamespaceMarker { } }
 namespace CommunityToolkit.Maui.Markup { internal static class NamespaceMarker { } }
+
+namespace CommunityToolkit.Maui
+{
+    public class Options
+    {
+        public void SetShouldSuppressExceptionsInConverters(bool value) { }
+        public void SetShouldSuppressExceptionsInBehaviors(bool value) { }
+    }
+
+    public static class AppBuilderExtensions
+    {
+        /// <summary>The toolkit needs nothing registered here: popups and behaviors work on their own.</summary>
+        public static Microsoft.Maui.Hosting.MauiAppBuilder UseMauiCommunityToolkit(this Microsoft.Maui.Hosting.MauiAppBuilder builder, Action<Options> options = null)
+        {
+            options?.Invoke(new Options());
+            return builder;
+        }
+    }
+}
