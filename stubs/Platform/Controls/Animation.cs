@@ -84,20 +84,15 @@ namespace Microsoft.Maui.Dispatching
         bool DispatchDelayed(TimeSpan delay, Action action);
     }
 
-    /// <summary>
-    /// Runs actions on the UI thread. The phone host sets <see cref="Post"/> to queue onto its UI loop;
-    /// without a host the action runs at once.
-    /// </summary>
+    /// <summary>Runs actions on the UI thread: through MainThread, whose loop the phone host provides.</summary>
     public sealed class Dispatcher : IDispatcher
     {
         static readonly Dispatcher _instance = new();
-        public static Action<Action> Post { get; set; }
-        public static Func<bool> IsOnUiThread { get; set; }
         public static IDispatcher GetForCurrentThread() => _instance;
-        public bool IsDispatchRequired => IsOnUiThread != null && !IsOnUiThread();
+        public bool IsDispatchRequired => !ApplicationModel.MainThread.IsMainThread;
         public bool Dispatch(Action action)
         {
-            if (Post != null) Post(action); else action();
+            ApplicationModel.MainThread.BeginInvokeOnMainThread(action);
             return true;
         }
         public bool DispatchDelayed(TimeSpan delay, Action action)

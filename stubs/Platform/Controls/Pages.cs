@@ -12,7 +12,7 @@ namespace Microsoft.Maui.Controls
         Page _mainPage;
         ResourceDictionary _resources;
 
-        public Application() { if (_current == null) _current = this; }
+        public Application() => _current = this;
 
         public static Application Current { get => _current; set => _current = value; }
 
