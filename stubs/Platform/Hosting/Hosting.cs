@@ -50,9 +50,22 @@ namespace Microsoft.Maui.Hosting
         internal readonly FontCollection Fonts = new();
         internal Type ApplicationType;
 
-        internal MauiAppBuilder() { }
+        internal MauiAppBuilder()
+        {
+            Services.AddLogging();
+            Logging = new LoggingBuilder(Services);
+        }
 
         public IServiceCollection Services { get; } = new ServiceCollection();
+
+        /// <summary>Logging is on, as in MAUI's default builder (the localizer needs it).</summary>
+        public Microsoft.Extensions.Logging.ILoggingBuilder Logging { get; }
+
+        sealed class LoggingBuilder : Microsoft.Extensions.Logging.ILoggingBuilder
+        {
+            public LoggingBuilder(IServiceCollection services) => Services = services;
+            public IServiceCollection Services { get; }
+        }
 
         public MauiAppBuilder ConfigureMauiHandlers(Action<IMauiHandlersCollection> configure) { configure?.Invoke(Handlers); return this; }
         public MauiAppBuilder ConfigureFonts(Action<IFontCollection> configure) { configure?.Invoke(Fonts); return this; }

@@ -109,7 +109,7 @@ namespace Microsoft.Maui.Controls.Xaml
                     var dot = member.LastIndexOf('.');
                     var type = XamlLoader.ResolveTypeName(member[..dot], el);
                     var m = member[(dot + 1)..];
-                    var flags = BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy;
+                    var flags = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.FlattenHierarchy;
                     if (type.GetProperty(m, flags) is { } p) return p.GetValue(null);
                     if (type.GetField(m, flags) is { } f) return f.GetValue(null);
                     throw new XamlParseException($"x:Static {member} not found");

@@ -68,18 +68,39 @@ namespace Microsoft.Maui.Controls.Xaml
         }
 
         /// <summary>Called by the generated InitializeComponent: builds the XAML resource onto root.</summary>
-        public static NameScope Load(object root, Assembly assembly, string resourceName)
+        public static NameScope Load(object root, Assembly assembly, string resourceName) => Load(root, assembly, resourceName, null);
+
+        /// <summary>outer: the dictionaries around a Source= dictionary (its StaticResources may name their keys).</summary>
+        static NameScope Load(object root, Assembly assembly, string resourceName, List<ResourceDictionary> outer)
         {
             using var stream = assembly.GetManifestResourceStream(resourceName)
                 ?? throw new XamlParseException($"XAML resource '{resourceName}' not found in {assembly.GetName().Name}");
             using var reader = new StreamReader(stream);
-            return LoadText(root, reader.ReadToEnd(), assembly, resourceName);
+            return LoadText(root, reader.ReadToEnd(), assembly, resourceName, outer);
         }
 
-        internal static NameScope LoadText(object root, string xaml, Assembly assembly, string resourceName)
+        static readonly HashSet<Assembly> _referencesLoaded = new();
+
+        /// <summary>XAML names types of assemblies that may not be loaded yet (Graphics, the core library): load the references once.</summary>
+        static void LoadReferences(Assembly assembly)
         {
+            lock (_referencesLoaded)
+            {
+                if (!_referencesLoaded.Add(assembly)) return;
+                foreach (var name in assembly.GetReferencedAssemblies())
+                {
+                    try { LoadReferences(Assembly.Load(name)); } catch (Exception) { }
+                }
+            }
+        }
+
+        internal static NameScope LoadText(object root, string xaml, Assembly assembly, string resourceName, List<ResourceDictionary> outer = null)
+        {
+            LoadReferences(typeof(XamlLoader).Assembly);
+            LoadReferences(assembly);
             var doc = XDocument.Parse(xaml);
             var ctx = new Context { Assembly = assembly, ResourcePath = resourceName, Root = root, Scope = new NameScope() };
+            if (outer != null) ctx.Resources.AddRange(outer);
             if (root is Element e) e.NameScope = ctx.Scope;
             try
             {
@@ -220,7 +241,7 @@ namespace Microsoft.Maui.Controls.Xaml
                 rdSource.Source = new Uri(src.Value, UriKind.Relative);
                 var path = ResolvePath(ctx.ResourcePath, src.Value);
                 var merged = new ResourceDictionary();
-                Load(merged, ctx.Assembly, path);
+                Load(merged, ctx.Assembly, path, ctx.Resources);
                 rdSource.MergedDictionaries.Add(merged);
             }
 
