@@ -8,6 +8,8 @@ using MauiLocation = Microsoft.Maui.Devices.Sensors.Location;
 
 namespace DogTracks.Tests;
 
+using Track = BrilaTix.DbServices.Models.Track; // the app (referenced for its own tests) has a DogTracks.Track namespace
+
 public class CoreTests
 {
     private static readonly DateTime Start = new(2024, 5, 1, 8, 0, 0, DateTimeKind.Utc);

@@ -4,11 +4,15 @@ namespace DogTracks.Controls;
 /// A sheet of options at the bottom of a page, shown while ShowBottomSheet is true.
 /// </summary>
 [ContentProperty(nameof(BottomSheetContent))]
-public partial class BottomSheet : ContentView
+public class BottomSheet : ContentView
 {
+    private readonly VerticalStackLayout _sheetLayout;
+    private readonly Label _headerLabel;
+    private readonly VerticalStackLayout _contentLayout;
+
     public static readonly BindableProperty HeaderTextProperty =
         BindableProperty.Create(nameof(HeaderText), typeof(string), typeof(BottomSheet), null,
-            propertyChanged: (bindable, oldValue, newValue) => ((BottomSheet)bindable).HeaderLabel.Text = (string)newValue);
+            propertyChanged: (bindable, oldValue, newValue) => ((BottomSheet)bindable)._headerLabel.Text = (string)newValue);
 
     public string HeaderText
     {
@@ -36,16 +40,25 @@ public partial class BottomSheet : ContentView
         set => SetValue(ShowBottomSheetProperty, value);
     }
 
-    public IList<IView> BottomSheetContent => ContentLayout.Children;
+    public IList<IView> BottomSheetContent => _contentLayout.Children;
 
     public BottomSheet()
     {
-        InitializeComponent();
+        IsVisible = false;
+        VerticalOptions = LayoutOptions.End;
+        ZIndex = 1000;
+
+        _headerLabel = new Label { Margin = new Thickness(0, 0, 0, 10), HorizontalTextAlignment = TextAlignment.Center };
+        _contentLayout = new VerticalStackLayout();
+        _sheetLayout = new VerticalStackLayout { Padding = 10, BackgroundColor = Colors.White };
+        _sheetLayout.Children.Add(_headerLabel);
+        _sheetLayout.Children.Add(_contentLayout);
+        Content = _sheetLayout;
     }
 
     private void UpdateTheme()
     {
         var dark = Enum.TryParse(Theme, out DisplayTheme theme) && theme == DisplayTheme.Dark;
-        SheetLayout.BackgroundColor = dark ? Colors.Black : Colors.White;
+        _sheetLayout.BackgroundColor = dark ? Colors.Black : Colors.White;
     }
 }
