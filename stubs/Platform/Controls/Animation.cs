@@ -8,10 +8,6 @@ namespace Microsoft.Maui
         public double Ease(double v) => _f(v);
         public static readonly Easing Linear = new(x => x);
         public static readonly Easing SinOut = new(x => Math.Sin(x * Math.PI * 0.5));
-        public static readonly Easing SinIn = new(x => 1 - Math.Cos(x * Math.PI * 0.5));
-        public static readonly Easing SinInOut = new(x => -Math.Cos(Math.PI * x) / 2 + 0.5);
-        public static readonly Easing CubicIn = new(x => x * x * x);
-        public static readonly Easing CubicOut = new(x => Math.Pow(x - 1, 3) + 1);
     }
 }
 
@@ -55,8 +51,6 @@ namespace Microsoft.Maui.Controls
             uint rate = 16, uint length = 250, Easing easing = null, Action<double, bool> finished = null, Func<bool> repeat = null)
             => new Animation(callback, start, end, easing).Commit(self, name, rate, length, easing, finished, repeat);
 
-        public static bool AbortAnimation(this IAnimatable self, string handle) => false;
-        public static bool AnimationIsRunning(this IAnimatable self, string handle) => false;
     }
 
     public static class ViewExtensions
@@ -67,11 +61,6 @@ namespace Microsoft.Maui.Controls
             return Task.FromResult(true);
         }
 
-        public static Task<bool> FadeTo(this VisualElement view, double opacity, uint length = 250, Easing easing = null)
-        {
-            view.Opacity = opacity;
-            return Task.FromResult(true);
-        }
     }
 }
 
@@ -102,15 +91,6 @@ namespace Microsoft.Maui.Dispatching
         }
     }
 
-    public static class DispatcherExtensions
-    {
-        public static Task DispatchAsync(this IDispatcher dispatcher, Action action)
-        {
-            var tcs = new TaskCompletionSource();
-            dispatcher.Dispatch(() => { try { action(); tcs.SetResult(); } catch (Exception e) { tcs.SetException(e); } });
-            return tcs.Task;
-        }
-    }
 }
 
 namespace Microsoft.Maui.Controls.Internals

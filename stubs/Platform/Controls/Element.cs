@@ -164,7 +164,6 @@ namespace Microsoft.Maui.Controls
         public static readonly BindableProperty HeightRequestProperty = BP.Create<VisualElement, double>(nameof(HeightRequest), -1d);
         public static readonly BindableProperty WidthRequestProperty = BP.Create<VisualElement, double>(nameof(WidthRequest), -1d);
         public static readonly BindableProperty MinimumWidthRequestProperty = BP.Create<VisualElement, double>(nameof(MinimumWidthRequest), -1d);
-        public static readonly BindableProperty MinimumHeightRequestProperty = BP.Create<VisualElement, double>(nameof(MinimumHeightRequest), -1d);
         public static readonly BindableProperty MaximumWidthRequestProperty = BP.Create<VisualElement, double>(nameof(MaximumWidthRequest), double.PositiveInfinity);
         public static readonly BindableProperty MaximumHeightRequestProperty = BP.Create<VisualElement, double>(nameof(MaximumHeightRequest), double.PositiveInfinity);
         public static readonly BindableProperty OpacityProperty = BP.Create<VisualElement, double>(nameof(Opacity), 1d);
@@ -187,7 +186,6 @@ namespace Microsoft.Maui.Controls
         public double HeightRequest { get => (double)GetValue(HeightRequestProperty); set => SetValue(HeightRequestProperty, value); }
         public double WidthRequest { get => (double)GetValue(WidthRequestProperty); set => SetValue(WidthRequestProperty, value); }
         public double MinimumWidthRequest { get => (double)GetValue(MinimumWidthRequestProperty); set => SetValue(MinimumWidthRequestProperty, value); }
-        public double MinimumHeightRequest { get => (double)GetValue(MinimumHeightRequestProperty); set => SetValue(MinimumHeightRequestProperty, value); }
         public double MaximumWidthRequest { get => (double)GetValue(MaximumWidthRequestProperty); set => SetValue(MaximumWidthRequestProperty, value); }
         public double MaximumHeightRequest { get => (double)GetValue(MaximumHeightRequestProperty); set => SetValue(MaximumHeightRequestProperty, value); }
         public double Opacity { get => (double)GetValue(OpacityProperty); set => SetValue(OpacityProperty, value); }

@@ -105,9 +105,7 @@ namespace Microsoft.Maui.Controls
 
         View CreateRowView(object item)
         {
-            var template = RowTemplate;
-            if (template is DataTemplateSelector selector) template = selector.SelectTemplate(item, this);
-            var content = template?.CreateContent();
+            var content = RowTemplate?.CreateContent();
             return content switch
             {
                 View v => v,
@@ -213,14 +211,10 @@ namespace Microsoft.Maui.Controls
             var lv = (ListView)b;
             lv.ItemSelected?.Invoke(lv, new SelectedItemChangedEventArgs(n, lv.IndexOf(n)));
         });
-        public static readonly BindableProperty HasUnevenRowsProperty = BP.Create<ListView, bool>(nameof(HasUnevenRows));
-        public static readonly BindableProperty SeparatorColorProperty = BP.Create<ListView, Color>(nameof(SeparatorColor));
 
         public IEnumerable ItemsSource { get => (IEnumerable)GetValue(ItemsSourceProperty); set => SetValue(ItemsSourceProperty, value); }
         public DataTemplate ItemTemplate { get => (DataTemplate)GetValue(ItemTemplateProperty); set => SetValue(ItemTemplateProperty, value); }
         public object SelectedItem { get => GetValue(SelectedItemProperty); set => SetValue(SelectedItemProperty, value); }
-        public bool HasUnevenRows { get => (bool)GetValue(HasUnevenRowsProperty); set => SetValue(HasUnevenRowsProperty, value); }
-        public Color SeparatorColor { get => (Color)GetValue(SeparatorColorProperty); set => SetValue(SeparatorColorProperty, value); }
 
         internal override DataTemplate RowTemplate => ItemTemplate;
         internal override IEnumerable RowSource => ItemsSource;

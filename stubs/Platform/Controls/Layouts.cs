@@ -182,11 +182,9 @@ namespace Microsoft.Maui.Controls
         public static readonly BindableProperty PaddingProperty = BP.Create<ScrollView, Thickness>(nameof(Padding));
         public Thickness Padding { get => (Thickness)GetValue(PaddingProperty); set => SetValue(PaddingProperty, value); }
         public static readonly BindableProperty VerticalScrollBarVisibilityProperty = BP.Create<ScrollView, ScrollBarVisibility>(nameof(VerticalScrollBarVisibility));
-        public static readonly BindableProperty HorizontalScrollBarVisibilityProperty = BP.Create<ScrollView, ScrollBarVisibility>(nameof(HorizontalScrollBarVisibility));
         public ScrollOrientation Orientation { get => (ScrollOrientation)GetValue(OrientationProperty); set => SetValue(OrientationProperty, value); }
         public View Content { get => (View)GetValue(ContentProperty); set => SetValue(ContentProperty, value); }
         public ScrollBarVisibility VerticalScrollBarVisibility { get => (ScrollBarVisibility)GetValue(VerticalScrollBarVisibilityProperty); set => SetValue(VerticalScrollBarVisibilityProperty, value); }
-        public ScrollBarVisibility HorizontalScrollBarVisibility { get => (ScrollBarVisibility)GetValue(HorizontalScrollBarVisibilityProperty); set => SetValue(HorizontalScrollBarVisibilityProperty, value); }
         public double ScrollX { get; private set; }
         public double ScrollY { get; private set; }
         public event EventHandler<ScrolledEventArgs> Scrolled;

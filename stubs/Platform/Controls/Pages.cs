@@ -95,15 +95,11 @@ namespace Microsoft.Maui.Controls
     {
         public static readonly BindableProperty TitleProperty = BP.Create<Page, string>(nameof(Title));
         public static readonly BindableProperty IconImageSourceProperty = BP.Create<Page, ImageSource>(nameof(IconImageSource));
-        public static readonly BindableProperty BackgroundImageSourceProperty = BP.Create<Page, ImageSource>(nameof(BackgroundImageSource));
         public static readonly BindableProperty PaddingProperty = BP.Create<Page, Thickness>(nameof(Padding));
-        public static readonly BindableProperty IsBusyProperty = BP.Create<Page, bool>(nameof(IsBusy));
 
         public string Title { get => (string)GetValue(TitleProperty); set => SetValue(TitleProperty, value); }
         public ImageSource IconImageSource { get => (ImageSource)GetValue(IconImageSourceProperty); set => SetValue(IconImageSourceProperty, value); }
-        public ImageSource BackgroundImageSource { get => (ImageSource)GetValue(BackgroundImageSourceProperty); set => SetValue(BackgroundImageSourceProperty, value); }
         public Thickness Padding { get => (Thickness)GetValue(PaddingProperty); set => SetValue(PaddingProperty, value); }
-        public bool IsBusy { get => (bool)GetValue(IsBusyProperty); set => SetValue(IsBusyProperty, value); }
 
         public IList<ToolbarItem> ToolbarItems { get; }
 

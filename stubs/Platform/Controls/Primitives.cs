@@ -71,7 +71,6 @@ namespace Microsoft.Maui
     public enum FlyoutBehavior { Disabled, Flyout, Locked }
     public enum SemanticHeadingLevel { None, Level1, Level2, Level3, Level4, Level5, Level6, Level7, Level8, Level9 }
     public enum ReturnType { Default, Done, Go, Next, Search, Send }
-    public enum TextTransform { Default, None, Lowercase, Uppercase }
 
     [Flags]
     public enum KeyboardFlags { None = 0, CapitalizeSentence = 1, Spellcheck = 2, Suggestions = 4, CapitalizeWord = 8, CapitalizeCharacter = 16, CapitalizeNone = 32, All = -1 }
@@ -119,7 +118,6 @@ namespace Microsoft.Maui.Controls
     public enum StackOrientation { Vertical, Horizontal }
     public enum ScrollOrientation { Vertical, Horizontal, Both, Neither }
     [Flags] public enum FontAttributes { None = 0, Bold = 1, Italic = 2 }
-    [Flags] public enum TextDecorations { None = 0, Underline = 1, Strikethrough = 2 }
     public enum SelectionMode { None, Single, Multiple }
     public enum EditorAutoSizeOption { Disabled, TextChanges }
     [Flags] public enum SwipeDirection { Right = 1, Left = 2, Up = 4, Down = 8 }

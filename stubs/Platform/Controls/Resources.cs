@@ -183,12 +183,6 @@ namespace Microsoft.Maui.Controls
         }
     }
 
-    public class DataTemplateSelector : DataTemplate
-    {
-        public DataTemplate SelectTemplate(object item, BindableObject container) => OnSelectTemplate(item, container);
-        protected virtual DataTemplate OnSelectTemplate(object item, BindableObject container) => null;
-    }
-
     public abstract class Cell : Element { }
 
     [ContentProperty(nameof(View))]

@@ -183,7 +183,6 @@ namespace Microsoft.Maui.Controls
     public class Shell : Page, IToolbarElement
     {
         public static readonly BindableProperty TabBarIsVisibleProperty = BP.Attached<Shell, bool>("TabBarIsVisible", true);
-        public static readonly BindableProperty NavBarIsVisibleProperty = BP.Attached<Shell, bool>("NavBarIsVisible", true);
         public static readonly BindableProperty FlyoutBehaviorProperty = BP.Attached<Shell, FlyoutBehavior>("FlyoutBehavior", FlyoutBehavior.Flyout);
         public static readonly BindableProperty FlyoutIsPresentedProperty = BP.Create<Shell, bool>(nameof(FlyoutIsPresented), false, BindingMode.TwoWay);
         public static readonly BindableProperty FlyoutHeaderProperty = BP.Create<Shell, object>(nameof(FlyoutHeader), changed: (b, o, n) =>
@@ -194,12 +193,9 @@ namespace Microsoft.Maui.Controls
         public static readonly BindableProperty FlyoutHeaderBehaviorProperty = BP.Create<Shell, FlyoutHeaderBehavior>(nameof(FlyoutHeaderBehavior));
         public static readonly BindableProperty MenuItemTemplateProperty = BP.Create<Shell, DataTemplate>(nameof(MenuItemTemplate));
         public static readonly BindableProperty ItemTemplateProperty = BP.Create<Shell, DataTemplate>(nameof(ItemTemplate));
-        public static readonly BindableProperty FlyoutBackgroundColorProperty = BP.Create<Shell, Color>(nameof(FlyoutBackgroundColor));
 
         public static bool GetTabBarIsVisible(BindableObject obj) => (bool)obj.GetValue(TabBarIsVisibleProperty);
         public static void SetTabBarIsVisible(BindableObject obj, bool value) => obj.SetValue(TabBarIsVisibleProperty, value);
-        public static bool GetNavBarIsVisible(BindableObject obj) => (bool)obj.GetValue(NavBarIsVisibleProperty);
-        public static void SetNavBarIsVisible(BindableObject obj, bool value) => obj.SetValue(NavBarIsVisibleProperty, value);
         public static FlyoutBehavior GetFlyoutBehavior(BindableObject obj) => (FlyoutBehavior)obj.GetValue(FlyoutBehaviorProperty);
         public static void SetFlyoutBehavior(BindableObject obj, FlyoutBehavior value) => obj.SetValue(FlyoutBehaviorProperty, value);
 
@@ -208,7 +204,6 @@ namespace Microsoft.Maui.Controls
         public FlyoutHeaderBehavior FlyoutHeaderBehavior { get => (FlyoutHeaderBehavior)GetValue(FlyoutHeaderBehaviorProperty); set => SetValue(FlyoutHeaderBehaviorProperty, value); }
         public DataTemplate MenuItemTemplate { get => (DataTemplate)GetValue(MenuItemTemplateProperty); set => SetValue(MenuItemTemplateProperty, value); }
         public DataTemplate ItemTemplate { get => (DataTemplate)GetValue(ItemTemplateProperty); set => SetValue(ItemTemplateProperty, value); }
-        public Color FlyoutBackgroundColor { get => (Color)GetValue(FlyoutBackgroundColorProperty); set => SetValue(FlyoutBackgroundColorProperty, value); }
         public FlyoutBehavior FlyoutBehavior { get => GetFlyoutBehavior(this); set => SetFlyoutBehavior(this, value); }
 
         ShellItem _current;

@@ -35,12 +35,7 @@ namespace Microsoft.Maui.Controls
         public static readonly BindableProperty HorizontalTextAlignmentProperty = BP.Create<Label, TextAlignment>(nameof(HorizontalTextAlignment));
         public static readonly BindableProperty VerticalTextAlignmentProperty = BP.Create<Label, TextAlignment>(nameof(VerticalTextAlignment));
         public static readonly BindableProperty LineBreakModeProperty = BP.Create<Label, LineBreakMode>(nameof(LineBreakMode), LineBreakMode.WordWrap);
-        public static readonly BindableProperty MaxLinesProperty = BP.Create<Label, int>(nameof(MaxLines), -1);
         public static readonly BindableProperty PaddingProperty = BP.Create<Label, Thickness>(nameof(Padding));
-        public static readonly BindableProperty TextDecorationsProperty = BP.Create<Label, TextDecorations>(nameof(TextDecorations));
-        public static readonly BindableProperty TextTransformProperty = BP.Create<Label, TextTransform>(nameof(TextTransform));
-        public static readonly BindableProperty CharacterSpacingProperty = BP.Create<Label, double>(nameof(CharacterSpacing));
-        public static readonly BindableProperty LineHeightProperty = BP.Create<Label, double>(nameof(LineHeight), -1d);
 
         public string Text { get => (string)GetValue(TextProperty); set => SetValue(TextProperty, value); }
         public FormattedString FormattedText { get => (FormattedString)GetValue(FormattedTextProperty); set => SetValue(FormattedTextProperty, value); }
@@ -51,12 +46,7 @@ namespace Microsoft.Maui.Controls
         public TextAlignment HorizontalTextAlignment { get => (TextAlignment)GetValue(HorizontalTextAlignmentProperty); set => SetValue(HorizontalTextAlignmentProperty, value); }
         public TextAlignment VerticalTextAlignment { get => (TextAlignment)GetValue(VerticalTextAlignmentProperty); set => SetValue(VerticalTextAlignmentProperty, value); }
         public LineBreakMode LineBreakMode { get => (LineBreakMode)GetValue(LineBreakModeProperty); set => SetValue(LineBreakModeProperty, value); }
-        public int MaxLines { get => (int)GetValue(MaxLinesProperty); set => SetValue(MaxLinesProperty, value); }
         public Thickness Padding { get => (Thickness)GetValue(PaddingProperty); set => SetValue(PaddingProperty, value); }
-        public TextDecorations TextDecorations { get => (TextDecorations)GetValue(TextDecorationsProperty); set => SetValue(TextDecorationsProperty, value); }
-        public TextTransform TextTransform { get => (TextTransform)GetValue(TextTransformProperty); set => SetValue(TextTransformProperty, value); }
-        public double CharacterSpacing { get => (double)GetValue(CharacterSpacingProperty); set => SetValue(CharacterSpacingProperty, value); }
-        public double LineHeight { get => (double)GetValue(LineHeightProperty); set => SetValue(LineHeightProperty, value); }
     }
 
     [ContentProperty(nameof(Spans))]
@@ -96,7 +86,6 @@ namespace Microsoft.Maui.Controls
         public static readonly BindableProperty ImageSourceProperty = BP.Create<Button, ImageSource>(nameof(ImageSource));
         public static readonly BindableProperty CommandProperty = BP.Create<Button, ICommand>(nameof(Command));
         public static readonly BindableProperty CommandParameterProperty = BP.Create<Button, object>(nameof(CommandParameter));
-        public static readonly BindableProperty TextTransformProperty = BP.Create<Button, TextTransform>(nameof(TextTransform));
 
         public string Text { get => (string)GetValue(TextProperty); set => SetValue(TextProperty, value); }
         public Color TextColor { get => (Color)GetValue(TextColorProperty); set => SetValue(TextColorProperty, value); }
@@ -110,7 +99,6 @@ namespace Microsoft.Maui.Controls
         public ImageSource ImageSource { get => (ImageSource)GetValue(ImageSourceProperty); set => SetValue(ImageSourceProperty, value); }
         public ICommand Command { get => (ICommand)GetValue(CommandProperty); set => SetValue(CommandProperty, value); }
         public object CommandParameter { get => GetValue(CommandParameterProperty); set => SetValue(CommandParameterProperty, value); }
-        public TextTransform TextTransform { get => (TextTransform)GetValue(TextTransformProperty); set => SetValue(TextTransformProperty, value); }
 
         public event EventHandler Clicked;
         public event EventHandler Pressed;
@@ -213,8 +201,6 @@ namespace Microsoft.Maui.Controls
         public static readonly BindableProperty FontFamilyProperty = BP.Create<InputView, string>(nameof(FontFamily));
         public static readonly BindableProperty KeyboardProperty = BP.Create<InputView, Keyboard>(nameof(Keyboard), Keyboard.Default);
         public static readonly BindableProperty IsReadOnlyProperty = BP.Create<InputView, bool>(nameof(IsReadOnly));
-        public static readonly BindableProperty MaxLengthProperty = BP.Create<InputView, int>(nameof(MaxLength), int.MaxValue);
-        public static readonly BindableProperty IsSpellCheckEnabledProperty = BP.Create<InputView, bool>(nameof(IsSpellCheckEnabled), true);
 
         public string Text { get => (string)GetValue(TextProperty); set => SetValue(TextProperty, value); }
         public string Placeholder { get => (string)GetValue(PlaceholderProperty); set => SetValue(PlaceholderProperty, value); }
@@ -225,8 +211,6 @@ namespace Microsoft.Maui.Controls
         public string FontFamily { get => (string)GetValue(FontFamilyProperty); set => SetValue(FontFamilyProperty, value); }
         public Keyboard Keyboard { get => (Keyboard)GetValue(KeyboardProperty); set => SetValue(KeyboardProperty, value); }
         public bool IsReadOnly { get => (bool)GetValue(IsReadOnlyProperty); set => SetValue(IsReadOnlyProperty, value); }
-        public int MaxLength { get => (int)GetValue(MaxLengthProperty); set => SetValue(MaxLengthProperty, value); }
-        public bool IsSpellCheckEnabled { get => (bool)GetValue(IsSpellCheckEnabledProperty); set => SetValue(IsSpellCheckEnabledProperty, value); }
 
         public event EventHandler<TextChangedEventArgs> TextChanged;
     }
@@ -239,14 +223,12 @@ namespace Microsoft.Maui.Controls
         public static readonly BindableProperty ReturnCommandParameterProperty = BP.Create<Entry, object>(nameof(ReturnCommandParameter));
         public static readonly BindableProperty HorizontalTextAlignmentProperty = BP.Create<Entry, TextAlignment>(nameof(HorizontalTextAlignment));
         public static readonly BindableProperty VerticalTextAlignmentProperty = BP.Create<Entry, TextAlignment>(nameof(VerticalTextAlignment));
-        public static readonly BindableProperty ClearButtonVisibilityProperty = BP.Create<Entry, int>(nameof(ClearButtonVisibility));
         public bool IsPassword { get => (bool)GetValue(IsPasswordProperty); set => SetValue(IsPasswordProperty, value); }
         public ReturnType ReturnType { get => (ReturnType)GetValue(ReturnTypeProperty); set => SetValue(ReturnTypeProperty, value); }
         public ICommand ReturnCommand { get => (ICommand)GetValue(ReturnCommandProperty); set => SetValue(ReturnCommandProperty, value); }
         public object ReturnCommandParameter { get => GetValue(ReturnCommandParameterProperty); set => SetValue(ReturnCommandParameterProperty, value); }
         public TextAlignment HorizontalTextAlignment { get => (TextAlignment)GetValue(HorizontalTextAlignmentProperty); set => SetValue(HorizontalTextAlignmentProperty, value); }
         public TextAlignment VerticalTextAlignment { get => (TextAlignment)GetValue(VerticalTextAlignmentProperty); set => SetValue(VerticalTextAlignmentProperty, value); }
-        public int ClearButtonVisibility { get => (int)GetValue(ClearButtonVisibilityProperty); set => SetValue(ClearButtonVisibilityProperty, value); }
         public event EventHandler Completed;
 
         /// <summary>The user pressed the keyboard's return key.</summary>
@@ -355,10 +337,8 @@ namespace Microsoft.Maui.Controls
     {
         public static readonly BindableProperty CommandProperty = BP.Create<TapGestureRecognizer, ICommand>(nameof(Command));
         public static readonly BindableProperty CommandParameterProperty = BP.Create<TapGestureRecognizer, object>(nameof(CommandParameter));
-        public static readonly BindableProperty NumberOfTapsRequiredProperty = BP.Create<TapGestureRecognizer, int>(nameof(NumberOfTapsRequired), 1);
         public ICommand Command { get => (ICommand)GetValue(CommandProperty); set => SetValue(CommandProperty, value); }
         public object CommandParameter { get => GetValue(CommandParameterProperty); set => SetValue(CommandParameterProperty, value); }
-        public int NumberOfTapsRequired { get => (int)GetValue(NumberOfTapsRequiredProperty); set => SetValue(NumberOfTapsRequiredProperty, value); }
         public event EventHandler<TappedEventArgs> Tapped;
 
         /// <summary>A tap on the view that holds this recognizer.</summary>
@@ -405,13 +385,11 @@ namespace Microsoft.Maui.Controls
         public static readonly BindableProperty IconImageSourceProperty = BP.Create<MenuItem, ImageSource>(nameof(IconImageSource));
         public static readonly BindableProperty CommandProperty = BP.Create<MenuItem, ICommand>(nameof(Command));
         public static readonly BindableProperty CommandParameterProperty = BP.Create<MenuItem, object>(nameof(CommandParameter));
-        public static readonly BindableProperty IsDestructiveProperty = BP.Create<MenuItem, bool>(nameof(IsDestructive));
         public static readonly BindableProperty IsEnabledProperty = BP.Create<MenuItem, bool>(nameof(IsEnabled), true);
         public string Text { get => (string)GetValue(TextProperty); set => SetValue(TextProperty, value); }
         public ImageSource IconImageSource { get => (ImageSource)GetValue(IconImageSourceProperty); set => SetValue(IconImageSourceProperty, value); }
         public ICommand Command { get => (ICommand)GetValue(CommandProperty); set => SetValue(CommandProperty, value); }
         public object CommandParameter { get => GetValue(CommandParameterProperty); set => SetValue(CommandParameterProperty, value); }
-        public bool IsDestructive { get => (bool)GetValue(IsDestructiveProperty); set => SetValue(IsDestructiveProperty, value); }
         public bool IsEnabled { get => (bool)GetValue(IsEnabledProperty); set => SetValue(IsEnabledProperty, value); }
         public event EventHandler Clicked;
 

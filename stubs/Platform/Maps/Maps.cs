@@ -22,9 +22,6 @@ namespace Microsoft.Maui.Maps
         public double Kilometers => Meters / 1000;
         public double Miles => Meters / MetersPerMile;
         public static Distance FromMeters(double meters) => new(meters);
-        public static Distance FromKilometers(double kilometers) => new(kilometers * 1000);
-        public static Distance FromMiles(double miles) => new(miles * MetersPerMile);
-        public static Distance BetweenPositions(Location a, Location b) => FromKilometers(Location.CalculateDistance(a, b, DistanceUnits.Kilometers));
         public bool Equals(Distance other) => Meters.Equals(other.Meters);
         public override bool Equals(object obj) => obj is Distance d && Equals(d);
         public override int GetHashCode() => Meters.GetHashCode();
@@ -43,7 +40,7 @@ namespace Microsoft.Maui.Maps
         public Location Center { get; }
         public double LatitudeDegrees { get; }
         public double LongitudeDegrees { get; }
-        public Distance Radius => Distance.FromKilometers(Math.Min(LatitudeDegrees * KmPerDegreeLatitude,
+        public Distance Radius => Distance.FromMeters(1000 * Math.Min(LatitudeDegrees * KmPerDegreeLatitude,
             LongitudeDegrees * KmPerDegreeLatitude * Math.Cos(Center.Latitude * Math.PI / 180)) / 2);
 
         public static MapSpan FromCenterAndRadius(Location center, Distance radius)
@@ -53,7 +50,6 @@ namespace Microsoft.Maui.Maps
             return new MapSpan(center, lat, lon);
         }
 
-        public MapSpan WithZoom(double zoomFactor) => new(Center, Math.Min(LatitudeDegrees / zoomFactor, 90), LongitudeDegrees / zoomFactor);
     }
 
     public interface IMapElement : IElement
@@ -68,7 +64,6 @@ namespace Microsoft.Maui.Maps
         string Address { get; }
         object MarkerId { get; set; }
         bool SendMarkerClick();
-        bool SendInfoWindowClick();
     }
 
     public interface IMap : IView
@@ -190,22 +185,18 @@ namespace Microsoft.Maui.Controls.Maps
 
     public class PinClickedEventArgs : EventArgs { public bool HideInfoWindow { get; set; } }
 
-    public enum PinType { Generic, Place, SavedPin, SearchResult }
 
     public class Pin : Element, IMapPin
     {
         public static readonly BindableProperty LocationProperty = BP.Create<Pin, Location>(nameof(Location));
         public static readonly BindableProperty LabelProperty = BP.Create<Pin, string>(nameof(Label));
         public static readonly BindableProperty AddressProperty = BP.Create<Pin, string>(nameof(Address));
-        public static readonly BindableProperty TypeProperty = BP.Create<Pin, PinType>(nameof(Type));
         public Location Location { get => (Location)GetValue(LocationProperty); set => SetValue(LocationProperty, value); }
         public string Label { get => (string)GetValue(LabelProperty); set => SetValue(LabelProperty, value); }
         public string Address { get => (string)GetValue(AddressProperty); set => SetValue(AddressProperty, value); }
-        public PinType Type { get => (PinType)GetValue(TypeProperty); set => SetValue(TypeProperty, value); }
         public object MarkerId { get; set; }
 
         public event EventHandler<PinClickedEventArgs> MarkerClicked;
-        public event EventHandler<PinClickedEventArgs> InfoWindowClicked;
 
         /// <summary>The user tapped the pin's marker.</summary>
         public bool SendMarkerClick()
@@ -215,12 +206,6 @@ namespace Microsoft.Maui.Controls.Maps
             return args.HideInfoWindow;
         }
 
-        public bool SendInfoWindowClick()
-        {
-            var args = new PinClickedEventArgs();
-            InfoWindowClicked?.Invoke(this, args);
-            return args.HideInfoWindow;
-        }
     }
 
     public class MapElement : Element, IMapElement
