@@ -343,7 +343,8 @@ namespace Microsoft.Maui.Controls
             foreach (var p in pushes)
                 if (p == ".." || Routing.GetRouteType(p) == null)
                     throw new ArgumentException($"unable to figure out route for: {state.Location}", nameof(state));
-            if (!absolute && pops > section.Stack.Count) throw new InvalidOperationException("Nothing to pop: the page is the root of its tab");
+            if (!absolute && pops > section.Stack.Count) pops = section.Stack.Count; // ".." on a tab's root page stays there
+            if (!absolute && pops == 0 && pushes.Count == 0) return Task.CompletedTask;
 
             var source = absolute ? (targetItem != CurrentItem ? ShellNavigationSource.ShellItemChanged
                     : targetSection != section ? ShellNavigationSource.ShellSectionChanged : ShellNavigationSource.PopToRoot)
