@@ -44,6 +44,7 @@ public static class CoreSetup
     private class CoreTestApp : MauiApplication
     {
         public CoreTestApp(IServiceProvider services) => Services = services;
+        protected override Microsoft.Maui.Hosting.MauiApp CreateMauiApp() => null;
     }
 }
 
