@@ -35,7 +35,9 @@ namespace Microsoft.Maui.Controls.Xaml
             return (name, positional, named);
         }
 
-        static string Unquote(string s) => s.Length >= 2 && (s[0] == '\'' && s[^1] == '\'' || s[0] == '"' && s[^1] == '"') ? s[1..^1] : s;
+        /// <summary>A quoted value is literal text, even when it starts with a brace (kept as "{}…", the literal escape).</summary>
+        static string Unquote(string s) => s.Length >= 2 && (s[0] == '\'' && s[^1] == '\'' || s[0] == '"' && s[^1] == '"')
+            ? (s[1] == '{' && !s[1..].StartsWith("{}") ? "{}" : "") + s[1..^1] : s;
 
         static IEnumerable<string> SplitTopLevel(string s)
         {
@@ -90,7 +92,7 @@ namespace Microsoft.Maui.Controls.Xaml
                             case "Mode": b.Mode = Enum.Parse<BindingMode>(v, true); break;
                             case "Converter": b.Converter = (IValueConverter)Value(v, el, ctx); break;
                             case "ConverterParameter": b.ConverterParameter = Value(v, el, ctx); break;
-                            case "StringFormat": b.StringFormat = v.StartsWith("{}") ? v[2..] : v; break;
+                            case "StringFormat": b.StringFormat = (string)Value(v, el, ctx); break;
                             case "Source": b.Source = Value(v, el, ctx); break;
                             case "FallbackValue": b.FallbackValue = Value(v, el, ctx); break;
                             case "TargetNullValue": b.TargetNullValue = Value(v, el, ctx); break;

@@ -101,7 +101,7 @@ public static class MauiProgram
         builder.Services.AddSingleton<TrackListMyTracksPage>();
         builder.Services.AddSingleton<TrackListMyTracksViewModel>();
 
-        // Pages (the view models of DogListPage, LaidTrackSummaryPage, CompletedTrackPage and EditProfilePage come with issues 6, 8, 9 and 5)
+        // Pages (the view models of DogListPage, CompletedTrackPage and EditProfilePage come with issues 6, 9 and 5)
         builder.Services.AddTransient<LoginPage>();
         builder.Services.AddTransient<LoginPageViewModel>();
         builder.Services.AddTransient<RegisterPage>();
@@ -124,6 +124,7 @@ public static class MauiProgram
         builder.Services.AddTransient<LaidTrackPage>();
         builder.Services.AddTransient<LaidTrackViewModel>();
         builder.Services.AddTransient<LaidTrackSummaryPage>();
+        builder.Services.AddTransient<LaidTrackSummaryViewModel>();
         builder.Services.AddTransient<CompletedTrackPage>();
         builder.Services.AddTransient<TrimTrackPage>();
         builder.Services.AddTransient<TrimTrackViewModel>();

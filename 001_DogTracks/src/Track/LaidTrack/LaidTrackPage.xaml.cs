@@ -1,19 +1,16 @@
 using System.Collections.ObjectModel;
 using CommunityToolkit.Maui.Converters;
 using CommunityToolkit.Mvvm.Input;
-using DogTracks.Stats.ArticleFound;
-using DogTracks.Track.LayStraightTrack;
 using CommunityToolkit.Maui.Views;
-using DogTracks.Track.LayBlindTrack;
 using Microsoft.Maui.Maps;
 using Application = Microsoft.Maui.Controls.Application;
-using DogTracks.Track.TempTrackMap;
-using CurveCornerRadius = BrilaTix.Platforms.Android.Effects.CurveCornerRadius;
 
 namespace DogTracks.Track.LaidTrack;
 
 public partial class LaidTrackPage : ContentPage
 {
+    private LaidTrackViewModel LaidTrackViewModel => BindingContext as LaidTrackViewModel;
+
     #region BOUND NON SYNCABLE PROPERTIES
 
     #region Track name
@@ -339,7 +336,7 @@ public partial class LaidTrackPage : ContentPage
         LaidTrackViewModel == null ? null : LaidTrackViewModel.ZoomToExtentCommand;
 
     public IRelayCommand ZoomToMeCommand =>
-        LaidTrackViewModel == null ? null : LaidTrackViewModel.ZoomToExtentCommand;
+        LaidTrackViewModel == null ? null : LaidTrackViewModel.LocateMeCommand;
     #endregion
     #endregion
 

@@ -1,7 +1,4 @@
 using CommunityToolkit.Mvvm.Messaging;
-using DogTracks.Data;
-using DogTracks.DataStorage;
-using DogTracks.Locale;
 using Microsoft.Maui.Controls.Maps;
 using Microsoft.Maui.Maps;
 

@@ -19,7 +19,7 @@ namespace DogTracks.Track.LaidTrack
 
             var resources = new ResourceDictionary();
             Resources = resources;
-            var invertedBoolConverter = new InvertedBoolConverter();
+            var invertedBoolConverter = new CommunityToolkit.Maui.Converters.InvertedBoolConverter();
             resources.Add("InvertedBoolConverter", invertedBoolConverter);
             resources.Add("IsNotNullConverter", new IsNotNullConverter());
             resources.Add("VariableMultiValueConverter", new VariableMultiValueConverter { ConditionType = MultiBindingCondition.All });
@@ -483,7 +483,7 @@ namespace DogTracks.Track.LaidTrack
             var setAsNotFoundButton = new Button
             {
                 Margin = new Thickness(0, 0, 0, 10),
-                Text = AppRes.Track_LaidTrack_ArticleOptionSetAsFoundButton,
+                Text = AppRes.Track_LaidTrack_ArticleOptionSetAsNotFoundButton,
                 FontAttributes = FontAttributes.Bold,
                 MinimumWidthRequest = 300,
                 VerticalOptions = LayoutOptions.Center,
