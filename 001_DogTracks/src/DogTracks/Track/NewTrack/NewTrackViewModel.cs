@@ -163,11 +163,6 @@ public partial class NewTrackViewModel : BasePageViewModel, IDisposable
     [RelayCommand]
     public async Task LocateMeAsync()
     {
-        if (_lastKnownLocation == null)
-        {
-            return;
-        }
-
         HasManuallyPanned = true;
         HasManuallyPanned = false;
         if (_lastKnownLocation == null)

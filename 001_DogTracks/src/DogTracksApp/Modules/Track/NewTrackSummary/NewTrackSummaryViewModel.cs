@@ -187,7 +187,7 @@ namespace DogTracks.Track.NewTrackSummary
             }
             catch (Exception)
             {
-                await _messageService.AlertAsync(_localizer.GetString("Core_ErrorTitleLabel"), _localizer.GetString("Core_ErrorMesageLabel"));
+                await _messageService.AlertAsync(_localizer.GetString("Core_ErrorTitleLabel"), _localizer.GetString("Core_ErrorMessageLabel"));
             }
             return success;
         }
