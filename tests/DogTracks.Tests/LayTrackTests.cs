@@ -24,18 +24,24 @@ public class LayTrackTests
         new MainActivity { Intent = new Intent(Intent.ActionMain) }.Create();
         Microsoft.Maui.Controls.Application.Current.SendStart();
         var shell = (AppShell)Microsoft.Maui.Controls.Application.Current.MainPage;
+        var anyLaid = (await application.Services.GetRequiredService<TrackService>().GetMyLaidTracks(0, 1)).Any();
+        await Eventually(() => shell.CurrentPage is TrackListLaidPage == anyLaid ? shell : null); // AppShell.OnAppearing picked the tab
         shell.CurrentItem.CurrentItem = shell.CurrentItem.Items[0];
         var laidPage = await Eventually(() => shell.CurrentPage as TrackListLaidPage);
 
+        double lat = 59.3, lon = 18.0;
+        LocationManager.PushFix(lat, lon, 20); // the phone's GPS is poor yet
         Find<Button>(Find<NewTrackButton>(laidPage)).SendClicked();
-        Find<Button>(await Eventually(() => Popup.Open.OfType<BackgroundPolicyPopup>().FirstOrDefault()), "ConfirmButton").SendClicked();
+        if (Popup.Open.OfType<BackgroundPolicyPopup>().FirstOrDefault() is { } policy) // until accepted once
+            Find<Button>(policy, "ConfirmButton").SendClicked();
         var page = await Eventually(() => shell.CurrentPage as NewTrackPage);
         var vm = (NewTrackViewModel)page.BindingContext;
-
-        double lat = 59.3, lon = 18.0;
+        var gpsPopup = await Eventually(() => Popup.Open.OfType<DogTracks.Track.GpsAllocationPopup>().FirstOrDefault());
         LocationManager.PushFix(lat, lon);
-        await Eventually(() => vm.StartupCommand.ExecutionTask is { IsCompleted: true } ? vm : null);
-        Assert.DoesNotContain(Popup.Open, p => p is DogTracks.Track.GpsAllocationPopup);
+        var close = Find<Button>(gpsPopup, "CloseButton");
+        Assert.True(close.IsVisible); // once the accuracy is good
+        close.SendClicked();
+        Assert.False(gpsPopup.IsOpen);
 
         Find<ImageButton>(page, b => b.Command == vm.RecordCommand).SendClicked();
         await Eventually(() => vm.NewTrackModel.Recording ? vm : null);
