@@ -10,6 +10,7 @@ using DogTracks.Track.LaidTrack;
 using DogTracks.Track.LaidTrackSummary;
 using DogTracks.Track.TrackListMyTracks;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Controls;
 using Location = Microsoft.Maui.Devices.Sensors.Location;
 
@@ -89,6 +90,22 @@ public class RunTests
         LocationManager.PushFix(Lat + 2 * Step + 0.00003, Lon, 3);
         await Eventually(() => run.LaidTrackModel.Articles.Single().IsFound ? run : null);
         Assert.Equal(article.ArticleId, run.LaidTrackModel.Articles.Single().ArticleId);
+    }
+
+    [Fact]
+    public async Task The_laid_track_is_exported_as_gpx_through_share()
+    {
+        var (_, shell, _) = await OpenLaidTrack(articleSteps: new[] { 5 });
+        var run = await CurrentViewModel<LaidTrackViewModel>(shell);
+        run.ShowBottomSheetCommand.Execute(null);
+        await run.ExportAsGpxCommand.ExecuteAsync(null);
+
+        var shared = PhoneOutbox.Items.Last();
+        Assert.Equal("share", shared.Kind);
+        Assert.EndsWith("Track.gpx", shared.Files.Single());
+        var gpx = File.ReadAllText(shared.Files.Single());
+        Assert.Contains("<gpx", gpx);
+        Assert.Contains("Forest", gpx);
     }
 
     private static async Task<(IServiceProvider, Shell, long)> OpenLaidTrack(int[] articleSteps)
