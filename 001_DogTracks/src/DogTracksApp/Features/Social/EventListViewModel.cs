@@ -1,7 +1,9 @@
 using CommunityToolkit.Maui.Core.Extensions;
-using Microsoft.Toolkit.Mvvm.ComponentModel;
-using Microsoft.Toolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Input;
 using DogTracks.Shared;
+using DogTracks.Track.CompletedTrack;
+using DogTracks.Friends;
 using BrilaTix.Models;
 using BrilaTix.Services;
 using BrilaTix.Shared;
@@ -52,7 +54,7 @@ public partial class EventListViewModel : BasePageViewModel
         Error = false;
     }
     
-    [ICommand]
+    [RelayCommand]
     public async Task Refresh()
     {
         IsRefreshing = true;
@@ -63,7 +65,7 @@ public partial class EventListViewModel : BasePageViewModel
         IsRefreshing = false;
     }
 
-    [ICommand]
+    [RelayCommand]
     public async Task SelectedEvent(EventViewModel selectedEvent)
     {
         if (selectedEvent?.Url == null)

@@ -1,7 +1,8 @@
-using Microsoft.Toolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.ComponentModel;
 using BrilaTix.DbServices.Models;
 using System.Collections.ObjectModel;
 using BrilaTix.Services;
+using Location = Microsoft.Maui.Devices.Sensors.Location;
 
 namespace DogTracks.Track.LaidTrack;
 
