@@ -56,7 +56,7 @@ public static class Program
         MainThread.IsOnLoop = () => Thread.CurrentThread == Loop.Thread;
         Console.WriteLine($"[phone] data folder {data}");
 
-        Loop.Run(() =>
+        try
         {
             var application = new DogTracks.MainApplication(IntPtr.Zero, JniHandleOwnership.DoNotTransfer);
             application.OnCreate();
@@ -64,7 +64,12 @@ public static class Program
             _activity = new DogTracks.MainActivity { Intent = LaunchIntent(link) };
             _activity.Create(null);
             App.Current.SendStart();
-        });
+        }
+        catch (Exception ex)
+        {
+            Console.WriteLine($"[phone] the app stopped while starting: {ex}");
+            return 1;
+        }
         Loop.Drain();
         Show();
 
@@ -126,12 +131,19 @@ public static class Program
                 else Console.WriteLine($"[phone] no text field '{split[0]}'");
                 break;
             case "back":
-                if (Popup.Open.LastOrDefault() is { } top) top.SendDismissed();
+                if (Popup.Open.LastOrDefault() is { } top)
+                {
+                    if (top.CanBeDismissedByTappingOutsideOfPopup) top.SendDismissed();
+                    else Console.WriteLine("[phone] the dialog stays open: answer it");
+                }
                 else if (!(shell?.SendBackButtonPressed() ?? App.Current.MainPage?.SendBackButtonPressed() ?? false))
                 {
                     Console.WriteLine("[phone] back on the first page: the app goes to the background");
                     App.Current.SendSleep();
                 }
+                break;
+            case "menu" or "tab" when Popup.Open.Count > 0:
+                Console.WriteLine("[phone] a dialog covers the screen: answer it first");
                 break;
             case "menu":
                 if (shell == null) Console.WriteLine("[phone] the page has no menu");
@@ -139,7 +151,11 @@ public static class Program
                 break;
             case "tab":
                 var tabs = shell?.CurrentItem?.Items;
-                if (tabs != null && int.TryParse(arg, out var n) && n >= 0 && n < tabs.Count) shell.CurrentItem.CurrentItem = tabs[n];
+                if (tabs != null && int.TryParse(arg, out var n) && n >= 0 && n < tabs.Count)
+                {
+                    shell.FlyoutIsPresented = false;
+                    shell.CurrentItem.CurrentItem = tabs[n];
+                }
                 else Console.WriteLine($"[phone] no tab '{arg}'");
                 break;
             case "gps":
@@ -192,7 +208,8 @@ public static class Program
     {
         Label l => l.Text ?? l.FormattedText?.ToString(),
         Button b => b.Text,
-        MenuItem m => m.Text,
+        MenuItem m => m.Text ?? m.IconImageSource?.ToString(),
+        ImageButton ib => ib.Source?.ToString(),
         InputView i => string.IsNullOrEmpty(i.Text) ? i.Placeholder : i.Text,
         BaseShellItem s => s.Title,
         Pin p => p.Label,
