@@ -226,9 +226,13 @@ public static class Program
         else Console.WriteLine($"[phone] nothing called '{key}' on the screen");
     }
 
-    /// <summary>A finger on the element: the nearest thing under it that reacts (button, gesture, list row, menu entry, pin).</summary>
+    /// <summary>A finger on the element: the nearest thing under it that reacts (button, gesture, list row, menu entry, pin);
+    /// for a label that does not react, the control beside it in its grid row (a check box's caption).</summary>
     static void Activate(Element target)
     {
+        if (!Reacts(target) && target is Label && target.Parent is Grid grid
+            && grid.LogicalChildren.FirstOrDefault(c => c != target && Grid.GetRow(c) == Grid.GetRow(target) && Reacts(c)) is { } beside)
+            target = beside;
         for (var e = target; e != null && e is not Page; e = e.Parent)
         {
             switch (e)
@@ -257,6 +261,9 @@ public static class Program
         }
         Console.WriteLine($"[phone] '{TextOf(target) ?? target.StyleId}' does not react to a tap");
     }
+
+    static bool Reacts(Element e) => e is Button or ImageButton or CheckBox or Pin or MenuItem
+        || e is View v && v.GestureRecognizers.OfType<TapGestureRecognizer>().Any();
 
     // ---- the screen as text
 
