@@ -336,7 +336,7 @@ public static class Program
             CheckBox cb => cb.IsChecked ? "[x]" : "[ ]",
             Picker p => $"{Quote(p.Title)}: {(p.SelectedIndex >= 0 ? p.Items[p.SelectedIndex] : "-")}",
             ActivityIndicator a => a.IsRunning ? "(running)" : null,
-            Map m => $"{m.Pins.Count} pins: {string.Join(", ", m.Pins.Select(p => p.Label))}; {m.MapElements.Count} lines",
+            Map m => $"{m.Pins.Count} pins{(Quote(string.Join(", ", m.Pins.Select(p => p.Label).Where(l => !string.IsNullOrEmpty(l)))) is { } pins ? " " + pins : "")}, lines of {string.Join("/", m.MapElements.OfType<Polyline>().Select(l => l.Count))} points",
             ItemsHost h => h.ItemViews.Count == 0 ? "(empty)" : $"{h.ItemViews.Count} rows",
             _ when name != "" || v.GetType().Assembly != typeof(View).Assembly => "",
             _ => null,
