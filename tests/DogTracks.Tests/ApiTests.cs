@@ -1,0 +1,158 @@
+using System.Web;
+using BrilaTix.ApiServices;
+using BrilaTix.ApiServices.Models.Request;
+using BrilaTix.DbServices;
+using BrilaTix.Helpers;
+using BrilaTix.Services;
+using DogTracksApi;
+using Microsoft.Extensions.DependencyInjection;
+using Plugin.Firebase.CloudMessaging;
+
+namespace DogTracks.Tests;
+
+// The core library's account and dog services against the backend stand-in, started in-process on a free loopback port
+public class ApiTests
+{
+    private static readonly Lazy<(Store Store, string Url)> Server = new(() =>
+    {
+        var app = Program.Start("http://127.0.0.1:0");
+        return (app.Services.GetRequiredService<Store>(), app.Urls.First() + "/");
+    });
+
+    private readonly Store _store = Server.Value.Store;
+    private readonly CoreTestUser _user = new();
+    private readonly AccountApiService _accountApi;
+    private readonly AccountService _account;
+    private readonly DogApiService _dogApi;
+    private readonly DogService _dogs;
+
+    public ApiTests()
+    {
+        SettingsHelper.BaseUrl = Server.Value.Url; // the app's own setting (key_baseurl)
+        var http = new HttpService(_user, new SubscriptionService(null));
+        _accountApi = new AccountApiService(http, _user);
+        _dogApi = new DogApiService(http);
+        _dogs = new DogService(_dogApi, CoreSetup.Get<IDogDbService>(), _user);
+        var tracks = new TrackService(new TrackApiService(http), CoreSetup.Get<ITrackDbService>(), _user, _dogs);
+        var notifications = new NotificationService(new NotificationApiService(http), CrossFirebaseCloudMessaging.Current);
+        _account = new AccountService(tracks, _dogs, _accountApi, _user, notifications);
+    }
+
+    // Registers, follows the link of the confirmation mail as the app's deep link does, and signs in
+    private async Task<string> SignedInUser(string password = "Secret-1")
+    {
+        var email = $"{Guid.NewGuid():N}@dogs.test";
+        var (registered, _) = await _account.Register(new RegisterRequest
+            { FirstName = "Ann", LastName = "Lee", Email = email, Password = password, CountryCode = "sv-SE" });
+        Assert.True(registered);
+
+        var link = new Uri(_store.LastMail(email).Link);
+        Assert.Equal("/Account/ConfirmEmail", link.LocalPath);
+        var query = HttpUtility.ParseQueryString(link.Query);
+        Assert.Equal(email, query.Get("email"));
+        Assert.True((await _account.ConfirmAccount(email, query.Get("token"), false)).Item1);
+
+        Assert.True((await _account.SignIn(email, password)).Item1);
+        return email;
+    }
+
+    [Fact]
+    public async Task AccountIsRegisteredConfirmedSignedInUpdatedAndPasswordChanged()
+    {
+        var email = await SignedInUser();
+        Assert.True(_user.SignedIn);
+        Assert.Equal(("Ann", "Lee"), (_user.FirstName, _user.LastName));
+
+        var (details, _) = await _account.Details();
+        Assert.Equal(_user.Id, details.Id);
+
+        Assert.True((await _account.Update("Anna", "Berg")).Item1);
+        Assert.Equal(("Anna", "Berg"), (_user.FirstName, _user.LastName));
+
+        var (wrong, error) = await _account.ChangePassword("not-it", "Secret-2");
+        Assert.False(wrong);
+        Assert.Equal("PasswordMismatch", error.Errors.Single().Code);
+        Assert.True((await _account.ChangePassword("Secret-1", "Secret-2")).Item1);
+
+        _user.SignOut();
+        Assert.True((await _account.SignIn(email, "Secret-2")).Item1);
+        Assert.Equal("Anna", _user.FirstName);
+    }
+
+    [Fact]
+    public async Task SignInErrorsCarryTheirFlags()
+    {
+        var email = $"{Guid.NewGuid():N}@dogs.test";
+        await _account.Register(new RegisterRequest
+            { FirstName = "Bo", LastName = "Ek", Email = email, Password = "Secret-1", CountryCode = "sv-SE" });
+
+        var (_, unconfirmed) = await _account.SignIn(email, "Secret-1");
+        Assert.True(unconfirmed.EmailNotConfirmed);
+
+        var (_, wrong) = await _account.SignIn(email, "Secret-9");
+        Assert.True(wrong.WrongCredentials);
+        Assert.False(_user.SignedIn);
+    }
+
+    [Fact]
+    public async Task ForgottenPasswordIsResetThroughTheMailedLink()
+    {
+        var email = await SignedInUser();
+        Assert.True((await _account.ForgotPassword(email)).Item1);
+
+        var link = new Uri(_store.LastMail(email).Link);
+        Assert.Equal("/ResetPasswordLink", link.LocalPath);
+        var token = HttpUtility.ParseQueryString(link.Query).Get("token");
+        var reset = new ResetPasswordRequest { Email = email, Token = token, NewPassword = "Secret-3", NewPassword2 = "Secret-3" };
+        Assert.True((await _account.ResetPassword(reset)).Item1);
+
+        var (again, error) = await _account.ResetPassword(reset); // a token works once
+        Assert.False(again);
+        Assert.Contains(error.Errors, e => e.Code == "InvalidToken");
+        Assert.True((await _account.SignIn(email, "Secret-3")).Item1);
+    }
+
+    [Fact]
+    public async Task ExpiredAccessTokenIsRefreshedAndTheCallRetried()
+    {
+        var email = await SignedInUser();
+        var expired = _store.IssueAccessToken(email, TimeSpan.FromMinutes(-1));
+        var refreshToken = _user.RefreshToken;
+        _user.AccessToken = expired;
+
+        var (details, error) = await _account.Details();
+
+        Assert.Null(error);
+        Assert.Equal(_user.Id, details.Id);
+        Assert.NotEqual(expired, _user.AccessToken);
+        Assert.NotEqual(refreshToken, _user.RefreshToken);
+    }
+
+    [Fact]
+    public async Task PremiumCallOfANonSubscriberEndsInRedirectToPurchase()
+    {
+        await SignedInUser();
+
+        var (dogs, error) = await _dogApi.List(_user.Id);
+
+        Assert.Null(dogs);
+        Assert.True(error.RedirectToPurchase);
+        Assert.True(_user.SignedIn);
+    }
+
+    [Fact]
+    public async Task SubscribersDogsSyncBothWays()
+    {
+        var email = await SignedInUser();
+        _store.SetSubscription(email, DateTime.UtcNow.AddDays(30));
+        var local = await _dogs.AddDog(null, "Local " + email, null, DateTime.UtcNow);
+        var (remote, _) = await _dogApi.AddOrUpdate(new DogRequest { Name = "Remote " + email, Modified = DateTime.UtcNow });
+
+        await _dogs.RefreshDogs();
+
+        var uploaded = (await _dogs.GetDog((int)local.DogId!)).WebDogId;
+        Assert.NotNull(uploaded);
+        Assert.Equal("Local " + email, (await _dogApi.GetDog((int)uploaded)).Item1.Name);
+        Assert.Contains(await _dogs.GetAllDogs(), d => d.WebDogId == remote.Id && d.Name == "Remote " + email);
+    }
+}
