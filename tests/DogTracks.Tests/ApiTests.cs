@@ -2,7 +2,10 @@ using System.Web;
 using BrilaTix.ApiServices;
 using BrilaTix.ApiServices.Models.Request;
 using BrilaTix.DbServices;
+using BrilaTix.DbServices.Models;
+using BrilaTix.Enums;
 using BrilaTix.Helpers;
+using BrilaTix.Models;
 using BrilaTix.Services;
 using DogTracksApi;
 using Microsoft.Extensions.DependencyInjection;
@@ -10,7 +13,7 @@ using Plugin.Firebase.CloudMessaging;
 
 namespace DogTracks.Tests;
 
-// The core library's account and dog services against the backend stand-in, started in-process on a free loopback port
+// The core library's account, dog, track, friend and social services against the backend stand-in, started in-process on a free loopback port
 public class ApiTests
 {
     private static readonly Lazy<(Store Store, string Url)> Server = new(() =>
@@ -21,25 +24,29 @@ public class ApiTests
 
     private readonly Store _store = Server.Value.Store;
     private readonly CoreTestUser _user = new();
-    private readonly AccountApiService _accountApi;
     private readonly AccountService _account;
     private readonly DogApiService _dogApi;
     private readonly DogService _dogs;
+    private readonly TrackService _tracks;
+    private readonly FriendService _friends;
+    private readonly SocialService _social;
 
     public ApiTests()
     {
         SettingsHelper.BaseUrl = Server.Value.Url; // the app's own setting (key_baseurl)
         var http = new HttpService(_user, new SubscriptionService(null));
-        _accountApi = new AccountApiService(http, _user);
         _dogApi = new DogApiService(http);
+        var trackDb = CoreSetup.Get<ITrackDbService>(); // first: a fresh DB's DogDbService waits on the container for itself
         _dogs = new DogService(_dogApi, CoreSetup.Get<IDogDbService>(), _user);
-        var tracks = new TrackService(new TrackApiService(http), CoreSetup.Get<ITrackDbService>(), _user, _dogs);
+        _tracks = new TrackService(new TrackApiService(http), trackDb, _user, _dogs);
+        _friends = new FriendService(new FriendApiService(http));
+        _social = new SocialService(new SocialApiService(http), _user, null);
         var notifications = new NotificationService(new NotificationApiService(http), CrossFirebaseCloudMessaging.Current);
-        _account = new AccountService(tracks, _dogs, _accountApi, _user, notifications);
+        _account = new AccountService(_tracks, _dogs, new AccountApiService(http, _user), _user, notifications);
     }
 
     // Registers, follows the link of the confirmation mail as the app's deep link does, and signs in
-    private async Task<string> SignedInUser(string password = "Secret-1")
+    private async Task<string> SignedInUser(string password = "Secret-1", bool subscribed = false)
     {
         var email = $"{Guid.NewGuid():N}@dogs.test";
         var (registered, _) = await _account.Register(new RegisterRequest
@@ -53,6 +60,11 @@ public class ApiTests
         Assert.True((await _account.ConfirmAccount(email, query.Get("token"), false)).Item1);
 
         Assert.True((await _account.SignIn(email, password)).Item1);
+        if (subscribed)
+        {
+            _store.SetSubscription(email, DateTime.UtcNow.AddDays(30)); // the billing side, in-process
+        }
+
         return email;
     }
 
@@ -143,8 +155,7 @@ public class ApiTests
     [Fact]
     public async Task SubscribersDogsSyncBothWays()
     {
-        var email = await SignedInUser();
-        _store.SetSubscription(email, DateTime.UtcNow.AddDays(30));
+        var email = await SignedInUser(subscribed: true);
         var local = await _dogs.AddDog(null, "Local " + email, null, DateTime.UtcNow);
         var (remote, _) = await _dogApi.AddOrUpdate(new DogRequest { Name = "Remote " + email, Modified = DateTime.UtcNow });
 
@@ -154,5 +165,47 @@ public class ApiTests
         Assert.NotNull(uploaded);
         Assert.Equal("Local " + email, (await _dogApi.GetDog((int)uploaded)).Item1.Name);
         Assert.Contains(await _dogs.GetAllDogs(), d => d.WebDogId == remote.Id && d.Name == "Remote " + email);
+    }
+
+    [Fact]
+    public async Task FriendsCompletedTrackReachesTheFeedAndLikesAndCommentsComeBackAsEvents()
+    {
+        await SignedInUser(subscribed: true);
+        var bob = new ApiTests();
+        await bob.SignedInUser(subscribed: true);
+
+        // lay a track, run the dog on it, and sync it up
+        TrackLocation Point(int i, TrackLocation.eTrackType type) => new()
+        {
+            TrackType = type, Sequence = i, Latitude = 57.7 + i * 0.0002, Longitude = 11.97, Altitude = 10, Speed = 1,
+            Bearing = 0, GpsAccuracy = 4, TimeStampUtc = DateTime.UtcNow.AddSeconds(i)
+        };
+        var track = await _tracks.CreateNewTrack(_user.Id);
+        await _tracks.AddLocationsToTrack(track.TrackId, 60, Enumerable.Range(0, 4).Select(i => Point(i, TrackLocation.eTrackType.Person)).ToList());
+        await _tracks.StopPersonTracking(track.TrackId);
+        var laid = await _tracks.CompleteNewTrack(track.TrackId, "Forest", new List<FlagLocation>());
+        var dog = await _dogs.AddDog(null, "Rex", null, DateTime.UtcNow);
+        await _tracks.StartLaidTrack(track.TrackId);
+        await _tracks.AddLocationsToTrack(track.TrackId, 50, Enumerable.Range(0, 3).Select(i => Point(i, TrackLocation.eTrackType.Dog)).ToList());
+        await _tracks.SetDogTrackEndTime(track.TrackId, DateTime.UtcNow.AddSeconds(90));
+        await _tracks.CompleteLaidTrack(track.TrackId, "Forest", dog.DogId!.Value, laid.FlagList(), "wet", eWeather.Rain, eWind.Calm, eWindDirection.SW);
+        await _tracks.RefreshWebTracks();
+        var webId = (int)(await _tracks.GetTrack(track.TrackId)).WebTrackId!;
+
+        Assert.Equal(FriendStatus.RequestSent, (await bob._friends.SendFriendRequest(_user.Id)).FriendStatus);
+        Assert.Equal(FriendStatus.Unfollow, (await _friends.AcceptRequest(bob._user.Id)).FriendStatus);
+
+        var (feed, _) = await bob._tracks.GetTracks();
+        var seen = feed.Single(t => t.WebTrackId == webId);
+        Assert.Equal(("Forest", _user.Id, 4, "Rex"), (seen.Name, seen.Owner.Id, seen.PersonTrack.TrackLocations.Count, seen.Dog.Name));
+        Assert.NotNull(await bob._social.AddLike(webId));
+        Assert.NotNull(await bob._social.AddComment(webId, "Good dog"));
+
+        var (events, _) = await _social.GetEvents();
+        Assert.Equal(new[] { EventType.NewComment, EventType.NewLike, EventType.FriendRequest }, events.Select(e => e.Type));
+        Assert.All(events.Take(2), e => Assert.Equal("Forest", ((TrackEventPayloadModel)e.Payload).TrackName));
+        Assert.True(await _tracks.RefreshTracks());
+        var mine = await _tracks.GetTrack(track.TrackId);
+        Assert.Equal((1, 1), (mine.LikesCount, mine.CommentsCount));
     }
 }
