@@ -66,6 +66,7 @@ public static class Program
     {
         var builder = WebApplication.CreateBuilder(args);
         builder.Logging.SetMinimumLevel(LogLevel.Warning);
+        builder.Logging.AddFilter("Microsoft.Hosting.Lifetime", LogLevel.Information);
         builder.Services.AddSingleton<Store>();
         var app = builder.Build();
         var store = app.Services.GetRequiredService<Store>();
