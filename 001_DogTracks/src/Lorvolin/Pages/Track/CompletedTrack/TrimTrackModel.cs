@@ -2,11 +2,12 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
-using Microsoft.Toolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.ComponentModel;
 using DogTracks.Helper;
 using DogTracks.Locations;
 using BrilaTix.DbServices.Models;
 using Microsoft.Maui.Devices.Sensors;
+using Location = Microsoft.Maui.Devices.Sensors.Location;
 
 namespace DogTracks.Track.CompletedTrack;
 
