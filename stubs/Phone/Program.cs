@@ -222,6 +222,8 @@ public static class Program
     {
         var row = key.StartsWith('#') && int.TryParse(key[1..], out var r) ? r : -1;
         var target = row < 0 ? Find(key, scope) : scope.SelectMany(Visible).OfType<ItemsHost>().FirstOrDefault(l => l.ItemViews.Count > row)?.ItemViews[row];
+        if (key.StartsWith('#') && key.Split(':') is [var l, var n] && int.TryParse(l[1..], out var list) && int.TryParse(n, out row)) // #L:N: row N of the L-th list
+            target = scope.SelectMany(Visible).OfType<ItemsHost>().ElementAtOrDefault(list)?.ItemViews.ElementAtOrDefault(row);
         if (target != null) Activate(target);
         else Console.WriteLine($"[phone] nothing called '{key}' on the screen");
     }

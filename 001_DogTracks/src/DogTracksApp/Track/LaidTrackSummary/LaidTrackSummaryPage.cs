@@ -7,6 +7,7 @@ public partial class LaidTrackSummaryPage : ContentPage
 	public LaidTrackSummaryPage(LaidTrackSummaryViewModel laidTrackSummaryViewModel)
 	{
 		InitializeComponent();
+		ArticleList.ItemTemplate = new DataTemplate(() => new ArticleLocationTemplate().LoadDataTemplate());
 		BindingContext = laidTrackSummaryViewModel;
 	}
 }
