@@ -56,7 +56,7 @@ public class Store
     public readonly List<Friendship> Friendships = new();
     public readonly Dictionary<string, byte[]> Images = new(StringComparer.OrdinalIgnoreCase);
     public readonly List<Mail> Outbox = new();
-    public string MailLinkHost = "https://webapp.example";
+    public string MailLinkHost = "https://sharelinks.example"; // the host App.OnAppLinkRequestReceived hands to HandleDeepLink
     private readonly SymmetricSecurityKey _key = new(RandomNumberGenerator.GetBytes(32));
     private int _nextId;
     private const string Issuer = "DogTracksApi";

@@ -1,5 +1,6 @@
 using CommunityToolkit.Mvvm.Input;
 using BrilaTix.Services;
+using BrilaTix.Shared;
 using DogTracks.Shared;
 
 namespace DogTracks.Account
@@ -11,10 +12,13 @@ namespace DogTracks.Account
     {
         private readonly IFirebaseAnalyticsService _firebaseAnalyticsService;
 
-        public PremiumPlanPageViewModel(IFirebaseAnalyticsService firebaseAnalyticsService) : base(firebaseAnalyticsService)
+        public PremiumPlanPageViewModel(IUserViewModel userViewModel, IFirebaseAnalyticsService firebaseAnalyticsService) : base(firebaseAnalyticsService)
         {
             _firebaseAnalyticsService = firebaseAnalyticsService;
+            User = userViewModel;
         }
+
+        public IUserViewModel User { get; }
 
         [RelayCommand]
         private async void Register()

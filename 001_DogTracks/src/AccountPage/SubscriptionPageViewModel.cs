@@ -45,6 +45,9 @@ public partial class SubscriptionPageViewModel : BasePageViewModel
     public ObservableCollection<SubscriptionModel>? subscriptions;
 
     [ObservableProperty]
+    public SubscriptionModel? selectedSubscription;
+
+    [ObservableProperty]
     public string youSave = "";
 
     [ObservableProperty]

@@ -74,8 +74,20 @@ public partial class InAppBillingImplementation : IInAppBilling
             return Task.FromResult<IEnumerable<InAppBillingPurchase>>(_purchases.ToList());
     }
 
+    /// <summary>The store's catalogue: each product asked for has a monthly and a yearly base plan (prices in SEK).</summary>
     public Task<IEnumerable<InAppBillingProduct>> GetProductInfoAsync(ItemType itemType, params string[] productIds) =>
-        Task.FromResult(Enumerable.Empty<InAppBillingProduct>());
+        Task.FromResult(productIds.Select(id => new InAppBillingProduct
+        {
+            ProductId = id,
+            AndroidExtras = new() { SubscriptionOfferDetails = { Plan("monthly", "P1M", 49), Plan("yearly", "P1Y", 399) } }
+        }).ToList().AsEnumerable());
+
+    private static SubscriptionOfferDetail Plan(string id, string period, int kronor) => new()
+    {
+        BasePlanId = id,
+        OfferToken = id,
+        PricingPhases = { new() { PriceAmountMicros = kronor * 1_000_000L, PriceCurrencyCode = "SEK", FormattedPrice = $"{kronor},00 kr", BillingPeriod = period } }
+    };
 
     public Task<InAppBillingPurchase> PurchaseAsync(string productId, ItemType itemType, string obfuscatedAccountId = null,
         string obfuscatedProfileId = null, string subOfferToken = null) =>

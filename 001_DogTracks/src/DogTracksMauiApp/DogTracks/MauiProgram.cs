@@ -101,7 +101,7 @@ public static class MauiProgram
         builder.Services.AddSingleton<TrackListMyTracksPage>();
         builder.Services.AddSingleton<TrackListMyTracksViewModel>();
 
-        // Pages (the view models of DogListPage, LaidTrackSummaryPage, CompletedTrackPage and EditProfilePage come with issues 6, 8, 9 and 5)
+        // Pages (the view models of DogListPage, LaidTrackSummaryPage, and CompletedTrackPage come with issues 6, 8 and 9)
         builder.Services.AddTransient<LoginPage>();
         builder.Services.AddTransient<LoginPageViewModel>();
         builder.Services.AddTransient<RegisterPage>();
@@ -115,6 +115,7 @@ public static class MauiProgram
         builder.Services.AddTransient<PremiumPlanPage>();
         builder.Services.AddTransient<PremiumPlanPageViewModel>();
         builder.Services.AddTransient<EditProfilePage>();
+        builder.Services.AddTransient<EditProfileViewModel>();
         builder.Services.AddTransient<ImportTrackPage>();
         builder.Services.AddTransient<ImportTrackViewModel>();
         builder.Services.AddTransient<NewTrackPage>();

@@ -160,13 +160,13 @@ public partial class EditProfileViewModel : BasePageViewModel
     {
         if(string.IsNullOrWhiteSpace(EditProfileModel.FirstName))
         {
-            await _messageService.AlertAsync(_localizer.GetString("Account_EditProfile_FirstNameMissing"));
+            await _messageService.AlertAsync(_localizer.GetString("Core_ErrorTitleLabel"), _localizer.GetString("Account_EditProfile_FirstNameMissing"));
             return false;
         }
 
         if (string.IsNullOrWhiteSpace(EditProfileModel.LastName))
         {
-            await _messageService.AlertAsync(_localizer.GetString("Account_EditProfile_LastNameMissing"));
+            await _messageService.AlertAsync(_localizer.GetString("Core_ErrorTitleLabel"), _localizer.GetString("Account_EditProfile_LastNameMissing"));
             return false;
         }
 
@@ -202,7 +202,7 @@ public partial class EditProfileViewModel : BasePageViewModel
         (bool success, _) = await _accountService.Update(EditProfileModel.FirstName, EditProfileModel.LastName);
         if (!success)
         {
-            await _messageService.AlertAsync(_localizer.GetString("Account_EditProfile_ProfileUpdateError"));
+            await _messageService.AlertAsync(_localizer.GetString("Core_ErrorTitleLabel"), _localizer.GetString("Account_EditProfile_ProfileUpdateError"));
             return false;
         }
 
@@ -230,11 +230,11 @@ public partial class EditProfileViewModel : BasePageViewModel
 
         if (firstError?.Code == "PasswordMismatch")
         {
-            await _messageService.AlertAsync(_localizer.GetString("Account_EditProfile_PasswordIncorrect"));
+            await _messageService.AlertAsync(_localizer.GetString("Account_EditProfile_InvalidPasswordTitle"), _localizer.GetString("Account_EditProfile_PasswordIncorrect"));
             return false;
         }
 
-        await _messageService.AlertAsync(_localizer.GetString("Account_EditProfile_PasswordUpdateError"));
+        await _messageService.AlertAsync(_localizer.GetString("Core_ErrorTitleLabel"), _localizer.GetString("Account_EditProfile_PasswordUpdateError"));
         return false;
     }
 }
