@@ -239,7 +239,7 @@ public static class Program
             {
                 case Button b: b.SendClicked(); return;
                 case ImageButton ib: ib.SendClicked(); return;
-                case CheckBox cb: cb.IsChecked = !cb.IsChecked; return;
+                case CheckBox cb when !cb.GestureRecognizers.OfType<TapGestureRecognizer>().Any(): cb.IsChecked = !cb.IsChecked; return; // else its tap handler decides
                 case Pin pin: pin.SendMarkerClick(); return;
                 case MenuItem m:
                     if (Shell.Current is { FlyoutIsPresented: true } s) s.FlyoutIsPresented = false;
