@@ -8,6 +8,7 @@ using BrilaTix.Shared;
 using CommunityToolkit.Maui.Views;
 using CommunityToolkit.Mvvm.Input;
 using DogTracks.Account;
+using DogTracks.Controls;
 using DogTracksApi;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui.Controls;
@@ -92,7 +93,7 @@ public class AccountTests : IDisposable
         var said = new List<string>();
         while (!work.IsCompleted)
         {
-            if (Popup.Open.LastOrDefault() is { } popup)
+            if (Popup.Open.LastOrDefault(p => p is AlertPopup or ConfirmPopup) is { } popup) // (the review prompt may come up beside them)
             {
                 said.Add(All(popup).OfType<Label>().Single(l => l.StyleId == "TextLabel").Text);
                 All(popup).OfType<Button>().First(b => b.StyleId is "CloseButton" || b.StyleId == (confirm ? "ConfirmButton" : "CancelButton")).SendClicked();
