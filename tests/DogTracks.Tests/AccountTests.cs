@@ -11,6 +11,7 @@ using DogTracks.Account;
 using DogTracks.Controls;
 using DogTracksApi;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Media;
 using Plugin.InAppBilling;
@@ -119,6 +120,9 @@ public class AccountTests : IDisposable
         Assert.Empty(await Run(vm.RegisterCommand.ExecuteAsync(null)));
         Assert.True(vm.RegistrationSuccess);
         Assert.Equal("/Account/ConfirmEmail", new Uri(_store.LastMail(email).Link).LocalPath);
+        vm.OpenDefaultEmailAppCommand.Execute(null); // the phone's mail app, and back
+        await Until(() => _shell.CurrentPage is not RegisterPage);
+        Assert.Contains(PhoneOutbox.Items, i => i.Kind == "activity" && i.Text.Contains(Intent.CategoryAppEmail));
     }
 
     [Fact]
