@@ -40,6 +40,7 @@ public static class Program
         FileSystem.AppDataDirectory = data;
         Environment.SetEnvironmentVariable("HOME", data);
         Environment.SetEnvironmentVariable("XDG_DATA_HOME", data);
+        Directory.CreateDirectory(Path.Combine(data, "Documents")); // MyDocuments (ImageHelper's local images)
         foreach (var pref in prefs.Where(p => p.IndexOf('=') > 0))
             Preferences.Set(pref[..pref.IndexOf('=')], pref[(pref.IndexOf('=') + 1)..]);
         // The app's process owns its culture settings (DbServiceBase changes the number format).

@@ -18,6 +18,9 @@ public static class CoreSetup
     internal static void UseTempDataFolder()
     {
         FileSystem.AppDataDirectory = Path.Combine(Path.GetTempPath(), "dogtracks-tests-" + Guid.NewGuid().ToString("N"));
+        // as on the phone, MyDocuments (ImageHelper's local images) is the app's own folder
+        Environment.SetEnvironmentVariable("HOME", FileSystem.AppDataDirectory);
+        Directory.CreateDirectory(Path.Combine(FileSystem.AppDataDirectory, "Documents"));
         // a phone's culture is a user culture that the code may change (DbServiceBase.ConvertLocalTimeToUTC does)
         CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CurrentCulture = (CultureInfo)CultureInfo.CurrentCulture.Clone();
     }
