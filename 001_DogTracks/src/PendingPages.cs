@@ -3,4 +3,3 @@
 namespace DogTracks.Dog { public partial class DogListPage : ContentPage { } }                                  // issue 6
 namespace DogTracks.Track.CompletedTrack { public partial class CompletedTrackPage : ContentPage { } }          // issue 9
 namespace DogTracks.Track.CompletedTrack { public partial class TrimTrackPage : ContentPage { } }               // issue 9
-namespace DogTracks.Account { public partial class EditProfilePage : ContentPage { } }                         // issue 5

@@ -40,6 +40,7 @@ public static class Program
         FileSystem.AppDataDirectory = data;
         Environment.SetEnvironmentVariable("HOME", data);
         Environment.SetEnvironmentVariable("XDG_DATA_HOME", data);
+        Directory.CreateDirectory(Path.Combine(data, "Documents")); // MyDocuments (ImageHelper's local images)
         foreach (var pref in prefs.Where(p => p.IndexOf('=') > 0))
             Preferences.Set(pref[..pref.IndexOf('=')], pref[(pref.IndexOf('=') + 1)..]);
         // The app's process owns its culture settings (DbServiceBase changes the number format).
@@ -241,7 +242,7 @@ public static class Program
             {
                 case Button b: b.SendClicked(); return;
                 case ImageButton ib: ib.SendClicked(); return;
-                case CheckBox cb: cb.IsChecked = !cb.IsChecked; return;
+                case CheckBox cb when !cb.GestureRecognizers.OfType<TapGestureRecognizer>().Any(): cb.IsChecked = !cb.IsChecked; return; // else its tap handler decides
                 case Pin pin: pin.SendMarkerClick(); return;
                 case MenuItem m:
                     if (Shell.Current is { FlyoutIsPresented: true } s) s.FlyoutIsPresented = false;
