@@ -179,6 +179,8 @@ namespace Microsoft.Maui
 
         public override void OnCreate()
         {
+            // a new app process: no message recipients of an earlier start in this process remain
+            CommunityToolkit.Mvvm.Messaging.WeakReferenceMessenger.Default.Reset();
             var mauiApp = CreateMauiApp();
             Services = mauiApp.Services;
             var app = (Controls.Application)Services.GetRequiredService<IApplication>();
