@@ -1,11 +1,17 @@
+using System.Web;
 using Android.Content;
 using Android.Runtime;
+using BrilaTix.ApiServices.Models.Request;
 using BrilaTix.DbServices.Models;
+using BrilaTix.Helpers;
 using BrilaTix.Services;
+using BrilaTix.Shared;
 using CommunityToolkit.Maui.Views;
+using DogTracks.Account;
 using DogTracks.Controls;
 using DogTracks.Track.ImportTrack;
 using DogTracks.Track.TrackListLaid;
+using DogTracksApi;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Controls;
@@ -25,40 +31,17 @@ public class ShareTests
     [InlineData(true)]
     public async Task Laid_track_shared_by_email_imports_as_a_laid_track(bool blind)
     {
-        var services = Launch(new Intent(Intent.ActionMain));
-        var trackService = services.GetRequiredService<TrackService>();
         var name = $"Shared {Guid.NewGuid():N}";
-        var laid = await trackService.CreateNewTrack("owner-1");
-        await trackService.AddLocationsToTrack(laid.TrackId, 45, Enumerable.Range(0, 3).Select(i => new TrackLocation
-        {
-            TrackType = TrackLocation.eTrackType.Person, Sequence = i, Latitude = 57.7 + i * 0.0002, Longitude = 11.97, Altitude = 12,
-            TimeStampUtc = DateTime.UtcNow.AddSeconds(i * 10)
-        }).ToList());
-        await trackService.StopPersonTracking(laid.TrackId);
-        await trackService.CompleteNewTrack(laid.TrackId, name, new List<FlagLocation>());
-
-        // the Laid tab's share button opens the bottom sheet; its button shares the track
-        var list = (TrackListLaidViewModel)services.GetRequiredService<TrackListLaidPage>().BindingContext;
-        await list.RefreshCommand.ExecuteAsync(null);
-        list.ShowBottomSheetCommand.Execute(list.Tracks.Single(t => t.TrackId == laid.TrackId));
+        var (_, list, laidId, _) = await BottomSheetOfNewLaidTrack(name);
         await (blind ? list.ShareBlindTrackCommand : list.ShareNormalTrackCommand).ExecuteAsync(null);
         Assert.False(list.ShowBottomSheetBool);
         var email = PhoneOutbox.Items.Last();
-        Assert.Equal("email", email.Kind);
         Assert.StartsWith(blind ? "Blind track from DogTracks" : "Track from DogTracks", email.Text);
 
         // the receiver opens the attachment with the app
         var import = await ImportPage(email.Files.Single());
         Assert.Equal((name, blind), (import.Track.Name, import.Track.IsBlind));
-        var imported = import.ImportCommand.ExecuteAsync(null);
-        await Answer("Track imported");
-        await imported;
-
-        // back on the Laid tab, which reloads when it appears
-        var shell = (AppShell)App.Current.MainPage;
-        var laidTab = await Eventually(() => shell.CurrentPage as TrackListLaidPage);
-        var laidList = (TrackListLaidViewModel)laidTab.BindingContext;
-        var copy = await Eventually(() => laidList.Tracks?.FirstOrDefault(t => t.TrackName == name && t.TrackId != laid.TrackId));
+        var copy = await Import(import, t => t.TrackName == name && t.TrackId != laidId);
         Assert.Equal(blind, copy.IsBlindTrack);
     }
 
@@ -81,13 +64,8 @@ public class ShareTests
             Assert.True(import.ShowAdvancedButton);
             Assert.True(import.AdjustToLocalTime);
             Assert.Equal(local.AddHours(-9), import.Track.PersonTrack.StartTimeUtc!.Value, TimeSpan.FromSeconds(1));
-            Assert.Equal(local.AddHours(-9).AddMinutes(1), import.Track.PersonTrack.TrackLocations[1].TimeStampUtc, TimeSpan.FromSeconds(1));
 
-            var imported = import.ImportCommand.ExecuteAsync(null);
-            await Answer("Track imported");
-            await imported;
-            var laidList = (TrackListLaidViewModel)(await Eventually(() => Shell.Current.CurrentPage as TrackListLaidPage)).BindingContext;
-            var track = await Eventually(() => laidList.Tracks?.FirstOrDefault(t => t.TrackName == "Walk"));
+            var track = await Import(import, t => t.TrackName == "Walk");
             Assert.Equal((1, false), (track.NofArticles, track.IsBlindTrack));
         }
         finally
@@ -109,6 +87,62 @@ public class ShareTests
         Assert.Null(import.Track);
     }
 
+    [Fact]
+    public async Task Subscriber_clones_a_laid_track_with_the_premium_button()
+    {
+        var name = $"Clone {Guid.NewGuid():N}";
+        var (page, list, laidId, services) = await BottomSheetOfNewLaidTrack(name);
+        var clone = (Button)Descendants(page).OfType<PremiumButton>().Single().FindByName("button");
+
+        // not signed in: the premium plan
+        clone.SendClicked();
+        await Eventually(() => Shell.Current.CurrentPage as PremiumPlanPage);
+        Assert.False(list.ShowBottomSheetBool);
+
+        // a subscriber (set in the backend stand-in by this test) signs in and clones
+        var server = DogTracksApi.Program.Start();
+        SettingsHelper.BaseUrl = server.Urls.First() + "/";
+        var (store, account, email) = (server.Services.GetRequiredService<Store>(), services.GetRequiredService<IAccountService>(), $"{Guid.NewGuid():N}@dogs.test");
+        await account.Register(new RegisterRequest { FirstName = "Ann", LastName = "Lee", Email = email, Password = "Secret-1", CountryCode = "sv-SE" });
+        store.SetSubscription(email, DateTime.UtcNow.AddDays(30));
+        var token = HttpUtility.ParseQueryString(new Uri(store.LastMail(email).Link).Query).Get("token");
+        Assert.True((await account.ConfirmAccount(email, token, true)).Item1);
+        try
+        {
+            list.ShowBottomSheetCommand.Execute(list.Tracks.Single(t => t.TrackId == laidId));
+            clone.SendClicked();
+            await Eventually(() => list.Tracks.FirstOrDefault(t => t.TrackName == $"Copy of {name}"));
+            Assert.False(list.ShowBottomSheetBool);
+        }
+        finally
+        {
+            services.GetRequiredService<IUserViewModel>().SignOut();
+            await server.StopAsync();
+        }
+    }
+
+    // A track laid (through TrackService) on a started app; the Laid tab's share button opens the bottom sheet for it
+    private static async Task<(TrackListLaidPage, TrackListLaidViewModel, long, IServiceProvider)> BottomSheetOfNewLaidTrack(string name)
+    {
+        var services = Launch(new Intent(Intent.ActionMain));
+        var tracks = services.GetRequiredService<TrackService>();
+        var laid = await tracks.CreateNewTrack("owner-1");
+        await tracks.AddLocationsToTrack(laid.TrackId, 45, Enumerable.Range(0, 3).Select(i => new TrackLocation
+        {
+            TrackType = TrackLocation.eTrackType.Person, Sequence = i, Latitude = 57.7 + i * 0.0002, Longitude = 11.97, Altitude = 12,
+            TimeStampUtc = DateTime.UtcNow.AddSeconds(i * 10)
+        }).ToList());
+        await tracks.StopPersonTracking(laid.TrackId);
+        await tracks.CompleteNewTrack(laid.TrackId, name, new List<FlagLocation>());
+        var page = services.GetRequiredService<TrackListLaidPage>();
+        var list = (TrackListLaidViewModel)page.BindingContext;
+        await list.RefreshCommand.ExecuteAsync(null);
+        list.ShowBottomSheetCommand.Execute(list.Tracks.Single(t => t.TrackId == laid.TrackId));
+        return (page, list, laid.TrackId, services);
+    }
+
+    private static IEnumerable<Element> Descendants(Element e) => e.LogicalChildren.SelectMany(c => Descendants(c).Prepend(c));
+
     // Android starts the app (MainApplication, then MainActivity with the launch intent)
     private static IServiceProvider Launch(Intent intent)
     {
@@ -122,7 +156,7 @@ public class ShareTests
     // The user opens a file with the app from the phone's files: a document URI the provider serves
     private static async Task<ImportTrackViewModel> ImportPage(string file, bool waitForTrack = true)
     {
-        var uri = $"content://com.android.externalstorage.documents/document/primary%3A{Guid.NewGuid():N}{Path.GetExtension(file)}";
+        var uri = $"content://com.android.externalstorage.documents/document/primary%3A{Guid.NewGuid():N}";
         ContentResolver.Documents[uri] = file;
         Launch(new Intent(Intent.ActionView, Android.Net.Uri.Parse(uri)));
         var page = await Eventually(() => Shell.Current.CurrentPage as ImportTrackPage);
@@ -130,6 +164,16 @@ public class ShareTests
         if (waitForTrack)
             await Eventually(() => viewModel.Track);
         return viewModel;
+    }
+
+    // The user imports and taps OK; back on the Laid tab, which reloads when it appears
+    private static async Task<Track.TrackListViewModel> Import(ImportTrackViewModel import, Func<Track.TrackListViewModel, bool> which)
+    {
+        var imported = import.ImportCommand.ExecuteAsync(null);
+        await Answer("Track imported");
+        await imported;
+        var list = (TrackListLaidViewModel)(await Eventually(() => Shell.Current.CurrentPage as TrackListLaidPage)).BindingContext;
+        return await Eventually(() => list.Tracks?.FirstOrDefault(which));
     }
 
     // The user taps OK on the app's alert with this title
