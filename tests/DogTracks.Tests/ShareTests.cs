@@ -48,8 +48,8 @@ public class ShareTests
     [Fact]
     public async Task Gpx_file_imports_with_its_times_shifted_to_local_time()
     {
-        // a GPX from a device that wrote its local time (UTC+9) as UTC: the track seems to start in the future
-        var local = DateTime.UtcNow.AddHours(9).AddMinutes(-10);
+        // a GPX from a device that wrote its local time (UTC+9) as UTC, just now: the track seems to start in the future
+        var local = DateTime.UtcNow.AddHours(9);
         var points = string.Concat(Enumerable.Range(0, 3).Select(i =>
             $"<trkpt lat=\"57.70{i}\" lon=\"11.97\"><ele>12</ele><time>{local.AddMinutes(i):yyyy-MM-ddTHH:mm:ss}Z</time></trkpt>"));
         var gpx = Path.Combine(FileSystem.AppDataDirectory, "walk.gpx");
