@@ -122,7 +122,7 @@ namespace BrilaTix.ShareServices
                         Sequence = set.TrackLocations.Count,
                         Latitude = ParseDouble(point.GetAttribute("lat")).Value,
                         Longitude = ParseDouble(point.GetAttribute("lon")).Value,
-                        Altitude = ParseDouble(point["ele"]?.InnerText),
+                        Altitude = ParseDouble(point["ele"]?.InnerText) ?? 0,
                         TimeStampUtc = DateTime.Parse(point["time"].InnerText, CultureInfo.CurrentCulture,
                             DateTimeStyles.AssumeLocal | DateTimeStyles.AdjustToUniversal)
                     };
@@ -145,7 +145,7 @@ namespace BrilaTix.ShareServices
                     Status = FlagLocation.eFlagStatus.NotFound,
                     Latitude = latitude,
                     Longitude = longitude,
-                    Altitude = ParseDouble(point["ele"]?.InnerText)
+                    Altitude = ParseDouble(point["ele"]?.InnerText) ?? 0
                 });
             }
 
