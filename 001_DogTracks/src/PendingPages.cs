@@ -1,6 +1,5 @@
 // Page types whose own files wait for a later issue (excluded in DogTracks.csproj): the route table in AppShell
 // and the view models name them. The issue that brings a page into the build deletes its line here.
-namespace DogTracks.Dog { public partial class DogListPage : ContentPage { } }                                  // issue 6
 namespace DogTracks.Track.NewTrackSummary { public partial class NewTrackSummaryPage : ContentPage { } }        // issue 7
 namespace DogTracks.Track.LaidTrack { public partial class LaidTrackPage : ContentPage { } }                    // issue 8
 namespace DogTracks.Track.LaidTrackSummary { public partial class LaidTrackSummaryPage : ContentPage { } }      // issue 8

@@ -18,6 +18,8 @@ public static class CoreSetup
     internal static void UseTempDataFolder()
     {
         FileSystem.AppDataDirectory = Path.Combine(Path.GetTempPath(), "dogtracks-tests-" + Guid.NewGuid().ToString("N"));
+        // Android's files folder is also the app's documents folder (ImageHelper keeps images there)
+        Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", FileSystem.AppDataDirectory);
         // a phone's culture is a user culture that the code may change (DbServiceBase.ConvertLocalTimeToUTC does)
         CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CurrentCulture = (CultureInfo)CultureInfo.CurrentCulture.Clone();
     }
@@ -36,6 +38,9 @@ public static class CoreSetup
             .AddSingleton<TrackService>()
             .BuildServiceProvider();
         _ = new CoreTestApp(services); // DbServiceBase reaches the container through MauiApplication.Current
+        // the app's first DB service is the track one (BackgroundService -> TrackService): a first DogDbService would wait
+        // on its own creation in DbServiceBase.ConvertDogImages
+        services.GetRequiredService<ITrackDbService>();
         return services;
     });
 

@@ -128,6 +128,7 @@ public static class MauiProgram
         builder.Services.AddTransient<TrimTrackPage>();
         builder.Services.AddTransient<TrimTrackViewModel>();
         builder.Services.AddTransient<DogListPage>();
+        builder.Services.AddTransient<DogListViewModel>();
         builder.Services.AddTransient<DogEditPage>();
         builder.Services.AddTransient<DogEditViewModel>();
         builder.Services.AddTransient<SettingsPage>();

@@ -263,7 +263,7 @@ public partial class DogEditViewModel : BasePageViewModel, IQueryAttributable
         catch (Exception e)
         {
             Console.WriteLine(e);
-            return true;
+            return false;
         }
     }
 
