@@ -1,5 +1,6 @@
 using Android.Content;
 using Android.Runtime;
+using BrilaTix.Helpers;
 using BrilaTix.Services;
 using BrilaTix.Shared;
 using CommunityToolkit.Maui.Views;
@@ -21,6 +22,7 @@ public class DogPagesTests
 
     public DogPagesTests()
     {
+        SettingsHelper.BaseUrl = DogSyncTests.Server.Value.Url; // the backend stand-in on loopback
         _app.OnCreate();
         new MainActivity { Intent = new Intent(Intent.ActionMain) }.Create();
         _shell = (AppShell)Application.Current.MainPage;
