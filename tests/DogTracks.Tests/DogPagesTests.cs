@@ -79,11 +79,10 @@ public class DogPagesTests
     public async Task SavingWithoutANameShowsTheAppsMessage()
     {
         await OpenDogs();
-        var edit = await Edit(p => p.ToolbarItems[0].SendClicked());
-        edit.SaveCommand.Execute(null);
+        await Edit(p => p.ToolbarItems[0].SendClicked());
+        _shell.CurrentPage.ToolbarItems[0].SendClicked(); // Save
 
-        var alert = await Eventually(() => Popup.Open.LastOrDefault() as Controls.AlertPopup);
-        Assert.Contains(All<Label>(alert), l => l.Text == Text("DogEdit_AlertDogNameMissingMessage"));
+        var alert = await Dialog("DogEdit_AlertDogNameMissingMessage");
         All<Button>(alert).Single().SendClicked();
         Assert.IsType<DogEditPage>(_shell.CurrentPage);
     }
@@ -93,9 +92,7 @@ public class DogPagesTests
     {
         var list = await OpenDogs();
         var dog = await AddDog(list, "Max " + Guid.NewGuid());
-        list.SelectedDog = dog; // a tap on the row
-
-        await Edit(_ => { });
+        await Edit(p => All<CollectionView>(p).Single().SelectedItem = dog); // a tap on the row
         All<Entry>(_shell.CurrentPage).Single().Text = "Maxi";
         _shell.CurrentPage.ToolbarItems[0].SendClicked();
 
@@ -108,11 +105,10 @@ public class DogPagesTests
     {
         var list = await OpenDogs();
         var dog = await AddDog(list, "Fido " + Guid.NewGuid());
-        list.SelectedDog = dog;
-        var edit = await Edit(_ => { });
+        var edit = await Edit(p => All<CollectionView>(p).Single().SelectedItem = dog);
 
         All<Button>(_shell.CurrentPage).Single(b => b.Command == edit.DeleteCommand).SendClicked();
-        var confirm = await Eventually(() => Popup.Open.LastOrDefault() as Controls.ConfirmPopup);
+        var confirm = await Dialog("DogEdit_AlertDeleteDogMessage");
         All<Button>(confirm).Single(b => b.StyleId == "ConfirmButton").SendClicked();
 
         await Eventually(() => list.Dogs.Any(d => d.DogId == dog.DogId) ? null : list);
@@ -145,6 +141,9 @@ public class DogPagesTests
     }
 
     private string Text(string key) => _app.Services.GetRequiredService<ILocalizer>().GetString(key);
+
+    private Task<Popup> Dialog(string messageKey) =>
+        Eventually(() => Popup.Open.LastOrDefault(p => All<Label>(p).Any(l => l.Text == Text(messageKey))));
 
     internal static string Photo(int width, int height)
     {

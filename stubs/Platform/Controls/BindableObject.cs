@@ -155,8 +155,8 @@ public abstract class BindableObject : INotifyPropertyChanged
             return;
         }
         if (Equals(old, value)) return;
+        if (!fromBinding) slot.Binding?.OnTargetChanged(value); // the source first (a SelectionChangedCommand reads the VM)
         Changed(property, old, value);
-        if (!fromBinding) slot.Binding?.OnTargetChanged(value);
     }
 
     static object Coerce(BindableProperty property, object value)
