@@ -101,7 +101,7 @@ public static class MauiProgram
         builder.Services.AddSingleton<TrackListMyTracksPage>();
         builder.Services.AddSingleton<TrackListMyTracksViewModel>();
 
-        // Pages (the view models of DogListPage, LaidTrackSummaryPage, and CompletedTrackPage come with issues 6, 8 and 9)
+        // Pages (the view model of CompletedTrackPage comes with issue 9)
         builder.Services.AddTransient<LoginPage>();
         builder.Services.AddTransient<LoginPageViewModel>();
         builder.Services.AddTransient<RegisterPage>();
@@ -125,6 +125,7 @@ public static class MauiProgram
         builder.Services.AddTransient<LaidTrackPage>();
         builder.Services.AddTransient<LaidTrackViewModel>();
         builder.Services.AddTransient<LaidTrackSummaryPage>();
+        builder.Services.AddTransient<LaidTrackSummaryViewModel>();
         builder.Services.AddTransient<CompletedTrackPage>();
         builder.Services.AddTransient<TrimTrackPage>();
         builder.Services.AddTransient<TrimTrackViewModel>();

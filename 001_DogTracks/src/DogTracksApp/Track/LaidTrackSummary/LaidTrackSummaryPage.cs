@@ -2,12 +2,12 @@ using DogTracks;
 
 namespace DogTracks.Track.LaidTrackSummary;
 
-[XamlFilePath("Track\\LaidTrackSummary\\LaidTrackSummaryPage.xaml")]
 public partial class LaidTrackSummaryPage : ContentPage
 {
 	public LaidTrackSummaryPage(LaidTrackSummaryViewModel laidTrackSummaryViewModel)
 	{
 		InitializeComponent();
+		ArticleList.ItemTemplate = new DataTemplate(() => new ArticleLocationTemplate().LoadDataTemplate());
 		BindingContext = laidTrackSummaryViewModel;
 	}
 }
