@@ -39,7 +39,7 @@ public class AccountTests : IDisposable
     private void Launch(string link = null)
     {
         SettingsHelper.BaseUrl = Server.Value.Url;
-        foreach (var popup in Popup.Open) popup.Close();
+        foreach (var popup in Popup.Open) popup.Close(popup is ConfirmPopup ? false : null); // MessageService.ConfirmAsync unboxes a bool
         var application = new MainApplication(IntPtr.Zero, JniHandleOwnership.DoNotTransfer);
         application.OnCreate();
         _services = application.Services;
