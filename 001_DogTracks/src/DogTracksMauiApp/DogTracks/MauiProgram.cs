@@ -101,7 +101,7 @@ public static class MauiProgram
         builder.Services.AddSingleton<TrackListMyTracksPage>();
         builder.Services.AddSingleton<TrackListMyTracksViewModel>();
 
-        // Pages (the view models of DogListPage and CompletedTrackPage come with issues 6 and 9)
+        // Pages (the view model of CompletedTrackPage comes with issue 9)
         builder.Services.AddTransient<LoginPage>();
         builder.Services.AddTransient<LoginPageViewModel>();
         builder.Services.AddTransient<RegisterPage>();
@@ -130,6 +130,7 @@ public static class MauiProgram
         builder.Services.AddTransient<TrimTrackPage>();
         builder.Services.AddTransient<TrimTrackViewModel>();
         builder.Services.AddTransient<DogListPage>();
+        builder.Services.AddTransient<DogListViewModel>();
         builder.Services.AddTransient<DogEditPage>();
         builder.Services.AddTransient<DogEditViewModel>();
         builder.Services.AddTransient<SettingsPage>();
