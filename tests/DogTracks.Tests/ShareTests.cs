@@ -173,7 +173,14 @@ public class ShareTests
         await Answer("Track imported");
         await imported;
         var list = (TrackListLaidViewModel)(await Eventually(() => Shell.Current.CurrentPage as TrackListLaidPage)).BindingContext;
-        return await Eventually(() => list.Tracks?.FirstOrDefault(which));
+        // the user scrolls down the list until the track shows (the list loads 10 at a time)
+        return await Eventually(() => list.Tracks?.FirstOrDefault(which) ?? ScrollDown(list));
+    }
+
+    private static Track.TrackListViewModel ScrollDown(TrackListLaidViewModel list)
+    {
+        if (list.LoadMoreTracksCommand.CanExecute(null)) list.LoadMoreTracksCommand.Execute(null);
+        return null;
     }
 
     // The user taps OK on the app's alert with this title
