@@ -1,0 +1,200 @@
+using Android.Content;
+using Android.Runtime;
+using BrilaTix.ApiServices;
+using BrilaTix.DbServices.Models;
+using BrilaTix.Helpers;
+using BrilaTix.Models;
+using BrilaTix.Services;
+using BrilaTix.Shared;
+using CommunityToolkit.Maui.Views;
+using DogTracks.Controls;
+using DogTracks.Settings;
+using DogTracksApi;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Maui.Controls;
+
+namespace DogTracks.Tests;
+
+// The settings page through its view model as the page binds it, the background sync and the flyout, in the app against the backend stand-in
+public class SettingsTests
+{
+    private static readonly Lazy<(Store Store, string Url)> Server = new(() =>
+    {
+        var app = Program.Start("http://127.0.0.1:0");
+        return (app.Services.GetRequiredService<Store>(), app.Urls.First() + "/");
+    });
+
+    private readonly Store _store = Server.Value.Store;
+    private readonly MainApplication _app;
+    private readonly AppShell _shell;
+
+    public SettingsTests()
+    {
+        SettingsHelper.BaseUrl = Server.Value.Url;
+        _app = new MainApplication(IntPtr.Zero, JniHandleOwnership.DoNotTransfer);
+        _app.OnCreate();
+        new MainActivity { Intent = new Intent(Intent.ActionMain) }.Create();
+        _shell = (AppShell)Microsoft.Maui.Controls.Application.Current.MainPage;
+    }
+
+    private T Get<T>() => _app.Services.GetRequiredService<T>();
+
+    // A confirmed account on the server, signed in through the app
+    private async Task<User> SignedIn(bool subscriber = false)
+    {
+        var user = new User { Email = $"{Guid.NewGuid():N}@dogs.test", FirstName = "Ann", LastName = "Lee", Confirmed = true };
+        _store.SetPassword(user, "Secret-1");
+        lock (_store) _store.Users.Add(user);
+        if (subscriber)
+            _store.SetSubscription(user.Email, DateTime.UtcNow.AddDays(30));
+        Assert.True((await Get<IAccountService>().SignIn(user.Email, "Secret-1")).Item1);
+        return user;
+    }
+
+    // The flyout's Settings item (flyout: friends, dogs, settings, privacy policy, web, FAQ); Appearing runs the startup command
+    private async Task<SettingsViewModel> OpenSettings()
+    {
+        ((MenuShellItem)_shell.FlyoutItems[2]).MenuItem.SendClicked();
+        var vm = (SettingsViewModel)(await Eventually(() => _shell.CurrentPage as SettingsPage)).BindingContext;
+        await Eventually(() => vm.SettingsModel);
+        return vm;
+    }
+
+    private static async Task<T> Answer<T>(string button, Action<T> fill = null) where T : Popup
+    {
+        var popup = await Eventually(() => Popup.Open.OfType<T>().LastOrDefault());
+        fill?.Invoke(popup);
+        ((Button)popup.FindByName(button)).SendClicked();
+        return popup;
+    }
+
+    private static string Text(Popup popup) => ((Label)popup.FindByName("TextLabel")).Text;
+
+    [Fact]
+    public async Task Units_are_one_of_metric_imperial_paces_and_lengths_follow_them()
+    {
+        var model = (await OpenSettings()).SettingsModel;
+        model.UseMetric = true;
+        Assert.Equal("100m", Helper.DistanceFormatHelper.FormatLength(100));
+
+        model.UseImperial = true;
+        Assert.Equal((false, true, false), (model.UseMetric, model.UseImperial, model.UsePaces));
+        Assert.Equal("109yd", Helper.DistanceFormatHelper.FormatLength(100));
+
+        model.UsePaces = true;
+        Assert.Equal((false, false, true), (model.UseMetric, model.UseImperial, model.UsePaces));
+        Assert.Equal("152p", Helper.DistanceFormatHelper.FormatLength(100));
+
+        model.UseMetric = true;
+        Assert.Equal((true, false, false), (model.UseMetric, model.UseImperial, model.UsePaces));
+    }
+
+    [Fact]
+    public async Task Custom_base_url_must_be_http_and_end_with_a_slash()
+    {
+        var vm = await OpenSettings();
+
+        var refused = vm.ChangeUrlCustomCommand.ExecuteAsync(null);
+        await Answer<InputPopup>("ConfirmButton", p => ((Entry)p.FindByName("InputEntry")).Text = "ftp://127.0.0.1:5086");
+        Assert.Equal("Make sure the url has the correct format", Text(await Answer<AlertPopup>("CloseButton")));
+        await refused;
+        Assert.Equal(Server.Value.Url, SettingsHelper.BaseUrl);
+
+        var accepted = vm.ChangeUrlCustomCommand.ExecuteAsync(null);
+        await Answer<InputPopup>("ConfirmButton", p => ((Entry)p.FindByName("InputEntry")).Text = " http://127.0.0.1:5086/ ");
+        await accepted;
+        Assert.Equal(("http://127.0.0.1:5086/", true, false), (SettingsHelper.BaseUrl, vm.SettingsModel.Custom, vm.SettingsModel.Prod));
+
+        vm.ChangeUrlProdCommand.Execute(null);
+        Assert.Equal((SettingsHelper.BaseUrlDefault, true), (SettingsHelper.BaseUrl, vm.SettingsModel.Prod));
+        SettingsHelper.BaseUrl = Server.Value.Url;
+    }
+
+    [Fact]
+    public async Task Account_is_deleted_only_with_its_password()
+    {
+        var user = await SignedIn();
+        var vm = await OpenSettings();
+
+        var wrong = vm.DeleteAccountCommand.ExecuteAsync(null);
+        await Answer<PasswordPopup>("ConfirmButton", p => ((Entry)p.FindByName("PasswordEntry")).Text = "Secret-9");
+        await Answer<ConfirmPopup>("ConfirmButton");
+        Assert.Equal("The account could not be deleted. Please try again later.", Text(await Answer<AlertPopup>("CloseButton")));
+        await wrong;
+        Assert.NotNull(_store.FindUser(user.Email));
+
+        var right = vm.DeleteAccountCommand.ExecuteAsync(null);
+        await Answer<PasswordPopup>("ConfirmButton", p => ((Entry)p.FindByName("PasswordEntry")).Text = "Secret-1");
+        await Answer<ConfirmPopup>("ConfirmButton");
+        Assert.Equal("Your account has been deleted.", Text(await Answer<AlertPopup>("CloseButton")));
+        await right;
+        Assert.Null(_store.FindUser(user.Email));
+        Assert.False(Get<IUserViewModel>().SignedIn);
+    }
+
+    [Fact]
+    public async Task Background_sync_moves_a_subscribers_tracks_both_ways()
+    {
+        var user = await SignedIn(subscriber: true);
+        _store.AddEvent(user, new User { Email = "friend@dogs.test" }, EventType.FriendRequest);
+        var tracks = Get<TrackService>();
+        var local = await CompletedTrack(tracks, user, "Up " + user.Email);
+        var request = TrackHelper.Convert(await tracks.GetTrack(local));
+        request.Name = "Down " + user.Email;
+        var (remote, _) = await Get<TrackApiService>().Update(request); // as another phone of the user would
+
+        Microsoft.Maui.Controls.Application.Current.SendStart(); // App.OnStart starts the timers
+        Get<Services.BackgroundService>().TriggerMidFrequentlyWork();
+        var uploaded = await Eventually(async () => (await tracks.GetTrack(local)).WebTrackId);
+        var downloaded = await Eventually(async () => await tracks.GetTrackForWebId(remote.Id));
+        Microsoft.Maui.Controls.Application.Current.SendSleep();
+
+        Assert.Equal("Up " + user.Email, _store.Tracks.Single(t => t.Id == uploaded).Data.Name);
+        Assert.Equal("Down " + user.Email, downloaded.Name);
+        Assert.Equal(1, Get<IUserViewModel>().EventCount);
+        Assert.Single(user.Devices); // at sign-in and at start: one device token
+    }
+
+    [Fact]
+    public async Task Background_sync_asks_a_non_subscriber_to_subscribe_and_uploads_nothing()
+    {
+        var user = await SignedIn();
+        var local = await CompletedTrack(Get<TrackService>(), user, "Kept " + user.Email);
+
+        Microsoft.Maui.Controls.Application.Current.SendStart();
+        Assert.Equal("Your subscription has expired. Do you want to renew it?", Text(await Answer<ConfirmPopup>("CancelButton")));
+        Get<Services.BackgroundService>().TriggerMidFrequentlyWork();
+        await Task.Delay(300);
+        Microsoft.Maui.Controls.Application.Current.SendSleep();
+
+        Assert.Null((await Get<TrackService>().GetTrack(local)).WebTrackId);
+    }
+
+    private static async Task<long> CompletedTrack(TrackService tracks, User user, string name)
+    {
+        var track = await tracks.CreateNewTrack(user.Id);
+        var dog = await BrilaTix.ServiceProvider.GetService<DogService>().AddDog(null, "Rex", null, DateTime.UtcNow);
+        var points = Enumerable.Range(0, 3).Select(i => new TrackLocation
+            { Sequence = i, Latitude = 57.7 + i * 0.0002, Longitude = 11.97, Altitude = 10, Speed = 1, Bearing = 0, GpsAccuracy = 4, TimeStampUtc = DateTime.UtcNow.AddSeconds(i) }).ToList();
+        await tracks.AddLocationsToTrack(track.TrackId, 44, points);
+        await tracks.StopPersonTracking(track.TrackId);
+        await tracks.StartLaidTrack(track.TrackId);
+        points.ForEach(p => p.TrackType = TrackLocation.eTrackType.Dog);
+        await tracks.AddLocationsToTrack(track.TrackId, 44, points);
+        await tracks.CompleteLaidTrack(track.TrackId, name, dog.DogId!.Value, new(), null, null, null, null);
+        return track.TrackId;
+    }
+
+    private static async Task<T> Eventually<T>(Func<T> probe) where T : class => await Eventually(() => Task.FromResult(probe()));
+
+    private static async Task<T> Eventually<T>(Func<Task<T>> probe)
+    {
+        for (var i = 0; i < 200; i++)
+        {
+            if (await probe() is { } value)
+                return value;
+            await Task.Delay(25);
+        }
+        throw new TimeoutException("the app did not get there");
+    }
+}
