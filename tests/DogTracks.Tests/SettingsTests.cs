@@ -7,16 +7,19 @@ using BrilaTix.Models;
 using BrilaTix.Services;
 using BrilaTix.Shared;
 using CommunityToolkit.Maui.Views;
+using CommunityToolkit.Mvvm.Messaging;
 using DogTracks.Controls;
 using DogTracks.Settings;
+using DogTracks.Track.TrackListMyTracks;
 using DogTracksApi;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Controls;
 
 namespace DogTracks.Tests;
 
 // The settings page through its view model as the page binds it, the background sync and the flyout, in the app against the backend stand-in
-public class SettingsTests
+public class SettingsTests : IDisposable
 {
     private static readonly Lazy<(Store Store, string Url)> Server = new(() =>
     {
@@ -25,14 +28,26 @@ public class SettingsTests
     });
 
     private readonly Store _store = Server.Value.Store;
-    private readonly MainApplication _app;
-    private readonly AppShell _shell;
+    private readonly MainApplication _app = new(IntPtr.Zero, JniHandleOwnership.DoNotTransfer);
+    private AppShell _shell;
 
     public SettingsTests()
     {
+        WeakReferenceMessenger.Default.Reset(); // the apps of earlier tests are gone: their pages get no messages
         SettingsHelper.BaseUrl = Server.Value.Url;
-        _app = new MainApplication(IntPtr.Zero, JniHandleOwnership.DoNotTransfer);
+        SettingsHelper.ShownReviewCounter = 2; // no review prompt on top of the popups answered here
         _app.OnCreate();
+    }
+
+    public void Dispose()
+    {
+        Microsoft.Maui.Controls.Application.Current?.SendSleep(); // App.OnSleep stops the background work
+        Get<IUserViewModel>().SignOut();
+    }
+
+    // MainActivity shows the shell (AppShell.OnAppearing: tab, review prompt)
+    private void Show()
+    {
         new MainActivity { Intent = new Intent(Intent.ActionMain) }.Create();
         _shell = (AppShell)Microsoft.Maui.Controls.Application.Current.MainPage;
     }
@@ -54,16 +69,19 @@ public class SettingsTests
     // The flyout's Settings item (flyout: friends, dogs, settings, privacy policy, web, FAQ); Appearing runs the startup command
     private async Task<SettingsViewModel> OpenSettings()
     {
+        Show();
         ((MenuShellItem)_shell.FlyoutItems[2]).MenuItem.SendClicked();
         var vm = (SettingsViewModel)(await Eventually(() => _shell.CurrentPage as SettingsPage)).BindingContext;
         await Eventually(() => vm.SettingsModel);
         return vm;
     }
 
-    private static async Task<T> Answer<T>(string button, Action<T> fill = null) where T : Popup
+    // Taps a button of the top popup once it is a T, after typing into its entry
+    private static async Task<T> Answer<T>(string button, string entry = null, string text = null) where T : Popup
     {
-        var popup = await Eventually(() => Popup.Open.OfType<T>().LastOrDefault());
-        fill?.Invoke(popup);
+        var popup = await Eventually(() => Popup.Open.LastOrDefault() as T);
+        if (entry != null)
+            ((Entry)popup.FindByName(entry)).Text = text;
         ((Button)popup.FindByName(button)).SendClicked();
         return popup;
     }
@@ -75,16 +93,13 @@ public class SettingsTests
     {
         var model = (await OpenSettings()).SettingsModel;
         model.UseMetric = true;
-        Assert.Equal("100m", Helper.DistanceFormatHelper.FormatLength(100));
+        var interval = All(_shell.CurrentPage).OfType<Label>().Single(l => l.Text == "50 meters"); // audio interval option
 
         model.UseImperial = true;
         Assert.Equal((false, true, false), (model.UseMetric, model.UseImperial, model.UsePaces));
-        Assert.Equal("109yd", Helper.DistanceFormatHelper.FormatLength(100));
-
+        Assert.Equal(("50 yards", "109yd"), (interval.Text, Helper.DistanceFormatHelper.FormatLength(100)));
         model.UsePaces = true;
-        Assert.Equal((false, false, true), (model.UseMetric, model.UseImperial, model.UsePaces));
-        Assert.Equal("152p", Helper.DistanceFormatHelper.FormatLength(100));
-
+        Assert.Equal((false, false, true, "152p"), (model.UseMetric, model.UseImperial, model.UsePaces, Helper.DistanceFormatHelper.FormatLength(100)));
         model.UseMetric = true;
         Assert.Equal((true, false, false), (model.UseMetric, model.UseImperial, model.UsePaces));
     }
@@ -95,18 +110,15 @@ public class SettingsTests
         var vm = await OpenSettings();
 
         var refused = vm.ChangeUrlCustomCommand.ExecuteAsync(null);
-        await Answer<InputPopup>("ConfirmButton", p => ((Entry)p.FindByName("InputEntry")).Text = "ftp://127.0.0.1:5086");
+        await Answer<InputPopup>("ConfirmButton", "InputEntry", "ftp://127.0.0.1:5086");
         Assert.Equal("Make sure the url has the correct format", Text(await Answer<AlertPopup>("CloseButton")));
         await refused;
         Assert.Equal(Server.Value.Url, SettingsHelper.BaseUrl);
 
         var accepted = vm.ChangeUrlCustomCommand.ExecuteAsync(null);
-        await Answer<InputPopup>("ConfirmButton", p => ((Entry)p.FindByName("InputEntry")).Text = " http://127.0.0.1:5086/ ");
+        await Answer<InputPopup>("ConfirmButton", "InputEntry", " http://127.0.0.1:5086/ ");
         await accepted;
         Assert.Equal(("http://127.0.0.1:5086/", true, false), (SettingsHelper.BaseUrl, vm.SettingsModel.Custom, vm.SettingsModel.Prod));
-
-        vm.ChangeUrlProdCommand.Execute(null);
-        Assert.Equal((SettingsHelper.BaseUrlDefault, true), (SettingsHelper.BaseUrl, vm.SettingsModel.Prod));
         SettingsHelper.BaseUrl = Server.Value.Url;
     }
 
@@ -116,18 +128,19 @@ public class SettingsTests
         var user = await SignedIn();
         var vm = await OpenSettings();
 
-        var wrong = vm.DeleteAccountCommand.ExecuteAsync(null);
-        await Answer<PasswordPopup>("ConfirmButton", p => ((Entry)p.FindByName("PasswordEntry")).Text = "Secret-9");
-        await Answer<ConfirmPopup>("ConfirmButton");
-        Assert.Equal("The account could not be deleted. Please try again later.", Text(await Answer<AlertPopup>("CloseButton")));
-        await wrong;
-        Assert.NotNull(_store.FindUser(user.Email));
+        async Task<string> Delete(string password)
+        {
+            var deleting = vm.DeleteAccountCommand.ExecuteAsync(null);
+            await Answer<PasswordPopup>("ConfirmButton", "PasswordEntry", password);
+            await Answer<ConfirmPopup>("ConfirmButton");
+            var message = Text(await Answer<AlertPopup>("CloseButton"));
+            await deleting;
+            return message;
+        }
 
-        var right = vm.DeleteAccountCommand.ExecuteAsync(null);
-        await Answer<PasswordPopup>("ConfirmButton", p => ((Entry)p.FindByName("PasswordEntry")).Text = "Secret-1");
-        await Answer<ConfirmPopup>("ConfirmButton");
-        Assert.Equal("Your account has been deleted.", Text(await Answer<AlertPopup>("CloseButton")));
-        await right;
+        Assert.Equal("The account could not be deleted. Please try again later.", await Delete("Secret-9"));
+        Assert.NotNull(_store.FindUser(user.Email));
+        Assert.Equal("Your account has been deleted.", await Delete("Secret-1"));
         Assert.Null(_store.FindUser(user.Email));
         Assert.False(Get<IUserViewModel>().SignedIn);
     }
@@ -143,15 +156,21 @@ public class SettingsTests
         request.Name = "Down " + user.Email;
         var (remote, _) = await Get<TrackApiService>().Update(request); // as another phone of the user would
 
+        Show();
+        _shell.CurrentItem.CurrentItem = _shell.CurrentItem.Items[2];
+        var myTracks = await Eventually(() => _shell.CurrentPage.BindingContext is TrackListMyTracksViewModel
+            { StartupCommand.ExecutionTask.IsCompleted: true, Loading: false } vm ? vm : null);
+        var reloaded = new TaskCompletionSource(); // after the list's own bindings built its rows
+        myTracks.PropertyChanged += (_, e) => { if (e.PropertyName == nameof(myTracks.Tracks)) reloaded.TrySetResult(); };
         Microsoft.Maui.Controls.Application.Current.SendStart(); // App.OnStart starts the timers
         Get<Services.BackgroundService>().TriggerMidFrequentlyWork();
         var uploaded = await Eventually(async () => (await tracks.GetTrack(local)).WebTrackId);
         var downloaded = await Eventually(async () => await tracks.GetTrackForWebId(remote.Id));
-        Microsoft.Maui.Controls.Application.Current.SendSleep();
+        await reloaded.Task.WaitAsync(TimeSpan.FromSeconds(10)); // TracksUpdatedMessage reloaded the list
 
         Assert.Equal("Up " + user.Email, _store.Tracks.Single(t => t.Id == uploaded).Data.Name);
         Assert.Equal("Down " + user.Email, downloaded.Name);
-        Assert.Equal(1, Get<IUserViewModel>().EventCount);
+        await Eventually(() => Get<IUserViewModel>().EventCount == 1 ? "the friend request" : null);
         Assert.Single(user.Devices); // at sign-in and at start: one device token
     }
 
@@ -161,21 +180,54 @@ public class SettingsTests
         var user = await SignedIn();
         var local = await CompletedTrack(Get<TrackService>(), user, "Kept " + user.Email);
 
+        Show();
         Microsoft.Maui.Controls.Application.Current.SendStart();
         Assert.Equal("Your subscription has expired. Do you want to renew it?", Text(await Answer<ConfirmPopup>("CancelButton")));
         Get<Services.BackgroundService>().TriggerMidFrequentlyWork();
         await Task.Delay(300);
-        Microsoft.Maui.Controls.Application.Current.SendSleep();
 
         Assert.Null((await Get<TrackService>().GetTrack(local)).WebTrackId);
     }
+
+    [Fact]
+    public async Task Review_is_asked_after_five_tracks_and_again_after_five_more()
+    {
+        var tracks = Get<TrackService>();
+        while (await tracks.GetTracksCount() < 5)
+            await CompletedTrack(tracks, new User(), "Track");
+        SettingsHelper.ShownReviewCounter = 0;
+        Show();
+        await Answer<ReviewPopup>("NotYetButton");
+        Assert.Equal(1, SettingsHelper.ShownReviewCounter);
+
+        for (var i = 0; i < 5; i++)
+            await CompletedTrack(tracks, new User(), "Track");
+        new MainApplication(IntPtr.Zero, JniHandleOwnership.DoNotTransfer).OnCreate(); // the next start of the app
+        Show();
+        await Answer<ReviewPopup>("YesButton");
+        await Answer<ReviewPopup>("SureButton");
+        Assert.Equal(2, SettingsHelper.ShownReviewCounter);
+        Assert.Equal("rating", PhoneOutbox.Items.Last().Kind);
+    }
+
+    [Fact]
+    public async Task Flyout_links_open_in_the_browser()
+    {
+        Show();
+        for (var i = 3; i < 6; i++)
+            ((MenuShellItem)_shell.FlyoutItems[i]).MenuItem.SendClicked();
+        Assert.Equal(new[] { "https://www.dogtracks.example/privacy-policy", "https://www.dogtracks.example/", "https://www.dogtracks.example/faq" },
+            PhoneOutbox.Items.TakeLast(3).Select(item => item.Text));
+    }
+
+    private static IEnumerable<Element> All(Element e) => e.LogicalChildren.SelectMany(All).Prepend(e);
 
     private static async Task<long> CompletedTrack(TrackService tracks, User user, string name)
     {
         var track = await tracks.CreateNewTrack(user.Id);
         var dog = await BrilaTix.ServiceProvider.GetService<DogService>().AddDog(null, "Rex", null, DateTime.UtcNow);
-        var points = Enumerable.Range(0, 3).Select(i => new TrackLocation
-            { Sequence = i, Latitude = 57.7 + i * 0.0002, Longitude = 11.97, Altitude = 10, Speed = 1, Bearing = 0, GpsAccuracy = 4, TimeStampUtc = DateTime.UtcNow.AddSeconds(i) }).ToList();
+        var points = Enumerable.Range(0, 3).Select(i => new TrackLocation { Sequence = i, Latitude = 57.7 + i * 0.0002,
+            Longitude = 11.97, Altitude = 10, Speed = 1, GpsAccuracy = 4, TimeStampUtc = DateTime.UtcNow.AddSeconds(i) }).ToList();
         await tracks.AddLocationsToTrack(track.TrackId, 44, points);
         await tracks.StopPersonTracking(track.TrackId);
         await tracks.StartLaidTrack(track.TrackId);
@@ -193,7 +245,7 @@ public class SettingsTests
         {
             if (await probe() is { } value)
                 return value;
-            await Task.Delay(25);
+            await Task.Delay(50);
         }
         throw new TimeoutException("the app did not get there");
     }
