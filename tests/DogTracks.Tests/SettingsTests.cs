@@ -29,6 +29,7 @@ public class SettingsTests : IDisposable
 
     private readonly Store _store = Server.Value.Store;
     private readonly MainApplication _app = new(IntPtr.Zero, JniHandleOwnership.DoNotTransfer);
+    private readonly List<Popup> _earlier = Popup.Open.ToList(); // left on the screen by earlier tests' apps
     private AppShell _shell;
 
     public SettingsTests()
@@ -76,10 +77,10 @@ public class SettingsTests : IDisposable
         return vm;
     }
 
-    // Taps a button of the top popup once it is a T, after typing into its entry
-    private static async Task<T> Answer<T>(string button, string entry = null, string text = null) where T : Popup
+    // Taps a button of this app's top popup once it is a T, after typing into its entry
+    private async Task<T> Answer<T>(string button, string entry = null, string text = null) where T : Popup
     {
-        var popup = await Eventually(() => Popup.Open.LastOrDefault() as T);
+        var popup = await Eventually(() => Popup.Open.LastOrDefault(p => !_earlier.Contains(p)) as T);
         if (entry != null)
             ((Entry)popup.FindByName(entry)).Text = text;
         ((Button)popup.FindByName(button)).SendClicked();
