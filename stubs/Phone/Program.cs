@@ -119,9 +119,12 @@ public static class Program
                 break;
             case "type":
                 var (name, text) = (arg.Split(' ', 2)[0], arg.Contains(' ') ? arg[(arg.IndexOf(' ') + 1)..] : "");
-                switch (Find(name, Scope(), e => e is InputView or Picker))
+                switch (Find(name, Scope(), e => e is InputView or Picker || Beside(e, c => c is Slider) != null))
                 {
                     case InputView input: input.Text = text; break;
+                    case Label caption when Beside(caption, c => c is Slider) is Slider slider: // a slider by its caption: type CAPTION VALUE
+                        slider.Value = double.Parse(text, CultureInfo.InvariantCulture);
+                        break;
                     case Picker picker:
                         var items = picker.Items.ToList();
                         var exact = items.FindIndex(t => t.Equals(text, StringComparison.OrdinalIgnoreCase));
@@ -230,12 +233,11 @@ public static class Program
     }
 
     /// <summary>A finger on the element: the nearest thing under it that reacts (button, gesture, list row, menu entry, pin);
-    /// for a label that does not react, the control beside it in its grid row (a check box's caption).</summary>
+    /// for a label that does not react, the control beside it in its grid row (a check box's caption, also inside a view like PremiumCheckbox).</summary>
     static void Activate(Element target)
     {
-        if (!Reacts(target) && target is Label && target.Parent is Grid grid
-            && grid.LogicalChildren.FirstOrDefault(c => c != target && Grid.GetRow(c) == Grid.GetRow(target) && Reacts(c)) is { } beside)
-            target = beside;
+        if (!Reacts(target) && Beside(target, c => Visible(c).Any(Reacts)) is { } beside)
+            target = Visible(beside).First(Reacts);
         for (var e = target; e != null && e is not Page; e = e.Parent)
         {
             switch (e)
@@ -264,6 +266,10 @@ public static class Program
         }
         Console.WriteLine($"[phone] '{TextOf(target) ?? target.StyleId}' does not react to a tap");
     }
+
+    /// <summary>For a label, the control beside it in its grid row that MATCH accepts.</summary>
+    static Element Beside(Element label, Func<Element, bool> match) => label is Label && label.Parent is Grid grid
+        ? grid.LogicalChildren.FirstOrDefault(c => c != label && Grid.GetRow(c) == Grid.GetRow(label) && match(c)) : null;
 
     static bool Reacts(Element e) => e is Button or ImageButton or CheckBox or Pin or MenuItem
         || e is View v && v.GestureRecognizers.OfType<TapGestureRecognizer>().Any();
@@ -337,9 +343,10 @@ public static class Program
             Entry { IsPassword: true } => "\"****\"",
             InputView i => Quote(i.Text),
             CheckBox cb => cb.IsChecked ? "[x]" : "[ ]",
+            Slider s => $"{s.Value} ({s.Minimum}..{s.Maximum})",
             Picker p => $"{Quote(p.Title)}: {(p.SelectedIndex >= 0 ? p.Items[p.SelectedIndex] : "-")}",
             ActivityIndicator a => a.IsRunning ? "(running)" : null,
-            Map m => $"{m.Pins.Count} pins{(Quote(string.Join(", ", m.Pins.Select(p => p.Label).Where(l => !string.IsNullOrEmpty(l)))) is { } pins ? " " + pins : "")}, lines of {string.Join("/", m.MapElements.OfType<Polyline>().Select(l => l.Count))} points",
+            Map m => $"{m.MapType}, {m.Pins.Count} pins{(Quote(string.Join(", ", m.Pins.Select(p => p.Label).Where(l => !string.IsNullOrEmpty(l)))) is { } pins ? " " + pins : "")}, lines of {string.Join("/", m.MapElements.OfType<Polyline>().Select(l => l.Count))} points",
             ItemsHost h => h.ItemViews.Count == 0 ? "(empty)" : $"{h.ItemViews.Count} rows",
             _ when name != "" || v.GetType().Assembly != typeof(View).Assembly => "",
             _ => null,

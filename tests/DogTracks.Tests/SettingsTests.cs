@@ -15,6 +15,7 @@ using DogTracksApi;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Controls;
+using Microsoft.Maui.Maps;
 
 namespace DogTracks.Tests;
 
@@ -90,7 +91,7 @@ public class SettingsTests : IDisposable
     private static string Text(Popup popup) => ((Label)popup.FindByName("TextLabel")).Text;
 
     [Fact]
-    public async Task Units_are_one_of_metric_imperial_paces_and_lengths_follow_them()
+    public async Task Lengths_follow_the_one_unit_chosen_and_maps_the_map_type()
     {
         var model = (await OpenSettings()).SettingsModel;
         model.UseMetric = true;
@@ -103,6 +104,11 @@ public class SettingsTests : IDisposable
         Assert.Equal((false, false, true, "152p"), (model.UseMetric, model.UseImperial, model.UsePaces, Helper.DistanceFormatHelper.FormatLength(100)));
         model.UseMetric = true;
         Assert.Equal((true, false, false), (model.UseMetric, model.UseImperial, model.UsePaces));
+
+        var map = new CustomMap();
+        model.UseSatelliteMap = true; // MapTypeChangedMessage
+        Assert.Equal((MapType.Satellite, false), (map.MapType, model.UseStandardMap));
+        model.UseStandardMap = true;
     }
 
     [Fact]

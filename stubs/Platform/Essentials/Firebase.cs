@@ -1,4 +1,4 @@
-// Stand-in for Plugin.Firebase (cloud messaging) and Firebase.Analytics: a device token for this phone, analytics events kept and printed.
+// Stand-in for Plugin.Firebase (cloud messaging) and Firebase.Analytics: a device token for this installation, analytics events kept and printed.
 using Android.Content;
 using Android.OS;
 
@@ -11,9 +11,17 @@ namespace Plugin.Firebase.CloudMessaging
 
     public partial class FirebaseCloudMessagingImplementation : IFirebaseCloudMessaging
     {
-        private readonly string _token = "fcm-" + Guid.NewGuid().ToString("N");
-
-        public Task<string> GetTokenAsync() => Task.FromResult(_token);
+        /// <summary>The token belongs to the app's installation: made once, kept in the phone's data folder.</summary>
+        public Task<string> GetTokenAsync()
+        {
+            var file = Path.Combine(Microsoft.Maui.Storage.FileSystem.AppDataDirectory, "fcm-token");
+            lock (this)
+            {
+                if (!File.Exists(file))
+                    File.WriteAllText(file, "fcm-" + Guid.NewGuid().ToString("N"));
+                return Task.FromResult(File.ReadAllText(file));
+            }
+        }
     }
 
     public static partial class CrossFirebaseCloudMessaging
