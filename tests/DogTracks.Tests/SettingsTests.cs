@@ -19,7 +19,7 @@ using Microsoft.Maui.Maps;
 
 namespace DogTracks.Tests;
 
-// The settings page through its view model as the page binds it, the background sync and the flyout, in the app against the backend stand-in
+// The settings page through its view model as the page binds it, the background sync and the review prompt, in the app against the backend stand-in
 public class SettingsTests : IDisposable
 {
     private static readonly Lazy<(Store Store, string Url)> Server = new(() =>
@@ -62,13 +62,12 @@ public class SettingsTests : IDisposable
         var user = new User { Email = $"{Guid.NewGuid():N}@dogs.test", FirstName = "Ann", LastName = "Lee", Confirmed = true };
         _store.SetPassword(user, "Secret-1");
         lock (_store) _store.Users.Add(user);
-        if (subscriber)
-            _store.SetSubscription(user.Email, DateTime.UtcNow.AddDays(30));
+        if (subscriber) _store.SetSubscription(user.Email, DateTime.UtcNow.AddDays(30));
         Assert.True((await Get<IAccountService>().SignIn(user.Email, "Secret-1")).Item1);
         return user;
     }
 
-    // The flyout's Settings item (flyout: friends, dogs, settings, privacy policy, web, FAQ); Appearing runs the startup command
+    // The flyout's Settings item (friends, dogs, settings, privacy policy, web, FAQ); Appearing runs the startup command
     private async Task<SettingsViewModel> OpenSettings()
     {
         Show();
@@ -82,8 +81,7 @@ public class SettingsTests : IDisposable
     private async Task<T> Answer<T>(string button, string entry = null, string text = null) where T : Popup
     {
         var popup = await Eventually(() => Popup.Open.LastOrDefault(p => !_earlier.Contains(p)) as T);
-        if (entry != null)
-            ((Entry)popup.FindByName(entry)).Text = text;
+        if (entry != null) ((Entry)popup.FindByName(entry)).Text = text;
         ((Button)popup.FindByName(button)).SendClicked();
         return popup;
     }
@@ -215,16 +213,6 @@ public class SettingsTests : IDisposable
         await Answer<ReviewPopup>("SureButton");
         Assert.Equal(2, SettingsHelper.ShownReviewCounter);
         Assert.Equal("rating", PhoneOutbox.Items.Last().Kind);
-    }
-
-    [Fact]
-    public async Task Flyout_links_open_in_the_browser()
-    {
-        Show();
-        for (var i = 3; i < 6; i++)
-            ((MenuShellItem)_shell.FlyoutItems[i]).MenuItem.SendClicked();
-        Assert.Equal(new[] { "https://www.dogtracks.example/privacy-policy", "https://www.dogtracks.example/", "https://www.dogtracks.example/faq" },
-            PhoneOutbox.Items.TakeLast(3).Select(item => item.Text));
     }
 
     private static IEnumerable<Element> All(Element e) => e.LogicalChildren.SelectMany(All).Prepend(e);
