@@ -39,6 +39,9 @@ public static class CoreSetup
             .AddSingleton<TrackService>()
             .BuildServiceProvider();
         _ = new CoreTestApp(services); // DbServiceBase reaches the container through MauiApplication.Current
+        // the app's first DB service is the track one (BackgroundService -> TrackService): a first DogDbService would wait
+        // on its own creation in DbServiceBase.ConvertDogImages
+        services.GetRequiredService<ITrackDbService>();
         return services;
     });
 
