@@ -20,7 +20,7 @@ using Microsoft.Maui.Maps;
 namespace DogTracks.Tests;
 
 // The settings page through its view model as the page binds it, the background sync and the review prompt, in the app against the backend stand-in
-public class SettingsTests : IDisposable
+public class SettingsTests : IAsyncLifetime
 {
     private static readonly Lazy<(Store Store, string Url)> Server = new(() =>
     {
@@ -31,6 +31,7 @@ public class SettingsTests : IDisposable
     private readonly Store _store = Server.Value.Store;
     private readonly MainApplication _app = new(IntPtr.Zero, JniHandleOwnership.DoNotTransfer);
     private readonly List<Popup> _earlier = Popup.Open.ToList(); // left on the screen by earlier tests' apps
+    private readonly List<long> _made = new(); // tracks made here, deleted at the end (the tests share the phone's database)
     private AppShell _shell;
 
     public SettingsTests()
@@ -41,10 +42,14 @@ public class SettingsTests : IDisposable
         _app.OnCreate();
     }
 
-    public void Dispose()
+    public Task InitializeAsync() => Task.CompletedTask;
+
+    public async Task DisposeAsync()
     {
         Microsoft.Maui.Controls.Application.Current?.SendSleep(); // App.OnSleep stops the background work
         Get<IUserViewModel>().SignOut();
+        foreach (var id in _made)
+            await Get<TrackService>().DeleteTrack(id);
     }
 
     // MainActivity shows the shell (AppShell.OnAppearing: tab, review prompt)
@@ -171,6 +176,7 @@ public class SettingsTests : IDisposable
         Get<Services.BackgroundService>().TriggerMidFrequentlyWork();
         var uploaded = await Eventually(async () => (await tracks.GetTrack(local)).WebTrackId);
         var downloaded = await Eventually(async () => await tracks.GetTrackForWebId(remote.Id));
+        _made.Add(downloaded.TrackId);
         await reloaded.Task.WaitAsync(TimeSpan.FromSeconds(10)); // TracksUpdatedMessage reloaded the list
 
         Assert.Equal("Up " + user.Email, _store.Tracks.Single(t => t.Id == uploaded).Data.Name);
@@ -217,10 +223,11 @@ public class SettingsTests : IDisposable
 
     private static IEnumerable<Element> All(Element e) => e.LogicalChildren.SelectMany(All).Prepend(e);
 
-    private static async Task<long> CompletedTrack(TrackService tracks, User user, string name)
+    private async Task<long> CompletedTrack(TrackService tracks, User user, string name)
     {
         var track = await tracks.CreateNewTrack(user.Id);
-        var dog = await BrilaTix.ServiceProvider.GetService<DogService>().AddDog(null, "Rex", null, DateTime.UtcNow);
+        _made.Add(track.TrackId);
+        var dog = await Get<DogService>().GetOrCreateDog("Rex");
         var points = Enumerable.Range(0, 3).Select(i => new TrackLocation { Sequence = i, Latitude = 57.7 + i * 0.0002,
             Longitude = 11.97, Altitude = 10, Speed = 1, GpsAccuracy = 4, TimeStampUtc = DateTime.UtcNow.AddSeconds(i) }).ToList();
         await tracks.AddLocationsToTrack(track.TrackId, 44, points);
