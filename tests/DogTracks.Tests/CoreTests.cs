@@ -74,6 +74,8 @@ public class CoreTests
         var dog = await dogs.AddDog(null, "Rex", null, null);
         dog = await CoreSetup.Get<IDogDbService>().UpdateDog(dog.DogId!.Value, null, "Rexy", null, null);
         Assert.Equal("Rexy", (await dogs.GetDog((int)dog.DogId)).Name);
+        // the tests share one phone DB, where a hard-deleted dog's id may be given again: count from here
+        var before = await dogs.GetDogStatistics((int)dog.DogId);
 
         // the dog runs a laid track and finds its article
         var track = await LayTrack("Field");
@@ -85,8 +87,9 @@ public class CoreTests
         await _tracks.CompleteLaidTrack(track.TrackId, "Field", dog.DogId.Value, flags, "wet", eWeather.Rain, eWind.Calm, eWindDirection.SW);
 
         var stats = await dogs.GetDogStatistics((int)dog.DogId);
-        Assert.Equal((1, 58, 1, 1), (stats.NofTracks, stats.TotalLength, stats.TotalFlags, stats.FoundFlags));
-        Assert.InRange(stats.TotalTime, 89, 91);
+        Assert.Equal((1, 58, 1, 1), (stats.NofTracks - before.NofTracks, stats.TotalLength - before.TotalLength,
+            stats.TotalFlags - before.TotalFlags, stats.FoundFlags - before.FoundFlags));
+        Assert.InRange(stats.TotalTime - before.TotalTime, 89, 91);
         var completed = await _tracks.GetTrack(track.TrackId);
         Assert.Equal((eTrackState.Completed, eWeather.Rain, eWindDirection.SW), (completed.State, completed.Weather, completed.WindDirection));
 
