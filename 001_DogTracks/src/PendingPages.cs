@@ -3,6 +3,4 @@
 namespace DogTracks.Dog { public partial class DogListPage : ContentPage { } }                                  // issue 6
 namespace DogTracks.Track.LaidTrack { public partial class LaidTrackPage : ContentPage { } }                    // issue 8
 namespace DogTracks.Track.LaidTrackSummary { public partial class LaidTrackSummaryPage : ContentPage { } }      // issue 8
-namespace DogTracks.Track.CompletedTrack { public partial class CompletedTrackPage : ContentPage { } }          // issue 9
-namespace DogTracks.Track.CompletedTrack { public partial class TrimTrackPage : ContentPage { } }               // issue 9
 namespace DogTracks.Account { public partial class EditProfilePage : ContentPage { } }                         // issue 5

@@ -175,7 +175,7 @@ public partial class SocialControl
 
         if (string.IsNullOrWhiteSpace(EditCommentText))
         {
-            var confirm = await _messageService.ConfirmAsync(_localizer.GetString("SocialControl_ConfirmDeleteComment").ToString());
+            var confirm = await _messageService.ConfirmAsync(_localizer.GetString("Core_DeleteButton"), _localizer.GetString("SocialControl_ConfirmDeleteComment").ToString());
             if (!confirm)
             {
                 return;

@@ -125,6 +125,7 @@ public static class MauiProgram
         builder.Services.AddTransient<LaidTrackViewModel>();
         builder.Services.AddTransient<LaidTrackSummaryPage>();
         builder.Services.AddTransient<CompletedTrackPage>();
+        builder.Services.AddTransient<CompletedTrackViewModel>();
         builder.Services.AddTransient<TrimTrackPage>();
         builder.Services.AddTransient<TrimTrackViewModel>();
         builder.Services.AddTransient<DogListPage>();

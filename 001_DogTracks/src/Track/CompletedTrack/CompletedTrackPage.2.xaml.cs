@@ -1,7 +1,5 @@
 namespace DogTracks.Track.CompletedTrack;
 
-[XamlCompilation(XamlCompilationOptions.Compile)]
-
 public partial class CompletedTrackPage : ContentPage
 {
     private static DataTemplate CreateArticleLocationTemplate()

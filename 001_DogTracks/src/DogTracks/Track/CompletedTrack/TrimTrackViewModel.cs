@@ -21,7 +21,7 @@ using System.Threading.Tasks;
 
 namespace DogTracks.Track.CompletedTrack;
 
-[QueryProperty("CompletedTrackModel", "CompletedTrackModel")]
+[QueryProperty(nameof(WebTrackId), "webTrackId")]
 public partial class TrimTrackViewModel : BasePageViewModel, IQueryAttributable
 {
     [ObservableProperty]

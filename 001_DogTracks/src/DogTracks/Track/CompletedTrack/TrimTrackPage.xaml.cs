@@ -1,0 +1,11 @@
+namespace DogTracks.Track.CompletedTrack;
+
+public partial class TrimTrackPage : ContentPage
+{
+    public TrimTrackPage(TrimTrackViewModel trimTrackViewModel)
+    {
+        InitializeComponent();
+
+        BindingContext = trimTrackViewModel;
+    }
+}
