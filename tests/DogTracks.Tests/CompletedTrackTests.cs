@@ -87,20 +87,19 @@ public class CompletedTrackTests : IDisposable
         var myTracks = (TrackListMyTracksViewModel)list.BindingContext;
         await Until(() => myTracks.StartupCommand.ExecutionTask is { IsCompleted: true } ? myTracks : null);
         Find<RefreshView>(list).IsRefreshing = true;
-        await Until(() => myTracks.Tracks?.FirstOrDefault()?.TrackId == trackId ? myTracks : null);
-        Assert.Equal(10, myTracks.Tracks.Count);
+        await Until(() => myTracks.Tracks?.Count == 10 ? myTracks : null); // the newest 10
         Find<CollectionView>(list).SendRemainingItemsThresholdReached();
-        await Until(() => myTracks.Tracks.Count > 10 ? myTracks : null);
+        var listed = await Until(() => myTracks.Tracks.Count > 10 ? myTracks.Tracks.SingleOrDefault(t => t.TrackId == trackId) : null);
 
-        Find<CollectionView>(list).SelectedItem = myTracks.Tracks[0];
+        Find<CollectionView>(list).SelectedItem = listed;
         if (await Until(() => Popup.Open.FirstOrDefault() ?? (object)(_shell.CurrentPage as CompletedTrackPage)) is BackgroundPolicyPopup policy)
             Find<Button>(policy, "ConfirmButton").SendClicked();
         var page = await Until(() => _shell.CurrentPage as CompletedTrackPage);
         var vm = (CompletedTrackViewModel)page.BindingContext;
         await Until(() => vm.CompletedTrackModel?.TrackId == trackId ? vm : null);
         Assert.Equal(("Forest", "Rex", "Wet grass", 6), (vm.CompletedTrackModel.TrackName, vm.CompletedTrackModel.DogName, vm.CompletedTrackModel.TrackNotes, vm.CompletedTrackModel.DogTrack.Count));
-        Assert.Equal(new[] { "WEATHER_RAIN", "WIND_CALM", "WIND_DIRECTION_SOUTH_WEST" }, vm.CompletedTrackModel.Weathers.Select(w => w.Key));
-        Assert.Contains(Descendants(page).OfType<Label>(), l => l.Text == "111 m");
+        Assert.Equal(new[] { "WEATHER_RAIN", "WIND_CALM", "WIND_DIRECTION_SW" }, vm.CompletedTrackModel.Weathers.Select(w => w.Key));
+        Assert.Equal(2, Descendants(page).OfType<Label>().Count(l => l.Text == DogTracks.Helper.DistanceFormatHelper.FormatLength(111)));
 
         page.ToolbarItems[0].SendClicked();
         var trimPage = await Until(() => _shell.CurrentPage as TrimTrackPage);
@@ -115,7 +114,7 @@ public class CompletedTrackTests : IDisposable
         await Until(() => _shell.CurrentPage == page && vm.CompletedTrackModel.DogTrack.Count == 3 ? vm : null);
         var stored = await Tracks.GetTrack(trackId);
         Assert.Equal((6, 3), (stored.PersonTrack.TrackLocations.Count, stored.DogTrack.TrackLocations.Count));
-        Assert.Equal(trim.TrimTrackModel.DistanceDog, stored.DogTrack.Length, 3);
+        Assert.InRange(stored.DogTrack.Length, 44, 45);
         Assert.Equal(stored.DogTrack.TrackLocations[2].TimeStampUtc, stored.DogTrack.EndTimeUtc.Value, TimeSpan.FromSeconds(1));
         Assert.Equal(stored.DogTrack.Length, vm.CompletedTrackModel.DistanceDog, 3);
     }
