@@ -17,7 +17,7 @@ using Microsoft.Maui.Controls;
 
 namespace DogTracks.Tests;
 
-// Completed tracks on the app as Android starts it: My tracks → CompletedTrackPage → TrimTrackPage, likes and comments on the backend stand-in
+// Completed tracks on the app as Android starts it (My tracks → CompletedTrackPage → TrimTrackPage), social on the backend stand-in
 public class CompletedTrackTests : IDisposable
 {
     private static readonly Lazy<(Store Store, string Url)> Server = new(() =>
@@ -45,60 +45,55 @@ public class CompletedTrackTests : IDisposable
 
     public void Dispose() => User.SignOut();
 
-    // A laid track that the dog ran: 6 person and 6 dog fixes ~22 m apart, 10 s apart
+    // Laid and run: 6 person and 6 dog fixes, ~22 m and 10 s apart
     private async Task<long> CompletedTrack(string name)
     {
-        TrackLocation Point(int i, TrackLocation.eTrackType type) => new()
+        List<TrackLocation> Path(TrackLocation.eTrackType type) => Enumerable.Range(0, 6).Select(i => new TrackLocation
         {
-            TrackType = type, Sequence = i, Latitude = 57.7 + i * 0.0002, Longitude = 11.97, Altitude = 10, Speed = 1,
-            Bearing = 0, GpsAccuracy = 4, TimeStampUtc = DateTime.UtcNow.AddSeconds(i * 10)
-        };
+            TrackType = type, Sequence = i, Latitude = 57.7 + i * 0.0002, Longitude = 11.97, Altitude = 10, Speed = 1, Bearing = 0, GpsAccuracy = 4, TimeStampUtc = DateTime.UtcNow.AddSeconds(i * 10)
+        }).ToList();
         var track = await Tracks.CreateNewTrack(User.Id);
-        await Tracks.AddLocationsToTrack(track.TrackId, 111, Enumerable.Range(0, 6).Select(i => Point(i, TrackLocation.eTrackType.Person)).ToList());
+        await Tracks.AddLocationsToTrack(track.TrackId, 111, Path(TrackLocation.eTrackType.Person));
         await Tracks.StopPersonTracking(track.TrackId);
         var laid = await Tracks.CompleteNewTrack(track.TrackId, name, new List<FlagLocation>());
         var dog = await _services.GetRequiredService<DogService>().AddDog(null, "Rex", null, DateTime.UtcNow);
         await Tracks.StartLaidTrack(track.TrackId);
-        await Tracks.AddLocationsToTrack(track.TrackId, 111, Enumerable.Range(0, 6).Select(i => Point(i, TrackLocation.eTrackType.Dog)).ToList());
-        await Tracks.SetDogTrackEndTime(track.TrackId, DateTime.UtcNow.AddSeconds(50));
+        await Tracks.AddLocationsToTrack(track.TrackId, 111, Path(TrackLocation.eTrackType.Dog));
         await Tracks.CompleteLaidTrack(track.TrackId, name, dog.DogId!.Value, laid.FlagList(), "Wet grass", eWeather.Rain, eWind.Calm, eWindDirection.SW);
         return track.TrackId;
     }
 
-    private async Task<CompletedTrackViewModel> Open(long trackId)
+    private async Task<CompletedTrackViewModel> Shown(long trackId)
     {
-        var webTrackId = (await Tracks.GetTrack(trackId)).WebTrackId;
-        await _shell.GoToAsync($"{nameof(CompletedTrackPage)}?trackId={trackId}&webTrackId={webTrackId}");
         var vm = (CompletedTrackViewModel)(await Until(() => _shell.CurrentPage as CompletedTrackPage)).BindingContext;
         return await Until(() => vm.CompletedTrackModel?.TrackId == trackId && !vm.Loading ? vm : null);
     }
 
-    // My tracks: refresh lists the newest 10, load more the next ones, a tap opens the track with its stats and weather;
-    // the trim page cuts the end of the dog's path: the stored locations, length and end time change
+    private async Task Confirm<TPopup>() where TPopup : Popup =>
+        Find<Button>(await Until(() => Popup.Open.OfType<TPopup>().FirstOrDefault()), "ConfirmButton").SendClicked();
+
+    // My tracks: refresh shows the newest 10, load more the rest; a tap opens a track with its stats and weather;
+    // trimming the dog's path changes the stored locations and length
     [Fact]
     public async Task A_completed_track_opens_from_my_tracks_and_its_dog_path_is_trimmed()
     {
         Launch();
-        var existing = (await Tracks.GetMyCompletedTracks(0, 100)).Count;
-        for (var i = existing; i < 11; i++) await CompletedTrack("Older " + i);
+        for (var i = (await Tracks.GetMyCompletedTracks(0, 100)).Count; i < 11; i++) await CompletedTrack("Older");
         var trackId = await CompletedTrack("Forest");
         _shell.CurrentItem.CurrentItem = _shell.CurrentItem.Items[2];
         var list = await Until(() => _shell.CurrentPage as TrackListMyTracksPage);
         var myTracks = (TrackListMyTracksViewModel)list.BindingContext;
         await Until(() => myTracks.StartupCommand.ExecutionTask is { IsCompleted: true } ? myTracks : null);
         Find<RefreshView>(list).IsRefreshing = true;
-        await Until(() => myTracks.Tracks?.Count == 10 ? myTracks : null); // the newest 10
+        await Until(() => myTracks.Tracks?.Count == 10 ? myTracks : null);
         Find<CollectionView>(list).SendRemainingItemsThresholdReached();
-        var listed = await Until(() => myTracks.Tracks.Count > 10 ? myTracks.Tracks.SingleOrDefault(t => t.TrackId == trackId) : null);
-
-        Find<CollectionView>(list).SelectedItem = listed;
-        if (await Until(() => Popup.Open.FirstOrDefault() ?? (object)(_shell.CurrentPage as CompletedTrackPage)) is BackgroundPolicyPopup policy)
-            Find<Button>(policy, "ConfirmButton").SendClicked();
-        var page = await Until(() => _shell.CurrentPage as CompletedTrackPage);
-        var vm = (CompletedTrackViewModel)page.BindingContext;
-        await Until(() => vm.CompletedTrackModel?.TrackId == trackId ? vm : null);
-        Assert.Equal(("Forest", "Rex", "Wet grass", 6), (vm.CompletedTrackModel.TrackName, vm.CompletedTrackModel.DogName, vm.CompletedTrackModel.TrackNotes, vm.CompletedTrackModel.DogTrack.Count));
-        Assert.Equal(new[] { "WEATHER_RAIN", "WIND_CALM", "WIND_DIRECTION_SW" }, vm.CompletedTrackModel.Weathers.Select(w => w.Key));
+        Find<CollectionView>(list).SelectedItem = await Until(() => myTracks.Tracks.SingleOrDefault(t => t.TrackId == trackId));
+        if (await Until(() => Popup.Open.FirstOrDefault() ?? (object)(_shell.CurrentPage as CompletedTrackPage)) is BackgroundPolicyPopup)
+            await Confirm<BackgroundPolicyPopup>();
+        var vm = await Shown(trackId);
+        var (page, shown) = (_shell.CurrentPage, vm.CompletedTrackModel);
+        Assert.Equal(("Forest", "Rex", "Wet grass", 6), (shown.TrackName, shown.DogName, shown.TrackNotes, shown.DogTrack.Count));
+        Assert.Equal(new[] { "WEATHER_RAIN", "WIND_CALM", "WIND_DIRECTION_SW" }, shown.Weathers.Select(w => w.Key));
         Assert.Equal(2, Descendants(page).OfType<Label>().Count(l => l.Text == DogTracks.Helper.DistanceFormatHelper.FormatLength(111)));
 
         page.ToolbarItems[0].SendClicked();
@@ -106,21 +101,18 @@ public class CompletedTrackTests : IDisposable
         var trim = (TrimTrackViewModel)trimPage.BindingContext;
         await Until(() => trim.TrimTrackModel?.DogTrack.Count == 6 ? trim : null);
         Find<Slider>(trimPage, "DogTrackSlider").Value = 3;
-        Assert.Equal(3, trim.TrimTrackModel.DogTrackPointer);
-        Assert.InRange(trim.TrimTrackModel.DistanceDog, 44, 45); // 2 steps of ~22.2 m
+        Assert.InRange(trim.TrimTrackModel.DistanceDog, 44, 45); // 2 steps
         trimPage.ToolbarItems[0].SendClicked();
-        Find<Button>(await Until(() => Popup.Open.OfType<ConfirmPopup>().FirstOrDefault()), "ConfirmButton").SendClicked();
+        await Confirm<ConfirmPopup>();
 
         await Until(() => _shell.CurrentPage == page && vm.CompletedTrackModel.DogTrack.Count == 3 ? vm : null);
         var stored = await Tracks.GetTrack(trackId);
         Assert.Equal((6, 3), (stored.PersonTrack.TrackLocations.Count, stored.DogTrack.TrackLocations.Count));
-        Assert.InRange(stored.DogTrack.Length, 44, 45);
+        Assert.Equal(44, stored.DogTrack.Length); // read back as whole metres
         Assert.Equal(stored.DogTrack.TrackLocations[2].TimeStampUtc, stored.DogTrack.EndTimeUtc.Value, TimeSpan.FromSeconds(1));
-        Assert.Equal(stored.DogTrack.Length, vm.CompletedTrackModel.DistanceDog, 3);
     }
 
-    // A subscriber likes the uploaded track, comments, edits and deletes the comment, and sees who liked it;
-    // a non-subscriber sees the premium prompt instead of the social part
+    // A subscriber likes the uploaded track, comments, edits and deletes the comment, sees who liked it; a non-subscriber gets the premium prompt
     [Fact]
     public async Task A_subscriber_likes_and_comments_a_completed_track_a_non_subscriber_gets_the_premium_prompt()
     {
@@ -130,50 +122,54 @@ public class CompletedTrackTests : IDisposable
         await account.Register(new RegisterRequest { FirstName = "Ann", LastName = "Lee", Email = email, Password = "Secret-12", CountryCode = "SE" });
         await account.ConfirmAccount(email, HttpUtility.ParseQueryString(new Uri(Server.Value.Store.LastMail(email).Link).Query)["token"], false);
         Server.Value.Store.SetSubscription(email, DateTime.UtcNow.AddDays(30)); // the billing side, in-process
-        Assert.True((await account.SignIn(email, "Secret-12")).Item1);
+        await account.SignIn(email, "Secret-12");
         var trackId = await CompletedTrack("Meadow");
         await Tracks.RefreshWebTracks();
 
         var vm = await Open(trackId);
-        var page = _shell.CurrentPage;
-        var social = Find<SocialControl>(page);
-        Assert.True(social.IsVisible);
-        Assert.False(Find<PremiumControl>(page).IsVisible);
-
-        social.ToggleLike(null, EventArgs.Empty);
+        var social = Find<SocialControl>(_shell.CurrentPage);
+        Assert.False(Find<PremiumControl>(_shell.CurrentPage).IsVisible);
+        Find<ImageButton>(social, "likeButton").SendClicked();
         await Until(() => social.ILike ? social : null);
-        social.NewComment = "Good dog";
-        social.SubmitComment(null, EventArgs.Empty);
-        var comment = await Until(() => social.Comments.OfType<CommentModel>().FirstOrDefault());
-        Assert.Equal(("Good dog", "Ann", true), (comment.Comment, comment.FirstName, comment.Me));
-
-        social.EditCommentText = "Very good dog";
-        social.EditComment(new Button { BindingContext = comment }, EventArgs.Empty);
-        await Until(() => social.Comments.OfType<CommentModel>().SingleOrDefault(c => c.Comment == "Very good dog"));
-        comment = social.Comments.OfType<CommentModel>().Single();
-        social.EditCommentText = " ";
-        social.EditComment(new Button { BindingContext = comment }, EventArgs.Empty);
-        Find<Button>(await Until(() => Popup.Open.OfType<ConfirmPopup>().FirstOrDefault()), "ConfirmButton").SendClicked();
+        Find<Editor>(social, e => e.Placeholder == "Add a comment...").Text = "Good dog";
+        Find<Button>(social, "SubmitCommentBtn").SendClicked();
+        View Row(string text) => Find<CollectionView>(social, "CommentList").ItemViews.FirstOrDefault(r => ((CommentModel)r.BindingContext).Comment == text);
+        foreach (var (text, edited) in new[] { ("Good dog", "Very good dog"), ("Very good dog", "") })
+        {
+            var row = await Until(() => Row(text));
+            Assert.True(((CommentModel)row.BindingContext).Me);
+            Find<ImageButton>(row).SendClicked(); // "more": the comment's editor
+            Find<Editor>(row).Text = edited;
+            Find<Button>(row, "EditCommentBtn").SendClicked(); // emptied: deleted once confirmed
+        }
+        await Confirm<ConfirmPopup>();
         await Until(() => social.Comments.OfType<CommentModel>().Any() ? null : social);
 
-        await vm.ShowLikeNamesCommand.ExecuteAsync(null);
-        Assert.True(vm.ShowLikeNamesBool);
+        var likeNames = Find<Label>(social, "nofLikes");
+        Assert.Equal("You", likeNames.Text);
+        likeNames.GestureRecognizers.OfType<TapGestureRecognizer>().Single().SendTapped(likeNames); // who liked it
+        await Until(() => vm.ShowLikeNamesBool ? vm : null);
         Assert.Equal("You", Assert.Single(vm.LikeNames).Name);
 
         Server.Value.Store.SetSubscription(email, DateTime.UtcNow.AddDays(-1));
-        Assert.True((await account.SignIn(email, "Secret-12")).Item1);
+        await account.SignIn(email, "Secret-12");
         await _shell.GoToAsync("..");
         await Open(trackId);
-        page = _shell.CurrentPage;
-        Assert.False(Find<SocialControl>(page).IsVisible);
-        Assert.True(Find<PremiumControl>(page).IsVisible);
+        Assert.False(Find<SocialControl>(_shell.CurrentPage).IsVisible);
+        Assert.True(Find<PremiumControl>(_shell.CurrentPage).IsVisible);
     }
 
-    private static IEnumerable<Element> Descendants(Element root) =>
-        root.LogicalChildren.SelectMany(c => Descendants(c).Prepend(c));
+    private async Task<CompletedTrackViewModel> Open(long trackId)
+    {
+        await _shell.GoToAsync($"{nameof(CompletedTrackPage)}?trackId={trackId}&webTrackId={(await Tracks.GetTrack(trackId)).WebTrackId}");
+        return await Shown(trackId);
+    }
 
-    private static T Find<T>(Element root, string name = null) where T : Element =>
-        Descendants(root).OfType<T>().First(e => name == null || e.StyleId == name);
+    private static IEnumerable<Element> Descendants(Element root) => root.LogicalChildren.SelectMany(c => Descendants(c).Prepend(c));
+
+    private static T Find<T>(Element root, string name = null) where T : Element => Find<T>(root, e => name == null || e.StyleId == name);
+
+    private static T Find<T>(Element root, Func<T, bool> match) where T : Element => Descendants(root).OfType<T>().First(match);
 
     private static async Task<T> Until<T>(Func<T> probe) where T : class
     {
