@@ -118,9 +118,10 @@ public static class Program
                 break;
             case "type":
                 var (name, text) = (arg.Split(' ', 2)[0], arg.Contains(' ') ? arg[(arg.IndexOf(' ') + 1)..] : "");
-                switch (Find(name, Scope(), e => e is InputView or Picker))
+                switch (Find(name, Scope(), e => e is InputView or Picker or Slider))
                 {
                     case InputView input: input.Text = text; break;
+                    case Slider slider: slider.Value = double.Parse(text, CultureInfo.InvariantCulture); break;
                     case Picker picker:
                         var items = picker.Items.ToList();
                         var exact = items.FindIndex(t => t.Equals(text, StringComparison.OrdinalIgnoreCase));
@@ -334,6 +335,7 @@ public static class Program
             Entry { IsPassword: true } => "\"****\"",
             InputView i => Quote(i.Text),
             CheckBox cb => cb.IsChecked ? "[x]" : "[ ]",
+            Slider sl => $"{sl.Value} ({sl.Minimum}..{sl.Maximum})",
             Picker p => $"{Quote(p.Title)}: {(p.SelectedIndex >= 0 ? p.Items[p.SelectedIndex] : "-")}",
             ActivityIndicator a => a.IsRunning ? "(running)" : null,
             Map m => $"{m.Pins.Count} pins{(Quote(string.Join(", ", m.Pins.Select(p => p.Label).Where(l => !string.IsNullOrEmpty(l)))) is { } pins ? " " + pins : "")}, lines of {string.Join("/", m.MapElements.OfType<Polyline>().Select(l => l.Count))} points",
