@@ -101,7 +101,7 @@ public static class MauiProgram
         builder.Services.AddSingleton<TrackListMyTracksPage>();
         builder.Services.AddSingleton<TrackListMyTracksViewModel>();
 
-        // Pages (the view models of DogListPage, LaidTrackSummaryPage, and CompletedTrackPage come with issues 6, 8 and 9)
+        // Pages (the view models of DogListPage and LaidTrackSummaryPage come with issues 6 and 8)
         builder.Services.AddTransient<LoginPage>();
         builder.Services.AddTransient<LoginPageViewModel>();
         builder.Services.AddTransient<RegisterPage>();
