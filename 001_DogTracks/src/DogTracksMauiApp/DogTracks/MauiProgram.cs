@@ -101,7 +101,7 @@ public static class MauiProgram
         builder.Services.AddSingleton<TrackListMyTracksPage>();
         builder.Services.AddSingleton<TrackListMyTracksViewModel>();
 
-        // Pages (the view models of DogListPage and LaidTrackSummaryPage come with issues 6 and 8)
+        // Pages (the view model of DogListPage comes with issue 6)
         builder.Services.AddTransient<LoginPage>();
         builder.Services.AddTransient<LoginPageViewModel>();
         builder.Services.AddTransient<RegisterPage>();
@@ -125,6 +125,7 @@ public static class MauiProgram
         builder.Services.AddTransient<LaidTrackPage>();
         builder.Services.AddTransient<LaidTrackViewModel>();
         builder.Services.AddTransient<LaidTrackSummaryPage>();
+        builder.Services.AddTransient<LaidTrackSummaryViewModel>();
         builder.Services.AddTransient<CompletedTrackPage>();
         builder.Services.AddTransient<CompletedTrackViewModel>();
         builder.Services.AddTransient<TrimTrackPage>();
