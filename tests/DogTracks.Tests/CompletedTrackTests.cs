@@ -35,6 +35,7 @@ public class CompletedTrackTests : IDisposable
     {
         SettingsHelper.BaseUrl = Server.Value.Url;
         foreach (var popup in Popup.Open) popup.Close();
+        CommunityToolkit.Mvvm.Messaging.WeakReferenceMessenger.Default.Reset(); // the earlier tests' apps hear no more messages
         var application = new MainApplication(IntPtr.Zero, JniHandleOwnership.DoNotTransfer);
         application.OnCreate();
         _services = application.Services;
@@ -43,7 +44,11 @@ public class CompletedTrackTests : IDisposable
         _shell = Shell.Current;
     }
 
-    public void Dispose() => User.SignOut();
+    public void Dispose()
+    {
+        User.SignOut();
+        foreach (var popup in Popup.Open) popup.Close(); // e.g. the review prompt on a start with 5 tracks
+    }
 
     // Laid and run: 6 person and 6 dog fixes, ~22 m and 10 s apart
     private async Task<long> CompletedTrack(string name)
@@ -88,7 +93,7 @@ public class CompletedTrackTests : IDisposable
         await Until(() => myTracks.Tracks?.Count == 10 ? myTracks : null);
         Find<CollectionView>(list).SendRemainingItemsThresholdReached();
         Find<CollectionView>(list).SelectedItem = await Until(() => myTracks.Tracks.SingleOrDefault(t => t.TrackId == trackId));
-        if (await Until(() => Popup.Open.FirstOrDefault() ?? (object)(_shell.CurrentPage as CompletedTrackPage)) is BackgroundPolicyPopup)
+        if (await Until(() => Popup.Open.OfType<BackgroundPolicyPopup>().FirstOrDefault() ?? (object)(_shell.CurrentPage as CompletedTrackPage)) is BackgroundPolicyPopup)
             await Confirm<BackgroundPolicyPopup>();
         var vm = await Shown(trackId);
         var (page, shown) = (_shell.CurrentPage, vm.CompletedTrackModel);

@@ -136,6 +136,7 @@ public class RunTests
 
     private static IServiceProvider StartApp()
     {
+        CommunityToolkit.Mvvm.Messaging.WeakReferenceMessenger.Default.Reset(); // the earlier tests' apps (pages left recording) hear no more messages
         var application = new MainApplication(IntPtr.Zero, JniHandleOwnership.DoNotTransfer);
         application.OnCreate();
         new MainActivity { Intent = new Intent(Intent.ActionMain) }.Create();
