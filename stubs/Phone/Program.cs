@@ -119,11 +119,12 @@ public static class Program
                 break;
             case "type":
                 var (name, text) = (arg.Split(' ', 2)[0], arg.Contains(' ') ? arg[(arg.IndexOf(' ') + 1)..] : "");
-                switch (Find(name, Scope(), e => e is InputView or Picker || Beside(e, c => c is Slider) != null))
+                switch (Find(name, Scope(), e => e is InputView or Picker or Slider || Beside(e, c => c is Slider) != null))
                 {
                     case InputView input: input.Text = text; break;
-                    case Label caption when Beside(caption, c => c is Slider) is Slider slider: // a slider by its caption: type CAPTION VALUE
-                        slider.Value = double.Parse(text, CultureInfo.InvariantCulture);
+                    case Slider slider: slider.Value = double.Parse(text, CultureInfo.InvariantCulture); break;
+                    case Label caption when Beside(caption, c => c is Slider) is Slider captioned: // a slider by its caption: type CAPTION VALUE
+                        captioned.Value = double.Parse(text, CultureInfo.InvariantCulture);
                         break;
                     case Picker picker:
                         var items = picker.Items.ToList();
