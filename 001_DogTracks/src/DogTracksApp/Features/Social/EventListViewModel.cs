@@ -85,11 +85,11 @@ public partial class EventListViewModel : BasePageViewModel
 
     static string? ToEventUrl(EventModel eventModel)
     {
-        return eventModel.Payload is TrackEventPayloadModel trackEventPayloadModel && eventModel.Type is EventType.NewTrack or EventType.NewWebTrack
+        return eventModel.Payload is TrackEventPayloadModel trackEventPayloadModel && eventModel.Type is EventType.NewLike or EventType.NewComment or EventType.NewTrack or EventType.NewWebTrack
             ? $"{nameof(CompletedTrackPage)}?webTrackId={trackEventPayloadModel.TrackId}"
             : eventModel.Type switch
             {
-                EventType.FriendAdded or EventType.FriendRequest => nameof(FriendListPage),
+                EventType.FriendAdded or EventType.FriendRequest or EventType.FriendAccept => nameof(FriendListPage),
                 _ => null
             };
     }
