@@ -3,6 +3,7 @@ using Android.Content;
 using Android.Runtime;
 using BrilaTix.ApiServices;
 using BrilaTix.ApiServices.Models.Request;
+using BrilaTix.Helpers;
 using BrilaTix.Models;
 using BrilaTix.Services;
 using BrilaTix.Shared;
@@ -15,12 +16,11 @@ using DogTracks.Track.TrackListFeed;
 using DogTracksApi;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui.Controls;
-using BrilaTix.Helpers;
 
 namespace DogTracks.Tests;
 
-// The feed, friend and event jobs on the app as Android starts it, through the pages' own view models and touches;
-// the app's one user signs in as each of the subscribers in turn, the backend stand-in on loopback
+// Feed, friends and events on the app as Android starts it, through its pages' view models and touches; the app's one
+// user signs in as each subscriber in turn (backend stand-in on loopback, subscriptions set in-process)
 public class SocialTests
 {
     private static readonly Lazy<(Store Store, string Url)> Server = new(() =>
@@ -32,8 +32,8 @@ public class SocialTests
     private readonly Store _store = Server.Value.Store;
     private IServiceProvider _services;
     private Shell _shell;
-    private IUserViewModel User => _services.GetRequiredService<IUserViewModel>();
-    private string Res(string key) => _services.GetRequiredService<ILocalizer>().GetString(key);
+    private string Res(string key) => Get<ILocalizer>().GetString(key);
+    private T Get<T>() => _services.GetRequiredService<T>();
 
     private void Launch()
     {
@@ -42,37 +42,33 @@ public class SocialTests
         var application = new MainApplication(IntPtr.Zero, JniHandleOwnership.DoNotTransfer);
         application.OnCreate();
         _services = application.Services;
-        User.SignOut();
+        Get<IUserViewModel>().SignOut();
         new MainActivity { Intent = new Intent(Intent.ActionMain) }.Create();
         Application.Current.SendStart();
         _shell = Shell.Current;
     }
 
-    // A confirmed account (a subscriber: the billing side, in-process); returns its e-mail and id
     private async Task<(string Email, string Id, string Name)> Account(bool subscribed = true)
     {
-        var (email, name) = ($"{Guid.NewGuid():N}@dogs.test", "L" + Guid.NewGuid().ToString("N")[..8]);
-        var account = _services.GetRequiredService<IAccountService>();
-        await account.Register(new RegisterRequest { FirstName = "Ann", LastName = name, Email = email, Password = "Secret-12", CountryCode = "SE" });
-        await account.ConfirmAccount(email, HttpUtility.ParseQueryString(new Uri(_store.LastMail(email).Link).Query)["token"], false);
+        var name = "L" + Guid.NewGuid().ToString("N")[..8];
+        var email = name + "@dogs.test";
+        await Get<IAccountService>().Register(new RegisterRequest { FirstName = "Ann", LastName = name, Email = email, Password = "Secret-12", CountryCode = "SE" });
+        await Get<IAccountService>().ConfirmAccount(email, HttpUtility.ParseQueryString(new Uri(_store.LastMail(email).Link).Query)["token"], false);
         if (subscribed) _store.SetSubscription(email, DateTime.UtcNow.AddDays(30));
         return (email, _store.FindUser(email).Id, name);
     }
 
     private async Task SignIn((string Email, string, string) who)
     {
-        User.SignOut();
-        Assert.True((await _services.GetRequiredService<IAccountService>().SignIn(who.Email, "Secret-12")).Item1);
+        Get<IUserViewModel>().SignOut();
+        Assert.True((await Get<IAccountService>().SignIn(who.Email, "Secret-12")).Item1);
     }
 
-    private async Task<int> Upload(string name) // the signed-in user's completed track, as the app syncs it
+    private async Task<int> Upload(string name) // a completed track of the signed-in user, as the app syncs it
     {
-        TrackRequest Path(int minutes) => new()
-        {
-            StartTime = DateTime.UtcNow.AddMinutes(minutes).ToString("o"), EndTime = DateTime.UtcNow.AddMinutes(minutes + 5).ToString("o"), Length = 40,
-            TrackPoints = Enumerable.Range(0, 3).Select(i => new TrackPointRequest { Sequence = i, Latitude = 57.7 + i * 0.0002, Longitude = 11.97 }).ToArray()
-        };
-        var (id, _) = await _services.GetRequiredService<TrackApiService>().Update(new TrackingSessionRequest
+        TrackRequest Path(int min) => new()
+            { StartTime = DateTime.UtcNow.AddMinutes(min).ToString("o"), Length = 40, TrackPoints = new[] { new TrackPointRequest { Latitude = 57.7, Longitude = 12 } } };
+        var (id, _) = await Get<TrackApiService>().Update(new TrackingSessionRequest
             { Name = name, Created = DateTime.UtcNow.ToString("o"), PersonTrack = Path(-30), DogTrack = Path(-10) });
         return id.Id;
     }
@@ -81,11 +77,8 @@ public class SocialTests
 
     private static async Task<T> Until<T>(Func<T> probe)
     {
-        for (var i = 0; i < 400; i++)
-        {
+        for (var i = 0; i < 400; i++, await Task.Delay(25))
             if (probe() is { } value && !Equals(value, false)) return value;
-            await Task.Delay(25);
-        }
         throw new TimeoutException("the app did not get there");
     }
 
@@ -97,74 +90,117 @@ public class SocialTests
         return page;
     }
 
-    private async Task<TrackListFeedPage> Feed()
+    private async Task<TrackListFeedPage> Feed() // from another tab (Appearing)
     {
         await _shell.Navigation.PopToRootAsync();
-        _shell.CurrentItem.CurrentItem = _shell.CurrentItem.Items[1];
-        return await Open<TrackListFeedPage>(() => { });
+        _shell.CurrentItem.CurrentItem = _shell.CurrentItem.Items[2];
+        return await Open<TrackListFeedPage>(() => _shell.CurrentItem.CurrentItem = _shell.CurrentItem.Items[1]);
     }
 
-    private static async Task Type(Entry entry, string text) // key by key, on the phone's UI thread (the search waits for a pause there)
+    private Task<FriendListPage> Friends() => Open<FriendListPage>(() => _shell.GoToAsync(nameof(FriendListPage)));
+
+    private static async Task Type(Entry entry, string text) // key by key on the phone's UI thread (the search waits for a pause)
     {
-        for (var i = 1; i <= text.Length; i++)
+        for (var i = 1; i <= text.Length; i++, await Task.Delay(100))
         {
             SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
             entry.Text = text[..i];
-            await Task.Delay(100);
         }
     }
 
-    // A row's button of the friend list, by its text
-    private static Button RowButton(FriendListPage page, FriendViewModel friend, string text) =>
-        All(page).OfType<Button>().Single(b => b.BindingContext == friend && b.Text == text && b.IsVisible);
+    // Taps the button (text key) in a friend's row; returns the friend's new status
+    private async Task<FriendStatus> Tap(FriendListPage page, string id, string key)
+    {
+        var friend = await Until(() => ((FriendListViewModel)page.BindingContext).Friends.SingleOrDefault(f => f.FriendId == id));
+        var before = friend.FriendStatus;
+        All(page).OfType<Button>().Single(b => b.BindingContext == friend && b.IsVisible && b.Text == Res(key)).SendClicked();
+        await Until(() => friend.FriendStatus != before);
+        return friend.FriendStatus;
+    }
 
     [Fact]
-    public async Task Friend_request_accepted_brings_the_track_to_the_feed_where_it_is_liked_and_the_owner_sees_the_events()
+    public async Task Accepted_request_brings_the_track_to_the_feed_where_it_is_liked_and_the_owner_sees_the_events()
     {
         Launch();
-        var (ann, bob) = (await Account(), await Account());
+        var (ann, bob, dan) = (await Account(), await Account(), await Account(subscribed: false));
+        await SignIn(dan); // no subscription: the feed's premium notice
+        var feed = await Feed();
+        Assert.True(All(feed).OfType<PremiumControl>().Single().IsVisible);
+        Assert.Null(((TrackListFeedViewModel)feed.BindingContext).Tracks);
         await SignIn(bob);
         var webId = await Upload("Forest");
 
-        // Ann finds Bob from the feed's friends button and sends a request
-        await SignIn(ann);
-        var feed = await Feed();
-        Assert.False(All(feed).OfType<PremiumControl>().Single().IsVisible);
-        var page = await Open<FriendListPage>(() => feed.ToolbarItems[0].SendClicked());
-        var friends = (FriendListViewModel)page.BindingContext;
-        await Type(All(page).OfType<Entry>().Single(), bob.Name);
-        var found = await Until(() => friends.Friends.SingleOrDefault(f => f.FriendLastName == bob.Name));
-        Assert.Equal(FriendStatus.None, found.FriendStatus);
-        RowButton(page, found, Res("FriendsList_FollowButton")).SendClicked();
-        await Until(() => found.FriendStatus == FriendStatus.RequestSent);
-
-        // Bob sees the request in his friend list and accepts it
-        await SignIn(bob);
-        page = await Open<FriendListPage>(() => _shell.GoToAsync(nameof(FriendListPage)));
-        var request = ((FriendListViewModel)page.BindingContext).Friends.Single(f => f.FriendId == ann.Id);
-        Assert.Equal(FriendStatus.RequestReceived, request.FriendStatus);
-        RowButton(page, request, Res("FriendsList_AcceptRequestButton")).SendClicked();
-        await Until(() => request.FriendStatus == FriendStatus.Unfollow);
-
-        // Bob's track is in Ann's feed; she likes it from there and comments on it
-        await SignIn(ann);
+        await SignIn(ann); // finds Bob from the feed's friends button and sends a request
         feed = await Feed();
-        var vm = (TrackListFeedViewModel)feed.BindingContext;
+        Assert.False(All(feed).OfType<PremiumControl>().Single().IsVisible);
+        var page = await Open<FriendListPage>(feed.ToolbarItems[0].SendClicked);
+        await Type(All(page).OfType<Entry>().Single(), bob.Name);
+        Assert.Equal(FriendStatus.RequestSent, await Tap(page, bob.Id, "FriendsList_FollowButton"));
+
+        await SignIn(bob);
+        Assert.Equal(FriendStatus.Unfollow, await Tap(await Friends(), ann.Id, "FriendsList_AcceptRequestButton"));
+
+        await SignIn(ann); // Bob's track is in the feed: liked there, and commented on
+        var vm = (TrackListFeedViewModel)(feed = await Feed()).BindingContext;
         var track = await Until(() => vm.Tracks?.SingleOrDefault(t => t.WebTrackId == webId));
         Assert.Equal(("Forest", 0, false), (track.TrackName, track.LikesCount, track.ILike));
-        All(All(feed).OfType<LikeButton>().Single(l => l.BindingContext == track)).OfType<ImageButton>().Single(b => b.StyleId == "likeButton").SendClicked();
+        All(All(feed).OfType<LikeButton>().Single(l => l.BindingContext == track)).OfType<ImageButton>().Single().SendClicked();
         await Until(() => track.ILike && track.LikesCount == 1);
-        await _services.GetRequiredService<SocialService>().AddComment(webId, "Good dog");
+        await Get<SocialService>().AddComment(webId, "Good dog");
 
-        // Bob's events: the comment, the like and Ann's request, acknowledged; tapping the like opens the track
-        await SignIn(bob);
+        await SignIn(bob); // his events, acknowledged; the like opens the track
         var events = await Open<EventListPage>(() => _shell.GoToAsync(nameof(EventListPage)));
         var list = ((EventListViewModel)events.BindingContext).Events;
         Assert.Equal(new[] { EventType.NewComment, EventType.NewLike, EventType.FriendRequest }, list.Select(e => e.Type));
         Assert.All(list, e => Assert.Contains("Ann " + ann.Name, e.EventMessage));
         Assert.Contains("Forest", list[1].EventMessage);
-        Assert.Equal(0, (await _services.GetRequiredService<SocialService>().GetUnacknowledgedCount()).Count);
+        Assert.Equal(0, (await Get<SocialService>().GetUnacknowledgedCount()).Count);
         All(events).OfType<CollectionView>().Single().SelectedItem = list[1];
         await Until(() => _shell.CurrentPage as CompletedTrackPage);
+    }
+
+    [Fact]
+    public async Task Feed_loads_more_notices_new_tracks_opens_one_and_the_friend_list_rejects_cancels_removes()
+    {
+        Launch();
+        var (ann, bob, cid) = (await Account(), await Account(), await Account());
+        foreach (var who in new[] { cid, ann })
+        {
+            await SignIn(who);
+            await Get<FriendService>().SendFriendRequest(bob.Id);
+        }
+        await SignIn(bob);
+        for (var i = 0; i < 11; i++) await Upload("Track " + i);
+        var page = await Friends();
+        Assert.Equal(FriendStatus.None, await Tap(page, cid.Id, "FriendsList_RejectRequestButton"));
+        Assert.Equal(FriendStatus.Unfollow, await Tap(page, ann.Id, "FriendsList_AcceptRequestButton"));
+
+        await SignIn(ann);
+        var feed = await Feed();
+        var (vm, list) = ((TrackListFeedViewModel)feed.BindingContext, All(feed).OfType<CollectionView>().Single());
+        Assert.Equal(10, vm.Tracks.Count);
+        list.SendScrolled(new ItemsViewScrolledEventArgs { LastVisibleItemIndex = 8 });
+        await Until(() => vm.Tracks.Count == 11);
+
+        await SignIn(bob);
+        var newest = await Upload("Newest");
+        await SignIn(ann);
+        feed = await Feed();
+        await Until(() => vm.NewTracksExists);
+        All(feed).OfType<Button>().Single(b => b.Text == Res("Track_TrackListFeed_LoadTrackUpdateButton")).SendClicked();
+        await Until(() => vm.Tracks[0].WebTrackId == newest && !vm.NewTracksExists);
+
+        list.SelectedItem = vm.Tracks[0];
+        await Until(() => _shell.CurrentPage is CompletedTrackPage || Popup.Open.Any(p => p is BackgroundPolicyPopup));
+        foreach (var policy in Popup.Open.OfType<BackgroundPolicyPopup>().ToList()) // until accepted once
+            All(policy).OfType<Button>().Single(b => b.StyleId == "ConfirmButton").SendClicked();
+        await Until(() => _shell.CurrentPage as CompletedTrackPage);
+
+        page = await Friends();
+        Assert.Equal(FriendStatus.None, await Tap(page, bob.Id, "FriendsList_UnFollowButton"));
+        await Type(All(page).OfType<Entry>().Single(), cid.Name);
+        Assert.Equal(FriendStatus.RequestSent, await Tap(page, cid.Id, "FriendsList_FollowButton"));
+        Assert.Equal(FriendStatus.None, await Tap(page, cid.Id, "FriendsList_SentRequestButton"));
+        Assert.DoesNotContain(_store.Friendships, f => f.From.Id == ann.Id || f.To.Id == ann.Id);
     }
 }
