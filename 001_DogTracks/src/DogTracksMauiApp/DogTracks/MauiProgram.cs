@@ -101,7 +101,7 @@ public static class MauiProgram
         builder.Services.AddSingleton<TrackListMyTracksPage>();
         builder.Services.AddSingleton<TrackListMyTracksViewModel>();
 
-        // Pages (the view model of CompletedTrackPage comes with issue 9)
+        // Pages
         builder.Services.AddTransient<LoginPage>();
         builder.Services.AddTransient<LoginPageViewModel>();
         builder.Services.AddTransient<RegisterPage>();
@@ -127,6 +127,7 @@ public static class MauiProgram
         builder.Services.AddTransient<LaidTrackSummaryPage>();
         builder.Services.AddTransient<LaidTrackSummaryViewModel>();
         builder.Services.AddTransient<CompletedTrackPage>();
+        builder.Services.AddTransient<CompletedTrackViewModel>();
         builder.Services.AddTransient<TrimTrackPage>();
         builder.Services.AddTransient<TrimTrackViewModel>();
         builder.Services.AddTransient<DogListPage>();
