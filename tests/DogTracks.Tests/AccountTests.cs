@@ -41,6 +41,7 @@ public class AccountTests : IDisposable
         SettingsHelper.BaseUrl = Server.Value.Url;
         foreach (var popup in Popup.Open) popup.Close(popup is ConfirmPopup ? false : null); // MessageService.ConfirmAsync unboxes a bool
         var application = new MainApplication(IntPtr.Zero, JniHandleOwnership.DoNotTransfer);
+        CoreSetup.AwaitEarlierApp();
         application.OnCreate();
         _services = application.Services;
         User.SignOut();

@@ -34,6 +34,8 @@ public class ApiTests
     public ApiTests()
     {
         SettingsHelper.BaseUrl = Server.Value.Url; // the app's own setting (key_baseurl)
+        Microsoft.Maui.Controls.Application.Current?.SendSleep(); // an app started by another test syncs no more beside these calls
+        CoreSetup.AwaitEarlierApp();
         var http = new HttpService(_user, new SubscriptionService(null));
         _dogApi = new DogApiService(http);
         var trackDb = CoreSetup.Get<ITrackDbService>(); // first: a fresh DB's DogDbService waits on the container for itself
@@ -195,7 +197,7 @@ public class ApiTests
         Assert.Equal(FriendStatus.RequestSent, (await bob._friends.SendFriendRequest(_user.Id)).FriendStatus);
         Assert.Equal(FriendStatus.Unfollow, (await _friends.AcceptRequest(bob._user.Id)).FriendStatus);
 
-        var (feed, _) = await bob._tracks.GetTracks();
+        var (feed, _) = await bob._tracks.GetTracks(take: 1000); // the shared phone DB syncs up other tests' tracks too
         var seen = feed.Single(t => t.WebTrackId == webId);
         Assert.Equal(("Forest", _user.Id, 4, "Rex"), (seen.Name, seen.Owner.Id, seen.PersonTrack.TrackLocations.Count, seen.Dog.Name));
         Assert.NotNull(await bob._social.AddLike(webId));

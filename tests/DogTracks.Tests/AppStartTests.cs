@@ -18,6 +18,7 @@ public class AppStartTests
     public async Task App_starts_on_the_shell_with_the_tab_its_laid_tracks_decide()
     {
         var application = new MainApplication(IntPtr.Zero, JniHandleOwnership.DoNotTransfer);
+        CoreSetup.AwaitEarlierApp();
         application.OnCreate();
         new MainActivity { Intent = new Intent(Intent.ActionMain) }.Create();
         Microsoft.Maui.Controls.Application.Current.SendStart();

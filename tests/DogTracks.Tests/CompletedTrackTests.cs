@@ -37,8 +37,10 @@ public class CompletedTrackTests : IDisposable
         foreach (var popup in Popup.Open) popup.Close();
         CommunityToolkit.Mvvm.Messaging.WeakReferenceMessenger.Default.Reset(); // the earlier tests' apps hear no more messages
         var application = new MainApplication(IntPtr.Zero, JniHandleOwnership.DoNotTransfer);
+        CoreSetup.AwaitEarlierApp();
         application.OnCreate();
         _services = application.Services;
+        User.SignOut(); // before the start's background work looks at the user
         new MainActivity { Intent = new Intent(Intent.ActionMain) }.Create();
         Application.Current.SendStart();
         _shell = Shell.Current;

@@ -47,6 +47,14 @@ public static class CoreSetup
 
     public static T Get<T>() => Provider.Value.GetRequiredService<T>();
 
+    // The app an earlier test started may still be syncing (on a phone that process would be gone): a new start waits for it,
+    // or its next call would sign the new user out (the tokens are shared settings) and hold the shared database
+    public static void AwaitEarlierApp()
+    {
+        var user = Microsoft.Maui.Controls.Application.Current?.Services?.GetService<IUserViewModel>();
+        SpinWait.SpinUntil(() => user is not { SyncingTracks: true } and not { SyncingDogs: true }, TimeSpan.FromSeconds(15));
+    }
+
     private class CoreTestApp : MauiApplication
     {
         public CoreTestApp(IServiceProvider services) => Services = services;

@@ -23,6 +23,7 @@ public class DogPagesTests
     public DogPagesTests()
     {
         SettingsHelper.BaseUrl = DogSyncTests.Server.Value.Url; // the backend stand-in on loopback
+        CoreSetup.AwaitEarlierApp();
         _app.OnCreate();
         new MainActivity { Intent = new Intent(Intent.ActionMain) }.Create();
         _shell = (AppShell)Application.Current.MainPage;

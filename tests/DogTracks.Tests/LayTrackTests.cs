@@ -20,6 +20,7 @@ public class LayTrackTests
     public async Task A_laid_track_is_recorded_named_and_listed_in_the_laid_tab()
     {
         var application = new MainApplication(IntPtr.Zero, JniHandleOwnership.DoNotTransfer);
+        CoreSetup.AwaitEarlierApp();
         application.OnCreate();
         new MainActivity { Intent = new Intent(Intent.ActionMain) }.Create();
         Microsoft.Maui.Controls.Application.Current.SendStart();

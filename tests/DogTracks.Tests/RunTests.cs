@@ -138,6 +138,7 @@ public class RunTests
     {
         CommunityToolkit.Mvvm.Messaging.WeakReferenceMessenger.Default.Reset(); // the earlier tests' apps (pages left recording) hear no more messages
         var application = new MainApplication(IntPtr.Zero, JniHandleOwnership.DoNotTransfer);
+        CoreSetup.AwaitEarlierApp();
         application.OnCreate();
         new MainActivity { Intent = new Intent(Intent.ActionMain) }.Create();
         Application.Current.SendStart();

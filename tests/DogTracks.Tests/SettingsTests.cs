@@ -39,6 +39,7 @@ public class SettingsTests : IAsyncLifetime
         WeakReferenceMessenger.Default.Reset(); // the apps of earlier tests are gone: their pages get no messages
         SettingsHelper.BaseUrl = Server.Value.Url;
         SettingsHelper.ShownReviewCounter = 2; // no review prompt on top of the popups answered here
+        CoreSetup.AwaitEarlierApp();
         _app.OnCreate();
     }
 
@@ -213,6 +214,7 @@ public class SettingsTests : IAsyncLifetime
 
         for (var i = 0; i < 5; i++)
             await CompletedTrack(tracks, new User(), "Track");
+        CoreSetup.AwaitEarlierApp();
         new MainApplication(IntPtr.Zero, JniHandleOwnership.DoNotTransfer).OnCreate(); // the next start of the app
         Show();
         await Answer<ReviewPopup>("YesButton");

@@ -147,7 +147,9 @@ public class ShareTests
     private static IServiceProvider Launch(Intent intent)
     {
         var application = new MainApplication(IntPtr.Zero, JniHandleOwnership.DoNotTransfer);
+        CoreSetup.AwaitEarlierApp();
         application.OnCreate();
+        application.Services.GetRequiredService<IUserViewModel>().SignOut(); // before the start's background work looks at the user
         new MainActivity { Intent = intent }.Create();
         App.Current.SendStart();
         return application.Services;

@@ -40,6 +40,7 @@ public class SocialTests
         SettingsHelper.BaseUrl = Server.Value.Url;
         foreach (var popup in Popup.Open) popup.Close();
         var application = new MainApplication(IntPtr.Zero, JniHandleOwnership.DoNotTransfer);
+        CoreSetup.AwaitEarlierApp();
         application.OnCreate();
         _services = application.Services;
         Get<IUserViewModel>().SignOut();
@@ -60,14 +61,16 @@ public class SocialTests
 
     private async Task SignIn((string Email, string, string) who)
     {
-        Get<IUserViewModel>().SignOut();
+        var user = Get<IUserViewModel>();
+        await Until(() => !user.SyncingTracks && !user.SyncingDogs); // as a user would, until the sync's spinner stops
+        user.SignOut();
         Assert.True((await Get<IAccountService>().SignIn(who.Email, "Secret-12")).Item1);
     }
 
     private async Task<int> Upload(string name) // a completed track of the signed-in user, as the app syncs it
     {
         TrackRequest Path(int min) => new()
-            { StartTime = DateTime.UtcNow.AddMinutes(min).ToString("o"), Length = 40, TrackPoints = new[] { new TrackPointRequest { Latitude = 57.7, Longitude = 12 } } };
+            { StartTime = DateTime.UtcNow.AddMinutes(min).ToString("o"), Length = 40, TrackPoints = new[] { new TrackPointRequest { Latitude = 57.7, Longitude = 12, TimeStamp = DateTime.UtcNow.AddMinutes(min).ToString("o") } } };
         var (id, _) = await Get<TrackApiService>().Update(new TrackingSessionRequest
             { Name = name, Created = DateTime.UtcNow.ToString("o"), PersonTrack = Path(-30), DogTrack = Path(-10) });
         return id.Id;

@@ -179,7 +179,9 @@ namespace Microsoft.Maui
 
         public override void OnCreate()
         {
-            // a new app process: no message recipients of an earlier start in this process remain
+            // a new app process: the earlier start in this process is gone (sent to sleep, its background work
+            // stopped) and none of its message recipients remain
+            Controls.Application.Current?.SendSleep();
             CommunityToolkit.Mvvm.Messaging.WeakReferenceMessenger.Default.Reset();
             var mauiApp = CreateMauiApp();
             Services = mauiApp.Services;
