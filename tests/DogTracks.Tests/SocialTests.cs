@@ -64,6 +64,7 @@ public class SocialTests
         var user = Get<IUserViewModel>();
         await Until(() => !user.SyncingTracks && !user.SyncingDogs); // as a user would, until the sync's spinner stops
         user.SignOut();
+        await Task.Delay(700); // typing in the next account: the calls still out for the last one come back first (and sign out)
         Assert.True((await Get<IAccountService>().SignIn(who.Email, "Secret-12")).Item1);
     }
 
