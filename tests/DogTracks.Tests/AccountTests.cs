@@ -16,17 +16,14 @@ using Microsoft.Maui.Controls;
 using Microsoft.Maui.Media;
 using Plugin.InAppBilling;
 using SkiaSharp;
+using static DogTracks.Tests.CoreSetup;
 
 namespace DogTracks.Tests;
 
 // The account jobs on the app as Android starts it, pages from its shell and DI, the backend stand-in on loopback; dialogs answered by their own buttons
 public class AccountTests : IDisposable
 {
-    private static readonly Lazy<(Store Store, string Url)> Server = new(() =>
-    {
-        var app = Program.Start();
-        return (app.Services.GetRequiredService<Store>(), app.Urls.First() + "/");
-    });
+    private static readonly Lazy<(Store Store, string Url)> Server = CoreSetup.Backend;
 
     private readonly Store _store = Server.Value.Store;
     private MainActivity _activity;
@@ -74,18 +71,9 @@ public class AccountTests : IDisposable
             All(_shell.CurrentPage).OfType<Entry>().First(e => e.Placeholder == Res("Account_" + keyText[i])).Text = keyText[i + 1];
     }
 
-    private static async Task Until(Func<bool> done)
-    {
-        for (var i = 0; !done(); i++)
-        {
-            if (i == 400) throw new TimeoutException("the app did not get there");
-            await Task.Delay(25);
-        }
-    }
-
     private async Task<T> On<T>()
     {
-        await Until(() => _shell.CurrentPage?.BindingContext is T);
+        await Eventually(() => _shell.CurrentPage?.BindingContext is T);
         return (T)_shell.CurrentPage.BindingContext;
     }
 
@@ -122,7 +110,7 @@ public class AccountTests : IDisposable
         Assert.True(vm.RegistrationSuccess);
         Assert.Equal("/Account/ConfirmEmail", new Uri(_store.LastMail(email).Link).LocalPath);
         vm.OpenDefaultEmailAppCommand.Execute(null); // the phone's mail app, and back
-        await Until(() => _shell.CurrentPage is not RegisterPage);
+        await Eventually(() => _shell.CurrentPage is not RegisterPage);
         Assert.Contains(PhoneOutbox.Items, i => i.Kind == "activity" && i.Text.Contains(Intent.CategoryAppEmail));
     }
 
@@ -166,7 +154,7 @@ public class AccountTests : IDisposable
         using (var photo = new SKBitmap(40, 30)) // the file the phone's picker hands over
             File.WriteAllBytes(MediaPicker.PickedFile = Path.GetTempFileName() + ".png", photo.Encode(SKEncodedImageFormat.Png, 90).ToArray());
         vm.UploadImageCommand.Execute(null);
-        await Until(() => vm.EditProfileModel.ImageUrl != null);
+        await Eventually(() => vm.EditProfileModel.ImageUrl != null);
 
         Type("EditProfile_CurrentPasswordPlaceholder", "Secret-12", "EditProfile_NewPasswordPlaceholder", "Secret-34",
             "EditProfile_RepeatPasswordPlaceholder", "Secret-43");
@@ -230,7 +218,7 @@ public class AccountTests : IDisposable
         await vm.StartupCommand.ExecutionTask;
         var buy = All(_shell.CurrentPage).OfType<Button>().First(b => b.IsVisible && b.CommandParameter == vm.Subscriptions[0]);
         buy.SendClicked();
-        await Until(() => ((IAsyncRelayCommand)buy.Command).ExecutionTask?.IsCompleted == true);
+        await Eventually(() => ((IAsyncRelayCommand)buy.Command).ExecutionTask?.IsCompleted == true);
         Assert.IsType<SubscriptionPage>(_shell.CurrentPage);
         Assert.False(User.ValidSubscription);
         Assert.Empty(await CrossInAppBilling.Current.GetPurchasesAsync(ItemType.Subscription));

@@ -16,11 +16,7 @@ namespace DogTracks.Tests;
 // The core library's account, dog, track, friend and social services against the backend stand-in, started in-process on a free loopback port
 public class ApiTests
 {
-    private static readonly Lazy<(Store Store, string Url)> Server = new(() =>
-    {
-        var app = Program.Start("http://127.0.0.1:0");
-        return (app.Services.GetRequiredService<Store>(), app.Urls.First() + "/");
-    });
+    private static readonly Lazy<(Store Store, string Url)> Server = CoreSetup.Backend;
 
     private readonly Store _store = Server.Value.Store;
     private readonly CoreTestUser _user = new();

@@ -5,6 +5,7 @@ using DogTracks.Shared;
 using DogTracks.Track.TrackListLaid;
 using DogTracks.Track.TrackListMyTracks;
 using Microsoft.Extensions.DependencyInjection;
+using static DogTracks.Tests.CoreSetup;
 
 // The app is one process with static state (Application.Current, MauiApplication.Current, the data folder): tests run one at a time
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -34,16 +35,5 @@ public class AppStartTests
         // the page is bound to its view model, whose startup command (Appearing) ran
         var viewModel = Assert.IsAssignableFrom<BasePageViewModel>(page.BindingContext);
         await Eventually(() => viewModel.StartupCommand.ExecutionTask is { IsCompletedSuccessfully: true } && !viewModel.Loading ? viewModel : null);
-    }
-
-    private static async Task<T> Eventually<T>(Func<T> probe) where T : class
-    {
-        for (var i = 0; i < 200; i++)
-        {
-            if (probe() is { } value)
-                return value;
-            await Task.Delay(50);
-        }
-        throw new TimeoutException("the app did not get there");
     }
 }

@@ -14,17 +14,14 @@ using DogTracks.Track.TrackListMyTracks;
 using DogTracksApi;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui.Controls;
+using static DogTracks.Tests.CoreSetup;
 
 namespace DogTracks.Tests;
 
 // Completed tracks on the app as Android starts it (My tracks → CompletedTrackPage → TrimTrackPage), social on the backend stand-in
 public class CompletedTrackTests : IDisposable
 {
-    private static readonly Lazy<(Store Store, string Url)> Server = new(() =>
-    {
-        var app = Program.Start();
-        return (app.Services.GetRequiredService<Store>(), app.Urls.First() + "/");
-    });
+    private static readonly Lazy<(Store Store, string Url)> Server = CoreSetup.Backend;
 
     private IServiceProvider _services;
     private Shell _shell;
@@ -72,12 +69,12 @@ public class CompletedTrackTests : IDisposable
 
     private async Task<CompletedTrackViewModel> Shown(long trackId)
     {
-        var vm = (CompletedTrackViewModel)(await Until(() => _shell.CurrentPage as CompletedTrackPage)).BindingContext;
-        return await Until(() => vm.CompletedTrackModel?.TrackId == trackId && !vm.Loading ? vm : null);
+        var vm = (CompletedTrackViewModel)(await Eventually(() => _shell.CurrentPage as CompletedTrackPage)).BindingContext;
+        return await Eventually(() => vm.CompletedTrackModel?.TrackId == trackId && !vm.Loading ? vm : null);
     }
 
     private async Task Confirm<TPopup>() where TPopup : Popup =>
-        Find<Button>(await Until(() => Popup.Open.OfType<TPopup>().FirstOrDefault()), "ConfirmButton").SendClicked();
+        Find<Button>(await Eventually(() => Popup.Open.OfType<TPopup>().FirstOrDefault()), "ConfirmButton").SendClicked();
 
     // My tracks: refresh shows the newest 10, load more the rest; a tap opens a track with its stats and weather;
     // trimming the dog's path changes the stored locations and length
@@ -88,14 +85,14 @@ public class CompletedTrackTests : IDisposable
         for (var i = (await Tracks.GetMyCompletedTracks(0, 100)).Count; i < 11; i++) await CompletedTrack("Older");
         var trackId = await CompletedTrack("Forest");
         _shell.CurrentItem.CurrentItem = _shell.CurrentItem.Items[2];
-        var list = await Until(() => _shell.CurrentPage as TrackListMyTracksPage);
+        var list = await Eventually(() => _shell.CurrentPage as TrackListMyTracksPage);
         var myTracks = (TrackListMyTracksViewModel)list.BindingContext;
-        await Until(() => myTracks.StartupCommand.ExecutionTask is { IsCompleted: true } ? myTracks : null);
+        await Eventually(() => myTracks.StartupCommand.ExecutionTask is { IsCompleted: true } ? myTracks : null);
         Find<RefreshView>(list).IsRefreshing = true;
-        await Until(() => myTracks.Tracks?.Count == 10 ? myTracks : null);
+        await Eventually(() => myTracks.Tracks?.Count == 10 ? myTracks : null);
         Find<CollectionView>(list).SendRemainingItemsThresholdReached();
-        Find<CollectionView>(list).SelectedItem = await Until(() => myTracks.Tracks.SingleOrDefault(t => t.TrackId == trackId));
-        if (await Until(() => Popup.Open.OfType<BackgroundPolicyPopup>().FirstOrDefault() ?? (object)(_shell.CurrentPage as CompletedTrackPage)) is BackgroundPolicyPopup)
+        Find<CollectionView>(list).SelectedItem = await Eventually(() => myTracks.Tracks.SingleOrDefault(t => t.TrackId == trackId));
+        if (await Eventually(() => Popup.Open.OfType<BackgroundPolicyPopup>().FirstOrDefault() ?? (object)(_shell.CurrentPage as CompletedTrackPage)) is BackgroundPolicyPopup)
             await Confirm<BackgroundPolicyPopup>();
         var vm = await Shown(trackId);
         var (page, shown) = (_shell.CurrentPage, vm.CompletedTrackModel);
@@ -104,15 +101,15 @@ public class CompletedTrackTests : IDisposable
         Assert.Equal(2, Descendants(page).OfType<Label>().Count(l => l.Text == DogTracks.Helper.DistanceFormatHelper.FormatLength(111)));
 
         page.ToolbarItems[0].SendClicked();
-        var trimPage = await Until(() => _shell.CurrentPage as TrimTrackPage);
+        var trimPage = await Eventually(() => _shell.CurrentPage as TrimTrackPage);
         var trim = (TrimTrackViewModel)trimPage.BindingContext;
-        await Until(() => trim.TrimTrackModel?.DogTrack.Count == 6 ? trim : null);
+        await Eventually(() => trim.TrimTrackModel?.DogTrack.Count == 6 ? trim : null);
         Find<Slider>(trimPage, "DogTrackSlider").Value = 3;
         Assert.InRange(trim.TrimTrackModel.DistanceDog, 44, 45); // 2 steps
         trimPage.ToolbarItems[0].SendClicked();
         await Confirm<ConfirmPopup>();
 
-        await Until(() => _shell.CurrentPage == page && vm.CompletedTrackModel.DogTrack.Count == 3 ? vm : null);
+        await Eventually(() => _shell.CurrentPage == page && vm.CompletedTrackModel.DogTrack.Count == 3 ? vm : null);
         var stored = await Tracks.GetTrack(trackId);
         Assert.Equal((6, 3), (stored.PersonTrack.TrackLocations.Count, stored.DogTrack.TrackLocations.Count));
         Assert.Equal(44, stored.DogTrack.Length); // read back as whole metres
@@ -137,25 +134,25 @@ public class CompletedTrackTests : IDisposable
         var social = Find<SocialControl>(_shell.CurrentPage);
         Assert.False(Find<PremiumControl>(_shell.CurrentPage).IsVisible);
         Find<ImageButton>(social, "likeButton").SendClicked();
-        await Until(() => social.ILike ? social : null);
+        await Eventually(() => social.ILike ? social : null);
         Find<Editor>(social, e => e.Placeholder == "Add a comment...").Text = "Good dog";
         Find<Button>(social, "SubmitCommentBtn").SendClicked();
         View Row(string text) => Find<CollectionView>(social, "CommentList").ItemViews.FirstOrDefault(r => ((CommentModel)r.BindingContext).Comment == text);
         foreach (var (text, edited) in new[] { ("Good dog", "Very good dog"), ("Very good dog", "") })
         {
-            var row = await Until(() => Row(text));
+            var row = await Eventually(() => Row(text));
             Assert.True(((CommentModel)row.BindingContext).Me);
             Find<ImageButton>(row).SendClicked(); // "more": the comment's editor
             Find<Editor>(row).Text = edited;
             Find<Button>(row, "EditCommentBtn").SendClicked(); // emptied: deleted once confirmed
         }
         await Confirm<ConfirmPopup>();
-        await Until(() => social.Comments.OfType<CommentModel>().Any() ? null : social);
+        await Eventually(() => social.Comments.OfType<CommentModel>().Any() ? null : social);
 
         var likeNames = Find<Label>(social, "nofLikes");
         Assert.Equal("You", likeNames.Text);
         likeNames.GestureRecognizers.OfType<TapGestureRecognizer>().Single().SendTapped(likeNames); // who liked it
-        await Until(() => vm.ShowLikeNamesBool ? vm : null);
+        await Eventually(() => vm.ShowLikeNamesBool ? vm : null);
         Assert.Equal("You", Assert.Single(vm.LikeNames).Name);
 
         Server.Value.Store.SetSubscription(email, DateTime.UtcNow.AddDays(-1));
@@ -177,15 +174,4 @@ public class CompletedTrackTests : IDisposable
     private static T Find<T>(Element root, string name = null) where T : Element => Find<T>(root, e => name == null || e.StyleId == name);
 
     private static T Find<T>(Element root, Func<T, bool> match) where T : Element => Descendants(root).OfType<T>().First(match);
-
-    private static async Task<T> Until<T>(Func<T> probe) where T : class
-    {
-        for (var i = 0; i < 300; i++)
-        {
-            if (probe() is { } value)
-                return value;
-            await Task.Delay(50);
-        }
-        throw new TimeoutException("the app did not get there");
-    }
 }

@@ -47,6 +47,22 @@ public static class CoreSetup
 
     public static T Get<T>() => Provider.Value.GetRequiredService<T>();
 
+    // The phone's one backend: the stand-in, started in-process on a free loopback port
+    public static readonly Lazy<(DogTracksApi.Store Store, string Url)> Backend = new(() =>
+    {
+        var app = DogTracksApi.Program.Start();
+        return (app.Services.GetRequiredService<DogTracksApi.Store>(), app.Urls.First() + "/");
+    });
+
+    // Waits while the app works on its own threads: the probe's first value that is neither null nor false
+    public static async Task<T> Eventually<T>(Func<T> probe)
+    {
+        for (var i = 0; i < 400; i++, await Task.Delay(25))
+            try { if (probe() is { } value && !Equals(value, false)) return value; }
+            catch (InvalidOperationException) { } // the app changed a list while it was read: read it again
+        throw new TimeoutException("the app did not get there");
+    }
+
     // The app an earlier test started may still be syncing (on a phone that process would be gone): a new start waits for it,
     // or its next call would sign the new user out (the tokens are shared settings) and hold the shared database
     public static void AwaitEarlierApp()

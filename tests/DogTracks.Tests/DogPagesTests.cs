@@ -11,6 +11,7 @@ using Microsoft.Maui.Controls;
 using Microsoft.Maui.Media;
 using Microsoft.Maui.Storage;
 using SkiaSharp;
+using static DogTracks.Tests.CoreSetup;
 
 namespace DogTracks.Tests;
 
@@ -159,15 +160,4 @@ public class DogPagesTests
 
     internal static IEnumerable<T> All<T>(Element element) =>
         new[] { element }.Concat(element.LogicalChildren.SelectMany(All<Element>)).OfType<T>();
-
-    internal static async Task<T> Eventually<T>(Func<T> probe) where T : class
-    {
-        for (var i = 0; i < 200; i++)
-        {
-            if (probe() is { } value)
-                return value;
-            await Task.Delay(50);
-        }
-        throw new TimeoutException("the app did not get there");
-    }
 }

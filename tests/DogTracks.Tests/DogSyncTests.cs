@@ -10,11 +10,7 @@ namespace DogTracks.Tests;
 // DogService.RefreshDogs for a subscriber against the backend stand-in: the newer side wins a change, a delete reaches the other side
 public class DogSyncTests
 {
-    internal static readonly Lazy<(Store Store, string Url)> Server = new(() =>
-    {
-        var app = Program.Start();
-        return (app.Services.GetRequiredService<Store>(), app.Urls.First() + "/");
-    });
+    internal static readonly Lazy<(Store Store, string Url)> Server = CoreSetup.Backend;
 
     // A confirmed user whom the test's own call gives a subscription; the device drops the dogs synced for someone else
     // (LoginPageViewModel does so at a new user's sign-in)

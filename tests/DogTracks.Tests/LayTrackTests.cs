@@ -10,6 +10,7 @@ using DogTracks.Track.NewTrackSummary;
 using DogTracks.Track.TrackListLaid;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui.Controls;
+using static DogTracks.Tests.CoreSetup;
 
 namespace DogTracks.Tests;
 
@@ -135,15 +136,4 @@ public class LayTrackTests
 
     private static T Find<T>(Element root, Func<T, bool> match = null) where T : Element =>
         Descendants(root).OfType<T>().First(e => match == null || match(e));
-
-    private static async Task<T> Eventually<T>(Func<T> probe) where T : class
-    {
-        for (var i = 0; i < 300; i++)
-        {
-            if (probe() is { } value)
-                return value;
-            await Task.Delay(50);
-        }
-        throw new TimeoutException("the app did not get there");
-    }
 }

@@ -13,6 +13,7 @@ using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Controls;
 using Location = Microsoft.Maui.Devices.Sensors.Location;
+using static DogTracks.Tests.CoreSetup;
 
 namespace DogTracks.Tests;
 
@@ -153,15 +154,4 @@ public class RunTests
 
     private static T Find<T>(Element element) where T : Element =>
         element as T ?? element.LogicalChildren.Select(Find<T>).FirstOrDefault(e => e != null);
-
-    private static async Task<T> Eventually<T>(Func<T> probe) where T : class
-    {
-        for (var i = 0; i < 100; i++)
-        {
-            if (probe() is { } value)
-                return value;
-            await Task.Delay(50);
-        }
-        throw new TimeoutException("the app did not get there");
-    }
 }

@@ -22,11 +22,7 @@ namespace DogTracks.Tests;
 // The settings page through its view model as the page binds it, the background sync and the review prompt, in the app against the backend stand-in
 public class SettingsTests : IAsyncLifetime
 {
-    private static readonly Lazy<(Store Store, string Url)> Server = new(() =>
-    {
-        var app = Program.Start("http://127.0.0.1:0");
-        return (app.Services.GetRequiredService<Store>(), app.Urls.First() + "/");
-    });
+    private static readonly Lazy<(Store Store, string Url)> Server = CoreSetup.Backend;
 
     private readonly Store _store = Server.Value.Store;
     private readonly MainApplication _app = new(IntPtr.Zero, JniHandleOwnership.DoNotTransfer);

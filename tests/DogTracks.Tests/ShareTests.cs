@@ -17,6 +17,7 @@ using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Storage;
 using App = Microsoft.Maui.Controls.Application;
+using static DogTracks.Tests.CoreSetup;
 
 namespace DogTracks.Tests;
 
@@ -100,9 +101,8 @@ public class ShareTests
         Assert.False(list.ShowBottomSheetBool);
 
         // a subscriber (set in the backend stand-in by this test) signs in and clones
-        var server = DogTracksApi.Program.Start();
-        SettingsHelper.BaseUrl = server.Urls.First() + "/";
-        var (store, account, email) = (server.Services.GetRequiredService<Store>(), services.GetRequiredService<IAccountService>(), $"{Guid.NewGuid():N}@dogs.test");
+        SettingsHelper.BaseUrl = Backend.Value.Url;
+        var (store, account, email) = (Backend.Value.Store, services.GetRequiredService<IAccountService>(), $"{Guid.NewGuid():N}@dogs.test");
         await account.Register(new RegisterRequest { FirstName = "Ann", LastName = "Lee", Email = email, Password = "Secret-1", CountryCode = "sv-SE" });
         store.SetSubscription(email, DateTime.UtcNow.AddDays(30));
         var token = HttpUtility.ParseQueryString(new Uri(store.LastMail(email).Link).Query).Get("token");
@@ -117,7 +117,6 @@ public class ShareTests
         finally
         {
             services.GetRequiredService<IUserViewModel>().SignOut();
-            await server.StopAsync();
         }
     }
 
@@ -191,16 +190,5 @@ public class ShareTests
         var alert = await Eventually(() => Popup.Open.LastOrDefault() as AlertPopup);
         Assert.Equal(title, ((Label)alert.FindByName("TitleLabel")).Text);
         ((Button)alert.FindByName("CloseButton")).SendClicked();
-    }
-
-    private static async Task<T> Eventually<T>(Func<T> probe) where T : class
-    {
-        for (var i = 0; i < 200; i++)
-        {
-            if (probe() is { } value)
-                return value;
-            await Task.Delay(50);
-        }
-        throw new TimeoutException("the app did not get there");
     }
 }

@@ -16,6 +16,7 @@ using DogTracks.Track.TrackListFeed;
 using DogTracksApi;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui.Controls;
+using static DogTracks.Tests.CoreSetup;
 
 namespace DogTracks.Tests;
 
@@ -23,11 +24,7 @@ namespace DogTracks.Tests;
 // user signs in as each subscriber in turn (backend stand-in on loopback, subscriptions set in-process)
 public class SocialTests
 {
-    private static readonly Lazy<(Store Store, string Url)> Server = new(() =>
-    {
-        var app = Program.Start();
-        return (app.Services.GetRequiredService<Store>(), app.Urls.First() + "/");
-    });
+    private static readonly Lazy<(Store Store, string Url)> Server = CoreSetup.Backend;
 
     private readonly Store _store = Server.Value.Store;
     private IServiceProvider _services;
@@ -62,7 +59,7 @@ public class SocialTests
     private async Task SignIn((string Email, string, string) who)
     {
         var user = Get<IUserViewModel>();
-        await Until(() => !user.SyncingTracks && !user.SyncingDogs); // as a user would, until the sync's spinner stops
+        await Eventually(() => !user.SyncingTracks && !user.SyncingDogs); // as a user would, until the sync's spinner stops
         user.SignOut();
         await Task.Delay(700); // typing in the next account: the calls still out for the last one come back first (and sign out)
         Assert.True((await Get<IAccountService>().SignIn(who.Email, "Secret-12")).Item1);
@@ -79,18 +76,11 @@ public class SocialTests
 
     private static IEnumerable<Element> All(Element e) => e.LogicalChildren.SelectMany(All).Prepend(e);
 
-    private static async Task<T> Until<T>(Func<T> probe)
-    {
-        for (var i = 0; i < 400; i++, await Task.Delay(25))
-            if (probe() is { } value && !Equals(value, false)) return value;
-        throw new TimeoutException("the app did not get there");
-    }
-
     private async Task<T> Open<T>(Action touch) where T : Page
     {
         touch();
-        var page = await Until(() => _shell.CurrentPage as T);
-        await Until(() => ((Shared.BasePageViewModel)page.BindingContext).StartupCommand.ExecutionTask?.IsCompleted);
+        var page = await Eventually(() => _shell.CurrentPage as T);
+        await Eventually(() => ((Shared.BasePageViewModel)page.BindingContext).StartupCommand.ExecutionTask?.IsCompleted);
         return page;
     }
 
@@ -115,10 +105,12 @@ public class SocialTests
     // Taps the button (text key) in a friend's row; returns the friend's new status
     private async Task<FriendStatus> Tap(FriendListPage page, string id, string key)
     {
-        var friend = await Until(() => ((FriendListViewModel)page.BindingContext).Friends.SingleOrDefault(f => f.FriendId == id));
+        var button = await Eventually(() => All(page).OfType<Button>() // (the rows are made anew while the search's answer comes)
+            .SingleOrDefault(b => b.BindingContext is FriendViewModel f && f.FriendId == id && b.IsVisible && b.Text == Res(key)));
+        var friend = (FriendViewModel)button.BindingContext;
         var before = friend.FriendStatus;
-        All(page).OfType<Button>().Single(b => b.BindingContext == friend && b.IsVisible && b.Text == Res(key)).SendClicked();
-        await Until(() => friend.FriendStatus != before);
+        button.SendClicked();
+        await Eventually(() => friend.FriendStatus != before);
         return friend.FriendStatus;
     }
 
@@ -146,10 +138,10 @@ public class SocialTests
 
         await SignIn(ann); // Bob's track is in the feed: liked there, and commented on
         var vm = (TrackListFeedViewModel)(feed = await Feed()).BindingContext;
-        var track = await Until(() => vm.Tracks?.SingleOrDefault(t => t.WebTrackId == webId));
+        var track = await Eventually(() => vm.Tracks?.SingleOrDefault(t => t.WebTrackId == webId));
         Assert.Equal(("Forest", 0, false), (track.TrackName, track.LikesCount, track.ILike));
         All(All(feed).OfType<LikeButton>().Single(l => l.BindingContext == track)).OfType<ImageButton>().Single().SendClicked();
-        await Until(() => track.ILike && track.LikesCount == 1);
+        await Eventually(() => track.ILike && track.LikesCount == 1);
         await Get<SocialService>().AddComment(webId, "Good dog");
 
         await SignIn(bob); // his events, acknowledged; the like opens the track
@@ -161,7 +153,7 @@ public class SocialTests
         Assert.Contains("Forest", list[1].EventMessage);
         Assert.Equal(0, (await Get<SocialService>().GetUnacknowledgedCount()).Count);
         All(events).OfType<CollectionView>().Single().SelectedItem = list[1];
-        await Until(() => _shell.CurrentPage as CompletedTrackPage);
+        await Eventually(() => _shell.CurrentPage as CompletedTrackPage);
     }
 
     [Fact]
@@ -185,21 +177,21 @@ public class SocialTests
         var (vm, list) = ((TrackListFeedViewModel)feed.BindingContext, All(feed).OfType<CollectionView>().Single());
         Assert.Equal(10, vm.Tracks.Count);
         list.SendScrolled(new ItemsViewScrolledEventArgs { LastVisibleItemIndex = 8 });
-        await Until(() => vm.Tracks.Count > 10);
+        await Eventually(() => vm.Tracks.Count > 10);
 
         await SignIn(bob);
         var newest = await Upload("Newest");
         await SignIn(ann);
         feed = await Feed();
-        await Until(() => vm.NewTracksExists);
+        await Eventually(() => vm.NewTracksExists);
         All(feed).OfType<Button>().Single(b => b.Text == Res("Track_TrackListFeed_LoadTrackUpdateButton")).SendClicked();
-        await Until(() => vm.Tracks[0].WebTrackId == newest && !vm.NewTracksExists);
+        await Eventually(() => vm.Tracks[0].WebTrackId == newest && !vm.NewTracksExists);
 
         list.SelectedItem = vm.Tracks[0];
-        await Until(() => _shell.CurrentPage is CompletedTrackPage || Popup.Open.Any(p => p is BackgroundPolicyPopup));
+        await Eventually(() => _shell.CurrentPage is CompletedTrackPage || Popup.Open.Any(p => p is BackgroundPolicyPopup));
         foreach (var policy in Popup.Open.OfType<BackgroundPolicyPopup>().ToList()) // until accepted once
             All(policy).OfType<Button>().Single(b => b.StyleId == "ConfirmButton").SendClicked();
-        await Until(() => _shell.CurrentPage as CompletedTrackPage);
+        await Eventually(() => _shell.CurrentPage as CompletedTrackPage);
 
         page = await Friends();
         Assert.Equal(FriendStatus.None, await Tap(page, bob.Id, "FriendsList_UnFollowButton"));
