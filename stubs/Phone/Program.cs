@@ -17,11 +17,12 @@ namespace Phone;
 
 public static class Program
 {
-    const string Help = "commands: screen | tap NAME-or-TEXT (#N: row N) | type NAME TEXT | enter NAME | refresh | back | menu | tab N | answer TEXT | gps LAT LON [ACCURACY] | pick PATH | open URI | wait SECONDS | sleep | resume | quit";
+    const string Help = "commands: screen | tap NAME-or-TEXT (#N: row N) | type NAME TEXT | enter NAME | refresh | scroll [L] | back | menu | tab N | answer TEXT | gps LAT LON [ACCURACY] | pick PATH | open URI | wait SECONDS | sleep | resume | quit";
     static readonly UiLoop Loop = new();
     static readonly BlockingCollection<Action> Commands = new();
     static DogTracks.MainActivity _activity;
     static bool _off, _background;
+    static ItemsView _scrolled; // the list the user scrolled last: the screen shows its last rows
 
     public static int Main(string[] args)
     {
@@ -101,7 +102,7 @@ public static class Program
         Console.WriteLine($"> {line}");
         var parts = line.Split(' ', 2);
         var (verb, arg, shell, popup) = (parts[0].ToLowerInvariant(), parts.Length > 1 ? parts[1].Trim() : "", Shell.Current, Popup.Open.LastOrDefault());
-        if (_background && verb is "tap" or "type" or "enter" or "refresh" or "back" or "menu" or "tab" or "answer")
+        if (_background && verb is "tap" or "type" or "enter" or "refresh" or "scroll" or "back" or "menu" or "tab" or "answer")
         {
             Console.WriteLine("[phone] the app is in the background: resume it first");
             return;
@@ -141,6 +142,12 @@ public static class Program
             case "refresh":
                 if (Scope().SelectMany(Visible).OfType<RefreshView>().FirstOrDefault() is { } pull) pull.IsRefreshing = true;
                 else Console.WriteLine("[phone] nothing to pull down here");
+                break;
+            case "scroll": // a finger drags the list (the L-th on the screen, as #L:N counts them) to its last row
+                var lists = Scope().SelectMany(Visible).OfType<ItemsHost>().ToList();
+                if ((arg == "" ? lists.FirstOrDefault(l => l is ItemsView) : int.TryParse(arg, out var at) ? lists.ElementAtOrDefault(at) : null) is ItemsView { ItemViews.Count: > 0 } scrolled)
+                    (_scrolled = scrolled).SendScrolled(new ItemsViewScrolledEventArgs { LastVisibleItemIndex = scrolled.ItemViews.Count - 1 });
+                else Console.WriteLine($"[phone] no list to scroll{(arg == "" ? "" : $" '{arg}'")}");
                 break;
             case "back" when popup != null:
                 if (popup.CanBeDismissedByTappingOutsideOfPopup) popup.SendDismissed();
@@ -312,10 +319,11 @@ public static class Program
         if (line != null) sb.Append(' ', depth * 2).AppendLine(line);
         if (v is ItemsHost list)
         {
-            var rows = list.ItemViews;
-            for (var i = 0; i < Math.Min(rows.Count, 30); i++)
+            var (rows, first) = (list.ItemViews, list == _scrolled ? Math.Max(0, list.ItemViews.Count - 30) : 0);
+            if (first > 0) sb.Append(' ', depth * 2 + 2).AppendLine($"... {first} above");
+            for (var i = first; i < Math.Min(rows.Count, first + 30); i++)
                 sb.Append(' ', depth * 2 + 2).AppendLine($"#{i} {string.Join(" | ", Visible(rows[i]).Select(Short).Where(t => t != null))}");
-            if (rows.Count > 30) sb.Append(' ', depth * 2 + 2).AppendLine($"... {rows.Count - 30} more");
+            if (rows.Count > first + 30) sb.Append(' ', depth * 2 + 2).AppendLine($"... {rows.Count - first - 30} more");
             foreach (var empty in list.LogicalChildren.OfType<View>().Where(x => !rows.Contains(x))) DescribeView(empty, sb, depth + 1);
         }
         else if (v is not Map) Describe(v, sb, line != null ? depth + 1 : depth);

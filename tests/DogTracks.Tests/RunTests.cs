@@ -56,6 +56,7 @@ public class RunTests
         summary.SetWindCommand.Execute(eWind.Calm);
         summary.SetWeatherCommand.Execute(eWeather.Sun);
         summary.SetWindDirectionCommand.Execute(eWindDirection.NE);
+        Assert.Subset(Texts(shell.CurrentPage).ToHashSet(), new HashSet<string> { "Sunny", "Calm", "North-east" }); // the weather rows as the screen shows them
         summary.LaidTrackSummaryModel.TrackNotes = "Good work";
         await summary.SaveCommand.ExecuteAsync(null);
 
@@ -151,6 +152,8 @@ public class RunTests
         var viewModel = await Eventually(() => shell.CurrentPage?.BindingContext as T);
         return await Eventually(() => viewModel.StartupCommand.ExecutionTask is { IsCompleted: true } ? viewModel : null);
     }
+
+    private static IEnumerable<string> Texts(Element element) => element.LogicalChildren.SelectMany(Texts).Prepend((element as Label)?.Text);
 
     private static T Find<T>(Element element) where T : Element =>
         element as T ?? element.LogicalChildren.Select(Find<T>).FirstOrDefault(e => e != null);
