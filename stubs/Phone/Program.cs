@@ -355,7 +355,7 @@ public static class Program
             Slider s => $"{s.Value} ({s.Minimum}..{s.Maximum})",
             Picker p => $"{Quote(p.Title)}: {(p.SelectedIndex >= 0 ? p.Items[p.SelectedIndex] : "-")}",
             ActivityIndicator a => a.IsRunning ? "(running)" : null,
-            Map m => $"{m.MapType}, {m.Pins.Count} pins{(Quote(string.Join(", ", m.Pins.Select(p => p.Label).Where(l => !string.IsNullOrEmpty(l)))) is { } pins ? " " + pins : "")}, lines of {string.Join("/", m.MapElements.OfType<Polyline>().Select(l => l.Count))} points",
+            Map m => $"{m.MapType}, {m.Pins.Count} pins{(Quote(string.Join(", ", m.Pins.Select(p => p.Label).Where(l => !string.IsNullOrEmpty(l)))) is { } pins ? " " + pins : "")}, lines of {string.Join("/", m.MapElements.OfType<Polyline>().Select(l => l.Geopath.Count))} points",
             ItemsHost h => h.ItemViews.Count == 0 ? "(empty)" : $"{h.ItemViews.Count} rows",
             _ when name != "" || v.GetType().Assembly != typeof(View).Assembly => "",
             _ => null,

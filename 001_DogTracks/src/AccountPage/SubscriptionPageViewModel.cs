@@ -126,6 +126,7 @@ public partial class SubscriptionPageViewModel : BasePageViewModel
         catch (Exception ex)
         {
             string message = ex.Message;
+            await _messageService.AlertAsync(_localizer.GetString("Core_ErrorTitleLabel"), _localizer.GetString("Core_ErrorMessageLabel"));
         }
         finally
         {

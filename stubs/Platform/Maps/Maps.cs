@@ -217,23 +217,10 @@ namespace Microsoft.Maui.Controls.Maps
         public object MapElementId { get; set; }
     }
 
-    /// <summary>A line on the map through the points of Geopath (the polyline is itself that list).</summary>
-    public class Polyline : MapElement, IList<Location>
+    /// <summary>A line on the map through the points of Geopath.</summary>
+    public class Polyline : MapElement
     {
         public IList<Location> Geopath { get; } = new ObservableCollection<Location>();
-        public Location this[int index] { get => Geopath[index]; set => Geopath[index] = value; }
-        public int Count => Geopath.Count;
-        public bool IsReadOnly => false;
-        public void Add(Location item) => Geopath.Add(item);
-        public void Clear() => Geopath.Clear();
-        public bool Contains(Location item) => Geopath.Contains(item);
-        public void CopyTo(Location[] array, int arrayIndex) => Geopath.CopyTo(array, arrayIndex);
-        public int IndexOf(Location item) => Geopath.IndexOf(item);
-        public void Insert(int index, Location item) => Geopath.Insert(index, item);
-        public bool Remove(Location item) => Geopath.Remove(item);
-        public void RemoveAt(int index) => Geopath.RemoveAt(index);
-        public IEnumerator<Location> GetEnumerator() => Geopath.GetEnumerator();
-        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
     public class Map : View, IMap

@@ -323,7 +323,9 @@ namespace Android.App
 
         public abstract IBinder OnBind(Intent intent);
 
-        public void StartForeground(int id, Notification notification, ForegroundService foregroundServiceType)
+        public void StartForeground(int id, Notification notification, ForegroundService foregroundServiceType) => StartForeground(id, notification);
+
+        public void StartForeground(int id, Notification notification)
         {
             ForegroundId = id;
             ((NotificationManager)GetSystemService(NotificationService)).Notify(id, notification);

@@ -16,7 +16,7 @@ public static class UriHelper
         string[] keyValuePairs = Regex.Split(original, "&");
         foreach (string keyValuePair in keyValuePairs)
         {
-            string[] keyValue = Regex.Split(keyValuePair, "=");
+            string[] keyValue = keyValuePair.Split('=', 2);
             if (keyValue.Length == 2)
                 queryStringFields.Add(keyValue[0], keyValue[1]);
             else

@@ -332,11 +332,11 @@ public class CustomMap : Microsoft.Maui.Controls.Maps.Map
         if (stop != null)
             locations.Add(stop.Location);
 
-        if (_personPolyline?.Count > 0)
-            locations.AddRange(_personPolyline.ToList());
+        if (_personPolyline?.Geopath.Count > 0)
+            locations.AddRange(_personPolyline.Geopath);
 
-        if (_dogPolyline?.Count > 0)
-            locations.AddRange(_dogPolyline.ToList());
+        if (_dogPolyline?.Geopath.Count > 0)
+            locations.AddRange(_dogPolyline.Geopath);
 
         if (locations.Count == 0)
             return;
@@ -374,7 +374,8 @@ public class CustomMap : Microsoft.Maui.Controls.Maps.Map
                     foreach(var loc in coords)
                         _personPolyline.Geopath.Add(loc);
 
-                    MapElements.Add(_personPolyline);
+                    if (ShowAsBlindTrack == false)
+                        MapElements.Add(_personPolyline);
                 }
 
                 _personPolyline.Geopath.Add(item as Location);

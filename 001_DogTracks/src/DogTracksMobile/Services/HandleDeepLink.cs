@@ -27,7 +27,7 @@ public class HandleDeepLink
                 if (string.IsNullOrEmpty(email) || string.IsNullOrEmpty(token))
                     return;
 
-                url = $"/{nameof(LoginPage)}?ConfirmEmail={email}&ConfirmToken={token}";
+                url = $"/{nameof(LoginPage)}?ConfirmEmail={Uri.EscapeDataString(email)}&ConfirmToken={Uri.EscapeDataString(token)}";
                 break;
             }
             case "/ResetPasswordLink":
@@ -38,7 +38,7 @@ public class HandleDeepLink
                 if (string.IsNullOrEmpty(email) || string.IsNullOrEmpty(token))
                     return;
 
-                url = $"/{nameof(ResetPasswordPage)}?ResetEmail={email}&ResetToken={token}";
+                url = $"/{nameof(ResetPasswordPage)}?ResetEmail={Uri.EscapeDataString(email)}&ResetToken={Uri.EscapeDataString(token)}";
                 break;
             }
         }

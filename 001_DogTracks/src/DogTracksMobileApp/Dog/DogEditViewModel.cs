@@ -105,8 +105,15 @@ public partial class DogEditViewModel : BasePageViewModel, IQueryAttributable
     {
         Loading = true;
 
-        var image = await MediaPicker.PickPhotoAsync();
-        await ChangeImage(image);
+        try
+        {
+            var image = await MediaPicker.PickPhotoAsync();
+            await ChangeImage(image);
+        }
+        catch (Exception ex)
+        {
+            Debug.Print(ex.Message);
+        }
 
         ShowBottomSheetBool = false;
         Loading = false;

@@ -81,7 +81,8 @@ public class ImageHelper
         try
         {
             var filename = Path.GetFileNameWithoutExtension(imageUrl);
-            var files = Directory.EnumerateFiles(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), $"{filename}*.*");
+            var files = Directory.EnumerateFiles(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), $"{filename}*.*")
+                .Where(file => Path.GetFileNameWithoutExtension(file) == filename || Path.GetFileName(file).StartsWith($"{filename}_"));
             foreach (var file in files)
             {
                 File.Delete(file);

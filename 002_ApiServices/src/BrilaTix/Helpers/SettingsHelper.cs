@@ -148,19 +148,19 @@ public static class SettingsHelper
     public static bool UseMapStandard
     {
         get => Preferences.Get(KEY_SETTINGS_MAPVIEWMODE, SettingsMapViewModeDefault) == KEY_SETTINGS_MAPVIEWMODE_STANDARD;
-        set => Preferences.Set(KEY_SETTINGS_MAPVIEWMODE, KEY_SETTINGS_MAPVIEWMODE_STANDARD);
+        set { if (value) Preferences.Set(KEY_SETTINGS_MAPVIEWMODE, KEY_SETTINGS_MAPVIEWMODE_STANDARD); }
     }
 
     public static bool UseMapSatellite
     {
         get => Preferences.Get(KEY_SETTINGS_MAPVIEWMODE, SettingsMapViewModeDefault) == KEY_SETTINGS_MAPVIEWMODE_SATELLITE;
-        set => Preferences.Set(KEY_SETTINGS_MAPVIEWMODE, KEY_SETTINGS_MAPVIEWMODE_SATELLITE);
+        set { if (value) Preferences.Set(KEY_SETTINGS_MAPVIEWMODE, KEY_SETTINGS_MAPVIEWMODE_SATELLITE); }
     }
 
     public static bool UseMapHybrid
     {
         get => Preferences.Get(KEY_SETTINGS_MAPVIEWMODE, SettingsMapViewModeDefault) == KEY_SETTINGS_MAPVIEWMODE_HYBRID;
-        set => Preferences.Set(KEY_SETTINGS_MAPVIEWMODE, KEY_SETTINGS_MAPVIEWMODE_HYBRID);
+        set { if (value) Preferences.Set(KEY_SETTINGS_MAPVIEWMODE, KEY_SETTINGS_MAPVIEWMODE_HYBRID); }
     }
 
     public static bool UseBlindTrackPopup
@@ -209,19 +209,19 @@ public static class SettingsHelper
     public static bool AudioIntervalOff
     {
         get => AudioInterval == 0;
-        set => AudioInterval = 0;
+        set { if (value) AudioInterval = 0; }
     }
 
     public static bool AudioInterval50
     {
         get => AudioInterval == 50;
-        set => AudioInterval = 50;
+        set { if (value) AudioInterval = 50; }
     }
 
     public static bool AudioInterval100
     {
         get => AudioInterval == 100;
-        set => AudioInterval = 100;
+        set { if (value) AudioInterval = 100; }
     }
 
     public static bool ShowBackgroundPolicyPopup

@@ -348,10 +348,14 @@ public class TrackService
 
 		    //check whether all tracks already exist local
 		    var localTracks = await _trackDbService.GetTracksForWebId(trackIds, false);
-		    var localChanges = await RefreshLocalTracks(tracks, localTracks);
+		    var (localChanges, complete) = await RefreshLocalTracks(tracks, localTracks);
 
 		    //Refresh social counts (likes & comments)
             await RefreshSocialCounts();
+
+		    //keep the sync time while tracks are missing, so they are read again
+		    if (!complete)
+			    return localChanges;
 
             //update preferences last sync
 		    _latestSyncTime = tracks.Max(t => t.Modified) ?? newSyncTime;
@@ -432,7 +436,7 @@ public class TrackService
     }
 
     //hint at UI refresh of the tracks collection
-    private async Task<bool> RefreshLocalTracks(List<TrackingSessionIdResponse> apiTracks,List<Track> localTracks)
+    private async Task<(bool, bool)> RefreshLocalTracks(List<TrackingSessionIdResponse> apiTracks,List<Track> localTracks)
     {
 	    //Filter already new(missing) tracks
 	    var newTracks = apiTracks
@@ -446,28 +450,29 @@ public class TrackService
             .ToList();
 
 	    var localChange = false;
+	    var complete = true;
 	    //Create new tracks in local DB
 	    if (newTracks.Any())
 		{
-			await CreateLocalTracks(newTracks);
+			complete = await CreateLocalTracks(newTracks);
 			localChange = true;
 		}
 
 	    //Update tracks in local DB
 	    if (updatedTracks.Any())
 	    {
-		    await UpdateLocalTracks(updatedTracks, localTracks);
+		    complete &= await UpdateLocalTracks(updatedTracks, localTracks);
 			localChange = true;
 	    }
 
-		return localChange;
+		return (localChange, complete);
 	}
-    private async Task CreateLocalTracks(List<TrackingSessionIdResponse> apiTracks)
+    private async Task<bool> CreateLocalTracks(List<TrackingSessionIdResponse> apiTracks)
     {
 		var (apiCompleteTracks, error) = await _trackApiService.GetCompleteTracks(apiTracks.Select(t=>t.Id).ToList());
         if (error != null)
         {
-            return;
+            return false;
         }
 
 		var tracksNotDeleted = apiCompleteTracks.Where(t => !t.Deleted.HasValue);
@@ -477,14 +482,15 @@ public class TrackService
              await AddTrack(newLocalTrack, false);
              await AddTrackDog(newLocalTrack.DogTrack, false);
         }
+        return true;
     }
 
-    private async Task UpdateLocalTracks(List<TrackingSessionIdResponse> apiTracks, List<DbServices.Models.Track> localTracks)
+    private async Task<bool> UpdateLocalTracks(List<TrackingSessionIdResponse> apiTracks, List<DbServices.Models.Track> localTracks)
     {
 	    var (apiCompleteTracks, error) = await _trackApiService.GetCompleteTracks(apiTracks.Select(t => t.Id).ToList());
         if (error != null)
         {
-            return;
+            return false;
         }
 
         foreach (var track in apiCompleteTracks)
@@ -492,6 +498,7 @@ public class TrackService
 	        var localTrack = localTracks.First(t => t.WebTrackId == track.Id);
 	        await UpdateLocalTrack(track, localTrack);
         }
+        return true;
     }
 
     private async Task RefreshWebTracks(List<Track> localTracks)

@@ -191,7 +191,7 @@ namespace BrilaTix.Services
             }
             catch (System.Exception)
             {
-
+                return false;
             }
 
             return true;

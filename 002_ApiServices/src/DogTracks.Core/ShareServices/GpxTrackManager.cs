@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Xml;
 using BrilaTix.DbServices.Models;
+using BrilaTix.Helpers;
 
 namespace BrilaTix.ShareServices
 {
@@ -67,11 +68,11 @@ namespace BrilaTix.ShareServices
             var altitudePoint = point.AppendChild(doc.CreateElement("ele"));
             var timePoint = point.AppendChild(doc.CreateElement("time"));
 
-            latitudeAttribute.Value = loc.Latitude.ToString().Replace(",", ".");
-            longitudeAttribute.Value = loc.Longitude.ToString().Replace(",", ".");
+            latitudeAttribute.Value = loc.Latitude.ToString(CultureInfo.InvariantCulture);
+            longitudeAttribute.Value = loc.Longitude.ToString(CultureInfo.InvariantCulture);
 
-            altitudePoint.InnerText = loc.Altitude.ToString().Replace(",", ".");
-            timePoint.InnerText = loc.TimeStampUtc.ToLocalTime().ToString();
+            altitudePoint.InnerText = loc.Altitude?.ToString(CultureInfo.InvariantCulture);
+            timePoint.InnerText = DateHelper.FormatDateTime(loc.TimeStampUtc, true);
 
             return point;
         }
@@ -94,10 +95,10 @@ namespace BrilaTix.ShareServices
             var altitudePoint = point.AppendChild(doc.CreateElement("ele"));
             var namePoint = point.AppendChild(doc.CreateElement("name"));
 
-            latitudeAttribute.Value = flag.Latitude.ToString().Replace(",", ".");
-            longitudeAttribute.Value = flag.Longitude.ToString().Replace(",", ".");
+            latitudeAttribute.Value = flag.Latitude.ToString(CultureInfo.InvariantCulture);
+            longitudeAttribute.Value = flag.Longitude.ToString(CultureInfo.InvariantCulture);
 
-            altitudePoint.InnerText = flag.Altitude.ToString().Replace(",", ".");
+            altitudePoint.InnerText = flag.Altitude?.ToString(CultureInfo.InvariantCulture);
             namePoint.InnerText = $"Flag {flag.Sequence + 1}";
 
             return point;

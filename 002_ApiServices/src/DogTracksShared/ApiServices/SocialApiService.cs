@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using BrilaTix.ApiServices.Models.Request;
 using BrilaTix.ApiServices.Models.Response;
+using BrilaTix.Helpers;
 
 namespace BrilaTix.ApiServices
 {
@@ -65,7 +66,7 @@ namespace BrilaTix.ApiServices
         {
             var response =
                 await _httpService.Get<CollectionResponse<EventResponse>, GenericErrorResponse>(
-                    $"{Path}/GetEvents?fromTimeStamp={from}&maxCount={maxCount}");
+                    $"{Path}/GetEvents?fromTimeStamp={DateHelper.FormatDateTime(from, true)}&maxCount={maxCount}");
             return (response.Item1, response.Item2);
         }
 

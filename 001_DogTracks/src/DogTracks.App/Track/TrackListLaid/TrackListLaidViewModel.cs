@@ -55,10 +55,16 @@ public partial class TrackListLaidViewModel : BasePageViewModel, IRecipient<Laid
     {
         Loading = true;
         _loadingTracks = true;
-        await LoadTracks();
-        StartLayTimeCounter();
-        _loadingTracks = false;
-        Loading = false;
+        try
+        {
+            await LoadTracks();
+            StartLayTimeCounter();
+        }
+        finally
+        {
+            _loadingTracks = false;
+            Loading = false;
+        }
     }
 
     [RelayCommand]
@@ -130,6 +136,7 @@ public partial class TrackListLaidViewModel : BasePageViewModel, IRecipient<Laid
         {
             var userTrackSummaries = await _trackService.GetMyLaidTracks(_loaded, 10);
             var trackListviewModels = TrackHelper.ConvertToTrackFeedViewModels<TrackListViewModel>(userTrackSummaries);
+            TrackHelper.SetMyTrackFeedViewModelDetails(User, trackListviewModels);
             foreach (var track in trackListviewModels)
             {
                 Tracks.Add(track);

@@ -354,6 +354,7 @@ public partial class NewTrackViewModel : BasePageViewModel, IDisposable
     private void InitGameLoop()
     {
         // setup a timer
+        _gameLoop?.Dispose();
         _gameLoop = new System.Timers.Timer(100);
         _gameLoop.Elapsed += OnTimedEvent;
         _gameLoop.Enabled = true;
@@ -558,6 +559,7 @@ public partial class NewTrackViewModel : BasePageViewModel, IDisposable
 
     public void Dispose()
     {
+        _gameLoop?.Dispose();
         _locationService?.Dispose();
         _locationService = null;
         IsShowingUser = false;

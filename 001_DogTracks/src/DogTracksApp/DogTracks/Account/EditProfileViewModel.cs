@@ -109,8 +109,12 @@ public partial class EditProfileViewModel : BasePageViewModel
     [RelayCommand]
     public async void UploadImage()
     {
-        FileResult file = await MediaPicker.PickPhotoAsync();
-        await ChangeImage(file);
+        try
+        {
+            FileResult file = await MediaPicker.PickPhotoAsync();
+            await ChangeImage(file);
+        }
+        catch { }
 
         ShowBottomSheetBool = false;
     }
@@ -152,6 +156,7 @@ public partial class EditProfileViewModel : BasePageViewModel
     {
         string newPath = ImageHelper.GetLocalPathToImage($"{Guid.NewGuid().ToString()}{Path.GetExtension(tempPath)}");
         File.Move(tempPath, newPath, true);
+        _tempImageFile = newPath;
 
         return await _accountService.UpdateProfileImage(newPath);
     }

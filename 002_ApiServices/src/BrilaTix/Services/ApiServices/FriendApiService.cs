@@ -1,4 +1,5 @@
 using BrilaTix.ApiServices.Models.Response;
+using BrilaTix.Helpers;
 
 namespace BrilaTix.ApiServices;
 
@@ -16,7 +17,7 @@ public class FriendApiService
     {
         var (items, error) =
             await _httpService.Get<CollectionResponse<FriendResponse>, GenericErrorResponse>(
-                $"{Path}/List?fromTimeStamp={fromTimeStamp}");
+                $"{Path}/List?fromTimeStamp={DateHelper.FormatDateTime(fromTimeStamp, true)}");
         return (items, error);
     }
 

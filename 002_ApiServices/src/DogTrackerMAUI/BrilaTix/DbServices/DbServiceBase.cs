@@ -204,7 +204,7 @@ public class DbServiceBase
 
     private void ConvertLocalTimeToUTC()
     {
-        int timeZoneOffset = TimeZoneInfo.Local.GetUtcOffset(DateTime.Now).Hours * -1;
+        int timeZoneOffset = (int)TimeZoneInfo.Local.GetUtcOffset(DateTime.Now).TotalMinutes * -1;
         if (timeZoneOffset == 0) return;
 
         var nsNeg = System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NegativeSign;
@@ -212,7 +212,7 @@ public class DbServiceBase
 
         string[] queryArral = new[]
         {
-            string.Format("update TRACK set STARTDATE_PERSON_UTC = DATETIME(IFNULL(DATETIME(STARTDATE_PERSON_UTC), DATETIME('now')), '{0} hours'), ENDDATE_PERSON_UTC = DATETIME(IFNULL(DATETIME(ENDDATE_PERSON_UTC), DATETIME('now')), '{0} hours'), STARTDATE_DOG_UTC = DATETIME(STARTDATE_DOG_UTC, '{0} hours'), ENDDATE_DOG_UTC = DATETIME(ENDDATE_DOG_UTC, '{0} hours') ", timeZoneOffset)
+            string.Format("update TRACK set STARTDATE_PERSON_UTC = DATETIME(IFNULL(DATETIME(STARTDATE_PERSON_UTC), DATETIME('now')), '{0} minutes'), ENDDATE_PERSON_UTC = DATETIME(IFNULL(DATETIME(ENDDATE_PERSON_UTC), DATETIME('now')), '{0} minutes'), STARTDATE_DOG_UTC = DATETIME(STARTDATE_DOG_UTC, '{0} minutes'), ENDDATE_DOG_UTC = DATETIME(ENDDATE_DOG_UTC, '{0} minutes') ", timeZoneOffset)
         }.ToArray();
 
         System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NegativeSign = nsNeg;
@@ -542,7 +542,7 @@ public class DbServiceBase
         }
         catch (Exception)
         {
-            return 0;
+            return -1;
         }
         finally
         {

@@ -219,8 +219,8 @@ public partial class FriendListViewModel(IUserViewModel userViewModel, IMessageS
             return;
         }
 
-        Friends = friends
-            .Select(ToFriendViewModel)
+        Friends = Friends.Take(_nofLoadedFriends)
+            .Concat(friends.Select(ToFriendViewModel))
             .ToObservableCollection();
 
         _nofLoadedFriends = Friends.Count;

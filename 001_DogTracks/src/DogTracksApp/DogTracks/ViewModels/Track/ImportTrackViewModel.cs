@@ -104,6 +104,7 @@ public partial class ImportTrackViewModel : BasePageViewModel
         catch (Exception ex)
         {
             _ = ex.Message;
+            await _messagingService.AlertAsync(Resources1.Localization.AppRes.Track_ImportTrack_ImportErrorTitle, Resources1.Localization.AppRes.Track_ImportTrack_ImportErrorMessage);
         }
     }
 

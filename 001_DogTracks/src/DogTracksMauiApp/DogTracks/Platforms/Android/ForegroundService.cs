@@ -65,7 +65,10 @@ namespace DogTracks
                       .SetOngoing(true)
                       .Build();
                 }
-                StartForeground(NOTIFICATION_ID_FOREGROUND_SERVICE, n, Android.Content.PM.ForegroundService.TypeLocation);
+                if (Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.Q)
+                    StartForeground(NOTIFICATION_ID_FOREGROUND_SERVICE, n, Android.Content.PM.ForegroundService.TypeLocation);
+                else
+                    StartForeground(NOTIFICATION_ID_FOREGROUND_SERVICE, n);
             }
             catch (Exception ex)
             {

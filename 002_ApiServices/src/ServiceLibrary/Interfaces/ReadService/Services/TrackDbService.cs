@@ -840,7 +840,7 @@ WHERE
                                 TimeStampUtc = DateHelper.FormatDateTimeZ(reader.GetString(timestamp)).Value,
                                 Latitude = reader.GetDouble(lat),
                                 Longitude = reader.GetDouble(lng),
-                                Altitude = reader.GetDouble(alt),
+                                Altitude = reader.IsDBNull(alt) ? null : reader.GetDouble(alt),
                             };
 
                             if (!reader.IsDBNull(speed))
@@ -955,7 +955,7 @@ WHERE
                                 Sequence = reader.GetInt64(sequenz),
                                 Latitude = reader.GetDouble(lat),
                                 Longitude = reader.GetDouble(lng),
-                                Altitude = reader.GetDouble(alt),
+                                Altitude = reader.IsDBNull(alt) ? null : reader.GetDouble(alt),
                             };
 
                             locations.Add(location);
