@@ -53,10 +53,10 @@ public class AccountTests : IDisposable
 
     public void Dispose() => User.SignOut();
 
-    // An account registered through the app's service, confirmed with the mailed token (and signed in)
+    // An account registered through the app's service, confirmed with the mailed token (and signed in); the address has a plus
     private async Task<string> Account(bool confirm = true, bool signIn = false)
     {
-        var email = $"{Guid.NewGuid():N}@dogs.test";
+        var email = $"ann+{Guid.NewGuid():N}@dogs.test";
         var account = _services.GetRequiredService<IAccountService>();
         await account.Register(new RegisterRequest { FirstName = "Ann", LastName = "Lee", Email = email, Password = "Secret-12", CountryCode = "SE" });
         if (confirm) await account.ConfirmAccount(email, HttpUtility.ParseQueryString(new Uri(_store.LastMail(email).Link).Query)["token"], signIn);
@@ -151,10 +151,19 @@ public class AccountTests : IDisposable
         var vm = await On<EditProfileViewModel>();
         await vm.StartupCommand.ExecutionTask;
         Type("EditProfile_FirstNamePlaceholder", "Anna", "EditProfile_LastNamePlaceholder", "Berg");
+        MediaPicker.PickedFile = Path.GetTempFileName() + ".gone.png"; // a photo the phone can't read: nothing changes
+        vm.UploadImageCommand.Execute(null);
+        Assert.Null(vm.EditProfileModel.ImageUrl);
         using (var photo = new SKBitmap(40, 30)) // the file the phone's picker hands over
             File.WriteAllBytes(MediaPicker.PickedFile = Path.GetTempFileName() + ".png", photo.Encode(SKEncodedImageFormat.Png, 90).ToArray());
         vm.UploadImageCommand.Execute(null);
         await Eventually(() => vm.EditProfileModel.ImageUrl != null);
+        Assert.False(await _services.GetRequiredService<IAccountService>().UpdateProfileImage(Path.GetTempFileName() + ".gone.png"));
+
+        SettingsHelper.BaseUrl = "http://127.0.0.1:1/"; // the phone is offline: the photo is not saved, the user stays
+        await Run(vm.SaveCommand.ExecuteAsync(null));
+        Assert.IsType<EditProfilePage>(_shell.CurrentPage);
+        SettingsHelper.BaseUrl = Server.Value.Url;
 
         Type("EditProfile_CurrentPasswordPlaceholder", "Secret-12", "EditProfile_NewPasswordPlaceholder", "Secret-34",
             "EditProfile_RepeatPasswordPlaceholder", "Secret-43");

@@ -1,3 +1,4 @@
+using System.Globalization;
 using BrilaTix.DbServices;
 using BrilaTix.DbServices.Models;
 using BrilaTix.Enums;
@@ -65,6 +66,15 @@ public class CoreTests
         Assert.Equal(57.7008, flag.Latitude);
         Assert.Equal(66 + 22.2, flag.GetDistanceFromStart(), 0); // last point's length + the step to the article
         Assert.Contains(await _tracks.GetMyLaidTracks(0, 100), t => t.TrackId == laid.TrackId);
+
+        // a fix and an article without altitude (the GPS gave none) read back too
+        var noAltitude = Point(4);
+        noAltitude.Altitude = null;
+        await _tracks.AddLocationsToTrack(laid.TrackId, 75, new List<TrackLocation> { noAltitude });
+        await _tracks.AddArticleToTrack(laid.TrackId, new MauiLocation(57.701, 11.97) { Timestamp = Start.AddSeconds(50) }, FlagLocation.eFlagStatus.Undefined);
+        track = await _tracks.GetTrack(laid.TrackId);
+        Assert.Equal((5, (double?)null), (track.PersonTrack.TrackLocations.Count, track.PersonTrack.LastTrackLocation.Altitude));
+        Assert.Null(track.Flags.Last().Altitude);
     }
 
     [Fact]
@@ -123,7 +133,20 @@ public class CoreTests
     {
         var laid = await _tracks.GetTrack((await LayTrack("Gpx")).TrackId);
 
-        var track = _tracks.GetTrackFromGpx(GpxTrackManager.Serialize(laid));
+        // written on a phone in the US, opened on one in the UK
+        var culture = CultureInfo.CurrentCulture;
+        Track track;
+        try
+        {
+            CultureInfo.CurrentCulture = new CultureInfo("en-US");
+            var gpx = GpxTrackManager.Serialize(laid);
+            CultureInfo.CurrentCulture = new CultureInfo("en-GB");
+            track = _tracks.GetTrackFromGpx(gpx);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
 
         Assert.Equal("Gpx", track.Name);
         Assert.Empty(track.DogTrack.TrackLocations);

@@ -69,7 +69,7 @@ public class DogPagesTests
     public async Task DogsAreAddedFromTheListOneWithAPhoto()
     {
         var list = await OpenDogs();
-        var plain = await AddDog(list, "Rex " + Guid.NewGuid());
+        var plain = await AddDog(list, "Rex " + Guid.NewGuid(), Path.Combine(FileSystem.AppDataDirectory, "gone.jpg")); // unreadable: none
         var photo = await AddDog(list, "Bella " + Guid.NewGuid(), Photo(800, 600));
 
         Assert.Null(plain.ImageUrl);

@@ -86,6 +86,33 @@ public class ShareTests
 
         await Answer("Import failed");
         Assert.Null(import.Track);
+        var importing = import.ImportCommand.ExecuteAsync(null); // the user taps Import all the same: told again
+        await Answer("Import failed");
+        await importing;
+    }
+
+    // The Laid tab loads ten tracks at a time: those loaded on scrolling are the user's own too
+    [Fact]
+    public async Task Laid_tab_loads_more_tracks_shown_as_the_users_own()
+    {
+        var (services, name, laid) = (Launch(new Intent(Intent.ActionMain)), $"More {Guid.NewGuid():N}", new List<long>());
+        var tracks = services.GetRequiredService<TrackService>();
+        try
+        {
+            for (var i = 0; i < 11; i++) laid.Add((await LayTrack(tracks, name)).TrackId); // more than a page
+            var list = (TrackListLaidViewModel)services.GetRequiredService<TrackListLaidPage>().BindingContext;
+            await list.RefreshCommand.ExecuteAsync(null);
+            for (var count = 0; count < list.Tracks.Count; ) // scrolled to the end
+            {
+                count = list.Tracks.Count;
+                await list.LoadMoreTracksCommand.ExecuteAsync(null);
+            }
+            Assert.Equal(Enumerable.Repeat("You", 11), list.Tracks.Where(t => t.TrackName == name).Select(t => t.PersonName));
+        }
+        finally // the tests share the phone's database, where other lists read the first page
+        {
+            foreach (var id in laid) await tracks.DeleteTrack(id);
+        }
     }
 
     [Fact]
@@ -124,7 +151,16 @@ public class ShareTests
     private static async Task<(TrackListLaidPage, TrackListLaidViewModel, long, IServiceProvider)> BottomSheetOfNewLaidTrack(string name)
     {
         var services = Launch(new Intent(Intent.ActionMain));
-        var tracks = services.GetRequiredService<TrackService>();
+        var laid = await LayTrack(services.GetRequiredService<TrackService>(), name);
+        var page = services.GetRequiredService<TrackListLaidPage>();
+        var list = (TrackListLaidViewModel)page.BindingContext;
+        await list.RefreshCommand.ExecuteAsync(null);
+        list.ShowBottomSheetCommand.Execute(list.Tracks.Single(t => t.TrackId == laid.TrackId));
+        return (page, list, laid.TrackId, services);
+    }
+
+    private static async Task<BrilaTix.DbServices.Models.Track> LayTrack(TrackService tracks, string name)
+    {
         var laid = await tracks.CreateNewTrack("owner-1");
         await tracks.AddLocationsToTrack(laid.TrackId, 45, Enumerable.Range(0, 3).Select(i => new TrackLocation
         {
@@ -132,12 +168,7 @@ public class ShareTests
             TimeStampUtc = DateTime.UtcNow.AddSeconds(i * 10)
         }).ToList());
         await tracks.StopPersonTracking(laid.TrackId);
-        await tracks.CompleteNewTrack(laid.TrackId, name, new List<FlagLocation>());
-        var page = services.GetRequiredService<TrackListLaidPage>();
-        var list = (TrackListLaidViewModel)page.BindingContext;
-        await list.RefreshCommand.ExecuteAsync(null);
-        list.ShowBottomSheetCommand.Execute(list.Tracks.Single(t => t.TrackId == laid.TrackId));
-        return (page, list, laid.TrackId, services);
+        return await tracks.CompleteNewTrack(laid.TrackId, name, new List<FlagLocation>());
     }
 
     private static IEnumerable<Element> Descendants(Element e) => e.LogicalChildren.SelectMany(c => Descendants(c).Prepend(c));

@@ -46,9 +46,9 @@ public class SocialTests
         _shell = Shell.Current;
     }
 
-    private async Task<(string Email, string Id, string Name)> Account(bool subscribed = true)
+    private async Task<(string Email, string Id, string Name)> Account(bool subscribed = true, string family = "L")
     {
-        var name = "L" + Guid.NewGuid().ToString("N")[..8];
+        var name = family + Guid.NewGuid().ToString("N")[..8];
         var email = name + "@dogs.test";
         await Get<IAccountService>().Register(new RegisterRequest { FirstName = "Ann", LastName = name, Email = email, Password = "Secret-12", CountryCode = "SE" });
         await Get<IAccountService>().ConfirmAccount(email, HttpUtility.ParseQueryString(new Uri(_store.LastMail(email).Link).Query)["token"], false);
@@ -161,6 +161,8 @@ public class SocialTests
     {
         Launch();
         var (ann, bob, cid) = (await Account(), await Account(), await Account());
+        var pack = "P" + Guid.NewGuid().ToString("N")[..6]; // eleven users the search finds, ten a page
+        for (var i = 0; i < 11; i++) await Account(false, pack);
         foreach (var who in new[] { cid, ann })
         {
             await SignIn(who);
@@ -199,5 +201,12 @@ public class SocialTests
         Assert.Equal(FriendStatus.RequestSent, await Tap(page, cid.Id, "FriendsList_FollowButton"));
         Assert.Equal(FriendStatus.None, await Tap(page, cid.Id, "FriendsList_SentRequestButton"));
         Assert.DoesNotContain(_store.Friendships, f => f.From.Id == ann.Id || f.To.Id == ann.Id);
+
+        var friends = (FriendListViewModel)page.BindingContext; // the user scrolls the search's results: the next page comes below
+        await Type(All(page).OfType<Entry>().Single(), pack);
+        await Eventually(() => friends.Friends.Count == 10 && friends.Friends.All(f => f.FriendLastName.StartsWith(pack)));
+        SynchronizationContext.SetSynchronizationContext(new SynchronizationContext()); // (the phone's UI thread, as in Type)
+        All(page).OfType<CollectionView>().Single().SendScrolled(new ItemsViewScrolledEventArgs { LastVisibleItemIndex = 9 });
+        await Eventually(() => friends.Friends.Count == 11);
     }
 }
