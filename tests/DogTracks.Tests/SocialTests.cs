@@ -205,8 +205,12 @@ public class SocialTests
         var friends = (FriendListViewModel)page.BindingContext; // the user scrolls the search's results: the next page comes below
         await Type(All(page).OfType<Entry>().Single(), pack);
         await Eventually(() => friends.Friends.Count == 10 && friends.Friends.All(f => f.FriendLastName.StartsWith(pack)));
-        SynchronizationContext.SetSynchronizationContext(new SynchronizationContext()); // (the phone's UI thread, as in Type)
-        All(page).OfType<CollectionView>().Single().SendScrolled(new ItemsViewScrolledEventArgs { LastVisibleItemIndex = 9 });
-        await Eventually(() => friends.Friends.Count == 11);
+        var results = All(page).OfType<CollectionView>().Single();
+        for (var i = 0; i < 10 && friends.Friends.Count < 11; i++, await Task.Delay(1000)) // scrolled again if the search was still busy
+        {
+            SynchronizationContext.SetSynchronizationContext(new SynchronizationContext()); // (the phone's UI thread, as in Type)
+            if (!friends.IsRefreshing) results.SendScrolled(new ItemsViewScrolledEventArgs { LastVisibleItemIndex = 9 });
+        }
+        Assert.Equal(11, friends.Friends.Count);
     }
 }

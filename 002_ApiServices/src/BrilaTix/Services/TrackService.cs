@@ -436,7 +436,7 @@ public class TrackService
     }
 
     //hint at UI refresh of the tracks collection
-    private async Task<(bool, bool)> RefreshLocalTracks(List<TrackingSessionIdResponse> apiTracks,List<Track> localTracks)
+    private async Task<(bool localChange, bool complete)> RefreshLocalTracks(List<TrackingSessionIdResponse> apiTracks,List<Track> localTracks)
     {
 	    //Filter already new(missing) tracks
 	    var newTracks = apiTracks
