@@ -2,7 +2,7 @@ namespace DogTracks
 {
     using BrilaTix.Services;
     using DogTracks.Shared;
-    using DogTracks.Resources1.Localization;
+    using DogTracks.Resources.Localization;
     using DogTracks.Services;
     using Microsoft.Maui.Controls;
     using DogTracks.Account;

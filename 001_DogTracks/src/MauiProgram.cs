@@ -1,6 +1,6 @@
 using CommunityToolkit.Maui;
 using DogTracks.Controls;
-using DogTracks.Resources1.Localization;
+using DogTracks.Resources.Localization;
 using DogTracks.Services;
 using DogTracks.Shared;
 using DogTracks.Track;

@@ -1,4 +1,4 @@
-using DogTracks.Resources1.Localization;
+using DogTracks.Resources.Localization;
 using DogTracks.Services;
 using BrilaTix.Shared;
 using CommunityToolkit.Mvvm.ComponentModel;

@@ -183,19 +183,19 @@ public partial class EditProfileViewModel : BasePageViewModel
             string.IsNullOrWhiteSpace(NewPassword2) || 
             string.IsNullOrWhiteSpace(CurrentPassword))
         {
-            await _messageService.AlertAsync(Resources1.Localization.AppRes.Account_EditProfile_InvalidPasswordTitle, Resources1.Localization.AppRes.Account_EditProfile_PasswordMissing);
+            await _messageService.AlertAsync(Resources.Localization.AppRes.Account_EditProfile_InvalidPasswordTitle, Resources.Localization.AppRes.Account_EditProfile_PasswordMissing);
             return false;
         }
 
         if (!Helper.AccountHelper.IsValidPassword(NewPassword))
         {
-            await _messageService.AlertAsync(Resources1.Localization.AppRes.Account_EditProfile_InvalidPasswordTitle, Resources1.Localization.AppRes.Account_EditProfile_InvalidPassword);
+            await _messageService.AlertAsync(Resources.Localization.AppRes.Account_EditProfile_InvalidPasswordTitle, Resources.Localization.AppRes.Account_EditProfile_InvalidPassword);
             return false;
         }
 
         if(NewPassword != NewPassword2)
         {
-            await _messageService.AlertAsync(Resources1.Localization.AppRes.Account_EditProfile_InvalidPasswordTitle, Resources1.Localization.AppRes.Account_EditProfile_PasswordMismatch);
+            await _messageService.AlertAsync(Resources.Localization.AppRes.Account_EditProfile_InvalidPasswordTitle, Resources.Localization.AppRes.Account_EditProfile_PasswordMismatch);
             return false;
         }
 

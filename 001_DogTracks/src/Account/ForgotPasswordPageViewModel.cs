@@ -1,7 +1,7 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using DogTracks.Platforms;
-using DogTracks.Resources1.Localization;
+using DogTracks.Resources.Localization;
 using DogTracks.Services;
 using DogTracks.Shared;
 using BrilaTix.Services;

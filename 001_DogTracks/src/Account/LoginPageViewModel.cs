@@ -15,7 +15,7 @@ using System.Linq;
 using DogTracks.Shared;
 using DogTracks.Platforms;
 using DogTracks.Helper;
-using DogTracks.Resources1.Localization;
+using DogTracks.Resources.Localization;
 using System.Diagnostics.CodeAnalysis;
 using BrilaTix.ApiServices.Models.Response;
 using BrilaTix.Enums;

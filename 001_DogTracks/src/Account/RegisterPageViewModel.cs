@@ -4,7 +4,7 @@ using System.Diagnostics.CodeAnalysis;
 using CommunityToolkit.Maui.Core.Extensions;
 using DogTracks.Helper;
 using DogTracks.Platforms;
-using DogTracks.Resources1.Localization;
+using DogTracks.Resources.Localization;
 using DogTracks.Services;
 using DogTracks.Shared;
 using BrilaTix.ApiServices.Models.Request;

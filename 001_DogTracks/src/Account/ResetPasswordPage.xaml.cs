@@ -1,6 +1,6 @@
 using System.Resources;
 using DogTracks.Controls;
-using DogTracks.Resources1.Localization;
+using DogTracks.Resources.Localization;
 
 namespace DogTracks.Account;
 

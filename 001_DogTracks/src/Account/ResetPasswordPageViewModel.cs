@@ -3,7 +3,7 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using DogTracks.Helper;
 using DogTracks.Platforms;
-using DogTracks.Resources1.Localization;
+using DogTracks.Resources.Localization;
 using DogTracks.Services;
 using DogTracks.Shared;
 using BrilaTix.ApiServices.Models.Request;

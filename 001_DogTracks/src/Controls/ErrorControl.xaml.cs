@@ -1,4 +1,4 @@
-using DogTracks.Resources1.Localization;
+using DogTracks.Resources.Localization;
 using System.Windows.Input;
 
 namespace DogTracks.Controls;

@@ -1,5 +1,5 @@
 using DogTracks.Helper;
-using DogTracks.Resources1.Localization;
+using DogTracks.Resources.Localization;
 
 namespace DogTracks.Controls;
 

@@ -1,5 +1,5 @@
 using System.Globalization;
-using DogTracks.Resources1.Localization;
+using DogTracks.Resources.Localization;
 
 namespace DogTracks.Converters;
 

@@ -1,5 +1,5 @@
 using CommunityToolkit.Maui.Converters;
-using DogTracks.Resources1.Localization;
+using DogTracks.Resources.Localization;
 
 namespace DogTracks.Dog;
 

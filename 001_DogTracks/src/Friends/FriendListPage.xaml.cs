@@ -1,4 +1,4 @@
-using DogTracks.Resources1.Localization;
+using DogTracks.Resources.Localization;
 using BrilaTix.Models;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.Xaml;

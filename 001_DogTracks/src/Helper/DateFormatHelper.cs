@@ -1,4 +1,4 @@
-using DogTracks.Resources1.Localization;
+using DogTracks.Resources.Localization;
 
 namespace DogTracks.Helper;
 

@@ -1,5 +1,5 @@
 using CommunityToolkit.Maui.Core.Extensions;
-using DogTracks.Resources1.Localization;
+using DogTracks.Resources.Localization;
 using DogTracks.Track;
 using BrilaTix.DbServices.Models;
 using BrilaTix.Enums;

@@ -5,7 +5,7 @@ using BrilaTix.Helpers;
 using BrilaTix.ApiServices.Models.Response;
 using BrilaTix.Shared;
 using Microsoft.Maui.ApplicationModel;
-using AppRes = DogTracks.Resources1.Localization.AppRes;
+using AppRes = DogTracks.Resources.Localization.AppRes;
 using CommunityToolkit.Mvvm.Messaging;
 using BrilaTix.Services;
 

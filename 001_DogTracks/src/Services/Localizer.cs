@@ -1,5 +1,5 @@
 using BrilaTix.Services;
-using DogTracks.Resources1.Localization;
+using DogTracks.Resources.Localization;
 using Microsoft.Extensions.Localization;
 
 namespace DogTracks.Services;

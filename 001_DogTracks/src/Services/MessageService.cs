@@ -4,7 +4,7 @@ using DogTracks.Shared;
 
 using CommunityToolkit.Maui.Views;
 
-using DogTracks.Resources1.Localization;
+using DogTracks.Resources.Localization;
 
 namespace DogTracks.Services;
 

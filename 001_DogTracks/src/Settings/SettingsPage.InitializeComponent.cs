@@ -1,7 +1,7 @@
 using CommunityToolkit.Maui.Behaviors;
 using DogTracks.Controls;
 using DogTracks.Converters;
-using DogTracks.Resources1.Localization;
+using DogTracks.Resources.Localization;
 
 namespace DogTracks.Settings
 {

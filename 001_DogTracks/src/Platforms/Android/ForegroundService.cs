@@ -2,7 +2,7 @@ using Android.App;
 using Android.Content;
 using Android.OS;
 using AndroidX.Core.App;
-using DogTracks.Resources1.Localization;
+using DogTracks.Resources.Localization;
 using System.Runtime.CompilerServices;
 using static Android.OS.PowerManager;
 

@@ -1,4 +1,4 @@
-namespace DogTracks.Resources1.Localization {
+namespace DogTracks.Resources.Localization {
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.Build.Tasks.StronglyTypedResourceBuilder", "15.1.0.0")]
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
@@ -16,7 +16,7 @@ namespace DogTracks.Resources1.Localization {
         internal static global::System.Resources.ResourceManager ResourceManager {
             get {
                 if (object.ReferenceEquals(resourceMan, null)) {
-                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("DogTracks.Resources1.Localization.AppRes.de", typeof(AppRes_de).Assembly);
+                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("DogTracks.Resources.Localization.AppRes.de", typeof(AppRes_de).Assembly);
                     resourceMan = temp;
                 }
                 return resourceMan;

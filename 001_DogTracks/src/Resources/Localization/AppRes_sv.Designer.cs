@@ -1,4 +1,4 @@
-namespace DogTracks.Resources1.Localization {
+namespace DogTracks.Resources.Localization {
     /// <summary>
     ///   En strongly-typed resursklass, för att leta upp lokaliserade strängar osv.
     /// </summary>
@@ -26,7 +26,7 @@ namespace DogTracks.Resources1.Localization {
         internal static global::System.Resources.ResourceManager ResourceManager {
             get {
                 if (object.ReferenceEquals(resourceMan, null)) {
-                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("DogTracks.Resources1.Localization.AppRes.sv", typeof(AppRes_sv).Assembly);
+                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("DogTracks.Resources.Localization.AppRes.sv", typeof(AppRes_sv).Assembly);
                     resourceMan = temp;
                 }
                 return resourceMan;

@@ -2,7 +2,7 @@ using CommunityToolkit.Maui.Core.Extensions;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using DogTracks.Helper;
-using DogTracks.Resources1.Localization;
+using DogTracks.Resources.Localization;
 using DogTracks.Shared;
 using BrilaTix.Services;
 using BrilaTix.Shared;

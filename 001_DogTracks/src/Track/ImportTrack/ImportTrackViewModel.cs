@@ -56,7 +56,7 @@ public partial class ImportTrackViewModel : BasePageViewModel
         }
         catch (Exception)
         {
-            await _messagingService.AlertAsync(Resources1.Localization.AppRes.Track_ImportTrack_ImportErrorTitle, Resources1.Localization.AppRes.Track_ImportTrack_ImportErrorMessage);
+            await _messagingService.AlertAsync(Resources.Localization.AppRes.Track_ImportTrack_ImportErrorTitle, Resources.Localization.AppRes.Track_ImportTrack_ImportErrorMessage);
         }
     }
 
@@ -98,13 +98,13 @@ public partial class ImportTrackViewModel : BasePageViewModel
             if (_user.SignedIn)
                 Track.Owner = new BrilaTix.DbServices.Models.TrackOwner { Id = _user.Id };
             await _trackService.AddTrack(Track, true);
-            await _messagingService.AlertAsync(Resources1.Localization.AppRes.Track_ImportTrack_ImportSuccessTitle, Resources1.Localization.AppRes.Track_ImportTrack_ImportSuccessMessage);
+            await _messagingService.AlertAsync(Resources.Localization.AppRes.Track_ImportTrack_ImportSuccessTitle, Resources.Localization.AppRes.Track_ImportTrack_ImportSuccessMessage);
             await Shell.Current.GoToAsync("..");
         }
         catch (Exception ex)
         {
             _ = ex.Message;
-            await _messagingService.AlertAsync(Resources1.Localization.AppRes.Track_ImportTrack_ImportErrorTitle, Resources1.Localization.AppRes.Track_ImportTrack_ImportErrorMessage);
+            await _messagingService.AlertAsync(Resources.Localization.AppRes.Track_ImportTrack_ImportErrorTitle, Resources.Localization.AppRes.Track_ImportTrack_ImportErrorMessage);
         }
     }
 

@@ -3,7 +3,7 @@ using CommunityToolkit.Maui.Behaviors;
 using CommunityToolkit.Maui.Converters;
 using DogTracks.Controls;
 using DogTracks.Converters;
-using DogTracks.Resources1.Localization;
+using DogTracks.Resources.Localization;
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;

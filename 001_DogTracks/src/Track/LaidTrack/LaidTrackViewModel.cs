@@ -10,7 +10,7 @@ using DogTracks.Services;
 using BrilaTix.DbServices.Models;
 using BrilaTix.Enums;
 using BrilaTix.ShareServices;
-using DogTracks.Resources1.Localization;
+using DogTracks.Resources.Localization;
 using DogTracks.Shared;
 using Microsoft.Maui.ApplicationModel.DataTransfer;
 using Location = Microsoft.Maui.Devices.Sensors.Location;

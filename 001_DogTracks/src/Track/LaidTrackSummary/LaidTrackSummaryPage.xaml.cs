@@ -1,7 +1,7 @@
 using DogTracks.Controls;
 using DogTracks.Converters;
 using BrilaTix.Enums;
-using DogTracks.Resources1.Localization;
+using DogTracks.Resources.Localization;
 
 namespace DogTracks.Track.LaidTrackSummary;
 

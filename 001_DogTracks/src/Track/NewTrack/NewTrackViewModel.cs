@@ -17,7 +17,7 @@ using System.Timers;
 using System.Web;
 using Nito.AsyncEx;
 using static BrilaTix.DbServices.Models.TrackLocation;
-using DogTracks.Resources1.Localization;
+using DogTracks.Resources.Localization;
 using System.Collections.ObjectModel;
 using Microsoft.Maui.Devices.Sensors;
 using Location = Microsoft.Maui.Devices.Sensors.Location;

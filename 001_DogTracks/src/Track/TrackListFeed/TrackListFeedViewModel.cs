@@ -15,7 +15,7 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using System.Collections.ObjectModel;
 using CommunityToolkit.Mvvm.Messaging;
-using DogTracks.Resources1.Localization;
+using DogTracks.Resources.Localization;
 
 
 namespace DogTracks.Track.TrackListFeed;

@@ -220,8 +220,8 @@ public partial class TrackListLaidViewModel : BasePageViewModel, IRecipient<Laid
     {
         if (!EmailHelper.IsEmailClientAvailableAsync())
         {
-            await _messageService.AlertAsync(Resources1.Localization.AppRes.Track_TrackListLaid_NoEmailClientTitle,
-                Resources1.Localization.AppRes.Track_TrackListLaid_NoEmailClientMessage);
+            await _messageService.AlertAsync(Resources.Localization.AppRes.Track_TrackListLaid_NoEmailClientTitle,
+                Resources.Localization.AppRes.Track_TrackListLaid_NoEmailClientMessage);
             return;
         }
 
@@ -231,11 +231,11 @@ public partial class TrackListLaidViewModel : BasePageViewModel, IRecipient<Laid
         await File.WriteAllTextAsync(filePath,xml);
 
         var subject = shareAsBlindTrack
-            ? Resources1.Localization.AppRes.Track_TrackListLaid_BlindTrackEmailSubject
-            : Resources1.Localization.AppRes.Track_TrackListLaid_NormalTrackEmailSubject;
+            ? Resources.Localization.AppRes.Track_TrackListLaid_BlindTrackEmailSubject
+            : Resources.Localization.AppRes.Track_TrackListLaid_NormalTrackEmailSubject;
         var body = shareAsBlindTrack
-            ? Resources1.Localization.AppRes.Track_TrackListLaid_BlindTrackEmailBody
-            : Resources1.Localization.AppRes.Track_TrackListLaid_NormalTrackEmailBody;
+            ? Resources.Localization.AppRes.Track_TrackListLaid_BlindTrackEmailBody
+            : Resources.Localization.AppRes.Track_TrackListLaid_NormalTrackEmailBody;
         await EmailHelper.CreateEmail(subject, body, filePath);
         
         _firebaseAnalyticsService.Log(EventName.select_content, ParamName.content_type, "success");
@@ -243,7 +243,7 @@ public partial class TrackListLaidViewModel : BasePageViewModel, IRecipient<Laid
     
     private async Task CloneTrack(TrackListViewModel track)
     {
-        long newTrackId = await _trackService.CloneTrack(track.trackId.Value,DogTracks.Resources1.Localization.AppRes.Track_TrackListLaid_CloneTrackName);
+        long newTrackId = await _trackService.CloneTrack(track.trackId.Value,DogTracks.Resources.Localization.AppRes.Track_TrackListLaid_CloneTrackName);
         var clonedTrack = await _trackService.GetTrack(newTrackId);
         Tracks.Add(TrackHelper.ConvertToTrackFeedViewModel<TrackListViewModel>(clonedTrack));
         _loaded = Tracks.Count;
