@@ -17,7 +17,7 @@ public partial class LaidTrackPage : ContentPage
 
     public string TrackName
     {
-        get => LaidTrackViewModel?.LaidTrackModel is not { } _LaidTrackModel ? null : _LaidTrackModel.TrackName;
+        get => LaidTrackViewModel?.LaidTrackModel is not { } model ? null : model.TrackName;
         set
         {
             if (LaidTrackViewModel?.LaidTrackModel is not null)
@@ -44,7 +44,7 @@ public partial class LaidTrackPage : ContentPage
 
     public bool Loading
     {
-        get => LaidTrackViewModel is not { } _LayTrackViewModel ? default : _LayTrackViewModel.Loading;
+        get => LaidTrackViewModel is not { } viewModel ? default : viewModel.Loading;
 
         set
         {
@@ -59,7 +59,7 @@ public partial class LaidTrackPage : ContentPage
 
     public double DistanceDog
     {
-        get => LaidTrackViewModel is not { } _LayTrackViewModel ? default : _LayTrackViewModel.DistanceDog;
+        get => LaidTrackViewModel is not { } viewModel ? default : viewModel.DistanceDog;
         set
         {
             if (LaidTrackViewModel is not null)
@@ -73,7 +73,7 @@ public partial class LaidTrackPage : ContentPage
 
     public bool IsBlindTrackDog
     {
-        get => LaidTrackViewModel?.LaidTrackModel is not { } _LaidTrackModel ? default : _LaidTrackModel.IsBlindTrack;
+        get => LaidTrackViewModel?.LaidTrackModel is not { } model ? default : model.IsBlindTrack;
         set
         {
             if (LaidTrackViewModel?.LaidTrackModel is not null)
@@ -87,7 +87,7 @@ public partial class LaidTrackPage : ContentPage
 
     public double DistancePerson
     {
-        get => LaidTrackViewModel is not { } _LayTrackViewModel ? default : _LayTrackViewModel.DistancePerson;
+        get => LaidTrackViewModel is not { } viewModel ? default : viewModel.DistancePerson;
         set
         {
             if (LaidTrackViewModel is not null)
@@ -101,7 +101,7 @@ public partial class LaidTrackPage : ContentPage
 
     public bool IsBlindTrackPerson
     {
-        get => LaidTrackViewModel?.LaidTrackModel is not { } _LaidTrackModel ? default : _LaidTrackModel.IsBlindTrack;
+        get => LaidTrackViewModel?.LaidTrackModel is not { } model ? default : model.IsBlindTrack;
         set
         {
             if (LaidTrackViewModel?.LaidTrackModel is not null)
@@ -115,7 +115,7 @@ public partial class LaidTrackPage : ContentPage
 
     public string DurationDog
     {
-        get => LaidTrackViewModel is not { } _LayTrackViewModel ? default : _LayTrackViewModel.DurationDog;
+        get => LaidTrackViewModel is not { } viewModel ? default : viewModel.DurationDog;
         set
         {
             if (LaidTrackViewModel is not null)
@@ -129,7 +129,7 @@ public partial class LaidTrackPage : ContentPage
 
     public bool IsBlindTrackDuration
     {
-        get => LaidTrackViewModel?.LaidTrackModel is not { } _LaidTrackModel ? default : _LaidTrackModel.IsBlindTrack;
+        get => LaidTrackViewModel?.LaidTrackModel is not { } model ? default : model.IsBlindTrack;
         set
         {
             if (LaidTrackViewModel?.LaidTrackModel is not null)
@@ -143,7 +143,7 @@ public partial class LaidTrackPage : ContentPage
 
     public string DurationPerson
     {
-        get => LaidTrackViewModel is not { } _LayTrackViewModel ? default : _LayTrackViewModel.DurationPerson;
+        get => LaidTrackViewModel is not { } viewModel ? default : viewModel.DurationPerson;
         set
         {
             if (LaidTrackViewModel is not null)
@@ -157,7 +157,7 @@ public partial class LaidTrackPage : ContentPage
 
     public bool IsBlindTrackDurationPerson
     {
-        get => LaidTrackViewModel?.LaidTrackModel is not { } _LaidTrackModel ? default : _LaidTrackModel.IsBlindTrack;
+        get => LaidTrackViewModel?.LaidTrackModel is not { } model ? default : model.IsBlindTrack;
         set
         {
             if (LaidTrackViewModel?.LaidTrackModel is not null)
@@ -172,7 +172,7 @@ public partial class LaidTrackPage : ContentPage
 
     public bool IsShowingUser
     {
-        get => LaidTrackViewModel is not { } _LayTrackViewModel ? default : _LayTrackViewModel.IsShowingUser;
+        get => LaidTrackViewModel is not { } viewModel ? default : viewModel.IsShowingUser;
         set
         {
             if (LaidTrackViewModel is not null)
@@ -186,7 +186,7 @@ public partial class LaidTrackPage : ContentPage
 
     public bool IsBlindTrack
     {
-        get => LaidTrackViewModel?.LaidTrackModel is not { } _LaidTrackModel ? default : _LaidTrackModel.IsBlindTrack;
+        get => LaidTrackViewModel?.LaidTrackModel is not { } model ? default : model.IsBlindTrack;
         set
         {
             if (LaidTrackViewModel?.LaidTrackModel is not null)
@@ -200,7 +200,7 @@ public partial class LaidTrackPage : ContentPage
 
     public MapType MapType
     {
-        get => LaidTrackViewModel is not { } _LayTrackViewModel ? default : _LayTrackViewModel.MapType;
+        get => LaidTrackViewModel is not { } viewModel ? default : viewModel.MapType;
         set
         {
             if (LaidTrackViewModel is not null)
@@ -212,7 +212,7 @@ public partial class LaidTrackPage : ContentPage
 
     public Location CurrentLocation
     {
-        get => LaidTrackViewModel is not { } _LayTrackViewModel ? default: _LayTrackViewModel.CurrentLocation;
+        get => LaidTrackViewModel is not { } viewModel ? default: viewModel.CurrentLocation;
         set
         {
             if (LaidTrackViewModel is not null)
@@ -222,7 +222,7 @@ public partial class LaidTrackPage : ContentPage
 
     public int ZoomToMeCounter
     {
-        get => LaidTrackViewModel is not { } _LayTrackViewModel ? default : _LayTrackViewModel.ZoomToMeCounter;
+        get => LaidTrackViewModel is not { } viewModel ? default : viewModel.ZoomToMeCounter;
         set
         {
             if (LaidTrackViewModel is not null)
@@ -236,7 +236,7 @@ public partial class LaidTrackPage : ContentPage
 
     public int ZoomToExtentCounter
     {
-        get => LaidTrackViewModel is not { } _LayTrackViewModel ? default : _LayTrackViewModel.ZoomToExtentCounter;
+        get => LaidTrackViewModel is not { } viewModel ? default : viewModel.ZoomToExtentCounter;
         set
         {
             if (LaidTrackViewModel is not null)
@@ -246,7 +246,7 @@ public partial class LaidTrackPage : ContentPage
 
     public bool HasManuallyPanned
     {
-        get => LaidTrackViewModel is not { } _LayTrackViewModel ? default : _LayTrackViewModel.HasManuallyPanned;
+        get => LaidTrackViewModel is not { } viewModel ? default : viewModel.HasManuallyPanned;
         set
         {
             if (LaidTrackViewModel is not null)
@@ -260,7 +260,7 @@ public partial class LaidTrackPage : ContentPage
 
     public ObservableCollection<Location> PersonLocations
     {
-        get => LaidTrackViewModel?.LaidTrackModel is not { } _LaidTrackModel ? default : _LaidTrackModel.LocationsPerson;
+        get => LaidTrackViewModel?.LaidTrackModel is not { } model ? default : model.LocationsPerson;
         set
         {
             if (LaidTrackViewModel?.LaidTrackModel is not null)
@@ -271,7 +271,7 @@ public partial class LaidTrackPage : ContentPage
 
     public ObservableCollection<Location> DogLocations
     {
-        get => LaidTrackViewModel?.LaidTrackModel is not { } _LaidTrackModel ? default : _LaidTrackModel.LocationsDog;
+        get => LaidTrackViewModel?.LaidTrackModel is not { } model ? default : model.LocationsDog;
         set
         {
             if (LaidTrackViewModel?.LaidTrackModel is not null)
@@ -285,7 +285,7 @@ public partial class LaidTrackPage : ContentPage
 
     public ObservableCollection<ArticleLocation> Articles
     {
-        get => LaidTrackViewModel?.LaidTrackModel is not { } _LaidTrackModel ? default : _LaidTrackModel.Articles;
+        get => LaidTrackViewModel?.LaidTrackModel is not { } model ? default : model.Articles;
         set
         {
             if (LaidTrackViewModel?.LaidTrackModel is not null)
@@ -295,7 +295,7 @@ public partial class LaidTrackPage : ContentPage
 
     public RelayCommand SelectedArticleCommand
     {
-        get => LaidTrackViewModel is not { } _LayTrackViewModel ? default : _LayTrackViewModel.SelectedArticleCommand;
+        get => LaidTrackViewModel is not { } viewModel ? default : viewModel.SelectedArticleCommand;
         set
         {
             if (LaidTrackViewModel is not null)
@@ -305,7 +305,7 @@ public partial class LaidTrackPage : ContentPage
 
     public object SelectedArticle
     {
-        get => LaidTrackViewModel is not { } _LayTrackViewModel ? default : _LayTrackViewModel.SelectedArticle;
+        get => LaidTrackViewModel is not { } viewModel ? default : viewModel.SelectedArticle;
         set
         {
             if (LaidTrackViewModel is not null)
@@ -318,7 +318,7 @@ public partial class LaidTrackPage : ContentPage
 
     public double GpsAccuracy
     {
-        get => LaidTrackViewModel is not { } _LayTrackViewModel ? default : _LayTrackViewModel.GpsAccuracy;
+        get => LaidTrackViewModel is not { } viewModel ? default : viewModel.GpsAccuracy;
         set
         {
             if (LaidTrackViewModel is not null)
@@ -347,7 +347,7 @@ public partial class LaidTrackPage : ContentPage
 
     public string RecordButtonImageSource
     {
-        get => LaidTrackViewModel is not { } _LayTrackViewModel ? default : _LayTrackViewModel.RecordButtonImageSource;
+        get => LaidTrackViewModel is not { } viewModel ? default : viewModel.RecordButtonImageSource;
         set
         {
             if (LaidTrackViewModel is not null)
@@ -371,7 +371,7 @@ public partial class LaidTrackPage : ContentPage
 
     public bool ShowConfirmStopRecording
     {
-        get => LaidTrackViewModel is not { } _LayTrackViewModel ? default : _LayTrackViewModel.ShowConfirmStopRecording;
+        get => LaidTrackViewModel is not { } viewModel ? default : viewModel.ShowConfirmStopRecording;
         set
         {
             if (LaidTrackViewModel is not null)
@@ -391,7 +391,7 @@ public partial class LaidTrackPage : ContentPage
 
     public bool ShowBottomSheetBool
     {
-        get => LaidTrackViewModel is not { } _LayTrackViewModel ? default : _LayTrackViewModel.ShowBottomSheetBool;
+        get => LaidTrackViewModel is not { } viewModel ? default : viewModel.ShowBottomSheetBool;
         set
         {
             if (LaidTrackViewModel is not null)
