@@ -10,66 +10,66 @@ public partial class LaidTrackSummaryPage : ContentPage
 	{
 		internal object LoadDataTemplate()
 		{
-			ColumnDefinition columnDefinition = new ColumnDefinition();
-			ColumnDefinition columnDefinition2 = new ColumnDefinition();
-			ColumnDefinition columnDefinition3 = new ColumnDefinition();
-			ColumnDefinition columnDefinition4 = new ColumnDefinition();
+			ColumnDefinition flagColumn = new ColumnDefinition();
+			ColumnDefinition distanceFromPrevColumn = new ColumnDefinition();
+			ColumnDefinition distanceFromStartColumn = new ColumnDefinition();
+			ColumnDefinition arrowColumn = new ColumnDefinition();
 			RowDefinition rowDefinition = new RowDefinition();
-			Image image = new Image();
-			Image image2 = new Image();
-			Label label = new Label();
-			Label label2 = new Label();
-			Image image3 = new Image();
+			Image foundFlagImage = new Image();
+			Image notFoundFlagImage = new Image();
+			Label distanceFromPrevLabel = new Label();
+			Label distanceFromStartLabel = new Label();
+			Image arrowImage = new Image();
 			Grid grid = new Grid();
 			ViewCell viewCell = new ViewCell();
 
 			grid.SetAppThemeColor(VisualElement.BackgroundColorProperty, Color.FromArgb("#FFF"), Color.FromArgb("#000"));
-			columnDefinition.SetValue(ColumnDefinition.WidthProperty, GridLength.Auto);
-			grid.ColumnDefinitions.Add(columnDefinition);
-			columnDefinition2.SetValue(ColumnDefinition.WidthProperty, GridLength.Star);
-			grid.ColumnDefinitions.Add(columnDefinition2);
-			columnDefinition3.SetValue(ColumnDefinition.WidthProperty, GridLength.Star);
-			grid.ColumnDefinitions.Add(columnDefinition3);
-			columnDefinition4.SetValue(ColumnDefinition.WidthProperty, GridLength.Auto);
-			grid.ColumnDefinitions.Add(columnDefinition4);
+			flagColumn.SetValue(ColumnDefinition.WidthProperty, GridLength.Auto);
+			grid.ColumnDefinitions.Add(flagColumn);
+			distanceFromPrevColumn.SetValue(ColumnDefinition.WidthProperty, GridLength.Star);
+			grid.ColumnDefinitions.Add(distanceFromPrevColumn);
+			distanceFromStartColumn.SetValue(ColumnDefinition.WidthProperty, GridLength.Star);
+			grid.ColumnDefinitions.Add(distanceFromStartColumn);
+			arrowColumn.SetValue(ColumnDefinition.WidthProperty, GridLength.Auto);
+			grid.ColumnDefinitions.Add(arrowColumn);
 			rowDefinition.SetValue(RowDefinition.HeightProperty, GridLength.Star);
 			grid.RowDefinitions.Add(rowDefinition);
 
-			image.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsFound"));
-			image.SetAppTheme<ImageSource>(Image.SourceProperty, "ic_flag_found_light.png", "ic_flag_found_dark.png");
-			image.SetValue(VisualElement.HeightRequestProperty, 12.0);
-			image.SetValue(Grid.ColumnProperty, 0);
-			image.SetValue(Grid.RowProperty, 0);
-			grid.Children.Add(image);
+			foundFlagImage.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsFound"));
+			foundFlagImage.SetAppTheme<ImageSource>(Image.SourceProperty, "ic_flag_found_light.png", "ic_flag_found_dark.png");
+			foundFlagImage.SetValue(VisualElement.HeightRequestProperty, 12.0);
+			foundFlagImage.SetValue(Grid.ColumnProperty, 0);
+			foundFlagImage.SetValue(Grid.RowProperty, 0);
+			grid.Children.Add(foundFlagImage);
 
-			image2.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsFound", converter: GetConverter("InvertedBoolConverter")));
-			image2.SetAppTheme<ImageSource>(Image.SourceProperty, "ic_flag_notfound_light.png", "ic_flag_notfound_dark.png");
-			image2.SetValue(VisualElement.HeightRequestProperty, 12.0);
-			image2.SetValue(Grid.ColumnProperty, 0);
-			image2.SetValue(Grid.RowProperty, 0);
-			grid.Children.Add(image2);
+			notFoundFlagImage.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsFound", converter: GetConverter("InvertedBoolConverter")));
+			notFoundFlagImage.SetAppTheme<ImageSource>(Image.SourceProperty, "ic_flag_notfound_light.png", "ic_flag_notfound_dark.png");
+			notFoundFlagImage.SetValue(VisualElement.HeightRequestProperty, 12.0);
+			notFoundFlagImage.SetValue(Grid.ColumnProperty, 0);
+			notFoundFlagImage.SetValue(Grid.RowProperty, 0);
+			grid.Children.Add(notFoundFlagImage);
 
-			label.SetValue(Grid.ColumnProperty, 1);
-			label.SetValue(Grid.RowProperty, 0);
-			label.SetValue(View.VerticalOptionsProperty, LayoutOptions.Center);
-			label.SetValue(View.HorizontalOptionsProperty, LayoutOptions.End);
-			label.SetBinding(Label.TextProperty, new Binding("DistanceFromPrevArticle", converter: GetConverter("ToFormatLengthConverter"), stringFormat: "+{0}"));
-			grid.Children.Add(label);
+			distanceFromPrevLabel.SetValue(Grid.ColumnProperty, 1);
+			distanceFromPrevLabel.SetValue(Grid.RowProperty, 0);
+			distanceFromPrevLabel.SetValue(View.VerticalOptionsProperty, LayoutOptions.Center);
+			distanceFromPrevLabel.SetValue(View.HorizontalOptionsProperty, LayoutOptions.End);
+			distanceFromPrevLabel.SetBinding(Label.TextProperty, new Binding("DistanceFromPrevArticle", converter: GetConverter("ToFormatLengthConverter"), stringFormat: "+{0}"));
+			grid.Children.Add(distanceFromPrevLabel);
 
-			label2.SetValue(Grid.ColumnProperty, 2);
-			label2.SetValue(Grid.RowProperty, 0);
-			label2.SetValue(View.VerticalOptionsProperty, LayoutOptions.Center);
-			label2.SetValue(View.HorizontalOptionsProperty, LayoutOptions.End);
-			label2.SetBinding(Label.TextProperty, new Binding("DistanceFromStart", converter: GetConverter("ToFormatLengthConverter"), stringFormat: "{0}"));
-			grid.Children.Add(label2);
+			distanceFromStartLabel.SetValue(Grid.ColumnProperty, 2);
+			distanceFromStartLabel.SetValue(Grid.RowProperty, 0);
+			distanceFromStartLabel.SetValue(View.VerticalOptionsProperty, LayoutOptions.Center);
+			distanceFromStartLabel.SetValue(View.HorizontalOptionsProperty, LayoutOptions.End);
+			distanceFromStartLabel.SetBinding(Label.TextProperty, new Binding("DistanceFromStart", converter: GetConverter("ToFormatLengthConverter"), stringFormat: "{0}"));
+			grid.Children.Add(distanceFromStartLabel);
 
-			image3.SetAppTheme<ImageSource>(Image.SourceProperty, "ic_arrow_right_light.png", "ic_arrow_right_dark.png");
-			image3.SetValue(View.MarginProperty, new Thickness(12.0, 0.0, 0.0, 0.0));
-			image3.SetValue(VisualElement.HeightRequestProperty, 12.0);
-			image3.SetValue(View.HorizontalOptionsProperty, LayoutOptions.End);
-			image3.SetValue(Grid.ColumnProperty, 3);
-			image3.SetValue(Grid.RowProperty, 0);
-			grid.Children.Add(image3);
+			arrowImage.SetAppTheme<ImageSource>(Image.SourceProperty, "ic_arrow_right_light.png", "ic_arrow_right_dark.png");
+			arrowImage.SetValue(View.MarginProperty, new Thickness(12.0, 0.0, 0.0, 0.0));
+			arrowImage.SetValue(VisualElement.HeightRequestProperty, 12.0);
+			arrowImage.SetValue(View.HorizontalOptionsProperty, LayoutOptions.End);
+			arrowImage.SetValue(Grid.ColumnProperty, 3);
+			arrowImage.SetValue(Grid.RowProperty, 0);
+			grid.Children.Add(arrowImage);
 
 			viewCell.View = grid;
 			return viewCell;
