@@ -14,12 +14,12 @@ public partial class ArticleLocation : ObservableObject
     [ObservableProperty]
     public bool isFound;
 
-    public ArticleLocation(long? articleId2, Location location2, double distanceFromPrevArticle2, double distanceFromStart2, bool isFound2 = false)
+    public ArticleLocation(long? articleId, Location location, double distanceFromPrevArticle, double distanceFromStart, bool isFound = false)
     {
-        ArticleId = articleId2;
-        Location = location2;
-        DistanceFromPrevArticle = distanceFromPrevArticle2;
-        DistanceFromStart = distanceFromStart2;
-        IsFound = isFound2;
+        ArticleId = articleId;
+        Location = location;
+        DistanceFromPrevArticle = distanceFromPrevArticle;
+        DistanceFromStart = distanceFromStart;
+        IsFound = isFound;
     }
 }
