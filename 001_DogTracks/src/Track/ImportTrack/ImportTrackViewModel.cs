@@ -118,8 +118,8 @@ public partial class ImportTrackViewModel : BasePageViewModel
     {
         try
         {
-            var directory = System.IO.Directory.GetFiles(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "*.trx");
-            foreach (string file in directory)
+            var trxFiles = System.IO.Directory.GetFiles(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "*.trx");
+            foreach (string file in trxFiles)
             {
                 System.IO.File.Delete(file);
             }

@@ -424,10 +424,10 @@ public partial class LaidTrackViewModel : BasePageViewModel, IQueryAttributable,
     {
         if (!this.LaidTrackModel.Recording) return;
 
-        var isOdd = DateTime.UtcNow.Second % 2 == 0;
+        var isTimeEven = DateTime.UtcNow.Second % 2 == 0;
         MainThread.BeginInvokeOnMainThread(() =>
         {
-            RecordButtonImageSource = isOdd ? BUTTON_REC_ON : BUTTON_REC_OFF;
+            RecordButtonImageSource = isTimeEven ? BUTTON_REC_ON : BUTTON_REC_OFF;
         });
     }
 

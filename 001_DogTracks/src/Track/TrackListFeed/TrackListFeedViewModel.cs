@@ -218,10 +218,10 @@ public partial class TrackListFeedViewModel : BasePageViewModel,
     async Task<bool> LoadTracks()
     {
         NewTracksExists = false;
-        var (apeTracks, error) = await _trackService.GetTracks();
+        var (apiTracks, error) = await _trackService.GetTracks();
         if (error) return false;
-        _loaded = apeTracks.Count;
-        var tlvm = TrackHelper.ConvertToTrackFeedViewModels<TrackListViewModel>(apeTracks);
+        _loaded = apiTracks.Count;
+        var tlvm = TrackHelper.ConvertToTrackFeedViewModels<TrackListViewModel>(apiTracks);
         TrackHelper.SetMyTrackFeedViewModelDetails(User, tlvm);
         Tracks = tlvm.ToObservableCollection();
         HasTracks = Tracks?.Count > 0;
