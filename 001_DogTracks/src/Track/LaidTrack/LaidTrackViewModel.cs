@@ -406,7 +406,7 @@ public partial class LaidTrackViewModel : BasePageViewModel, IQueryAttributable,
         }
 
         var recordingStarted = (DateTime)this.LaidTrackModel.RecordingStartedUtc;
-        var duration = ((DateTime)(this.LaidTrackModel.RecordingStoppedUtc ?? DateTime.UtcNow)) - recordingStarted;
+        var duration = (this.LaidTrackModel.RecordingStoppedUtc ?? DateTime.UtcNow) - recordingStarted;
         DurationDog = DateFormatHelper.FormatDurationShort(duration);
     }
 
