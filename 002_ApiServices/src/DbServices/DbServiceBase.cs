@@ -210,14 +210,14 @@ public class DbServiceBase
         var nsNeg = System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NegativeSign;
         System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NegativeSign = "-";
 
-        string[] queryArral = new[]
+        string[] queryArray = new[]
         {
             string.Format("update TRACK set STARTDATE_PERSON_UTC = DATETIME(IFNULL(DATETIME(STARTDATE_PERSON_UTC), DATETIME('now')), '{0} minutes'), ENDDATE_PERSON_UTC = DATETIME(IFNULL(DATETIME(ENDDATE_PERSON_UTC), DATETIME('now')), '{0} minutes'), STARTDATE_DOG_UTC = DATETIME(STARTDATE_DOG_UTC, '{0} minutes'), ENDDATE_DOG_UTC = DATETIME(ENDDATE_DOG_UTC, '{0} minutes') ", timeZoneOffset)
         }.ToArray();
 
         System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NegativeSign = nsNeg;
 
-        try { DoSql(queryArral); }
+        try { DoSql(queryArray); }
         catch { }
     }
 
@@ -245,14 +245,14 @@ public class DbServiceBase
     {
         List<string> sql = new List<string>();
 
-        string SQL3 = "ALTER TABLE {0} RENAME COLUMN {1} TO {2}";
+        string renameColumnSql = "ALTER TABLE {0} RENAME COLUMN {1} TO {2}";
 
-        sql.Add(string.Format(SQL3, "TRACK", "STARTDATE_PERSON", "STARTDATE_PERSON_UTC"));
-        sql.Add(string.Format(SQL3, "TRACK", "ENDDATE_PERSON", "ENDDATE_PERSON_UTC"));
-        sql.Add(string.Format(SQL3, "TRACK", "STARTDATE_DOG", "STARTDATE_DOG_UTC"));
-        sql.Add(string.Format(SQL3, "TRACK", "ENDDATE_DOG", "ENDDATE_DOG_UTC"));
-        sql.Add(string.Format(SQL3, "TRACKLOCATION", "TIMESTAMP", "TIMESTAMP_UTC"));
-        sql.Add(string.Format(SQL3, "TRACKFLAG", "TIMESTAMP", "TIMESTAMP_UTC"));
+        sql.Add(string.Format(renameColumnSql, "TRACK", "STARTDATE_PERSON", "STARTDATE_PERSON_UTC"));
+        sql.Add(string.Format(renameColumnSql, "TRACK", "ENDDATE_PERSON", "ENDDATE_PERSON_UTC"));
+        sql.Add(string.Format(renameColumnSql, "TRACK", "STARTDATE_DOG", "STARTDATE_DOG_UTC"));
+        sql.Add(string.Format(renameColumnSql, "TRACK", "ENDDATE_DOG", "ENDDATE_DOG_UTC"));
+        sql.Add(string.Format(renameColumnSql, "TRACKLOCATION", "TIMESTAMP", "TIMESTAMP_UTC"));
+        sql.Add(string.Format(renameColumnSql, "TRACKFLAG", "TIMESTAMP", "TIMESTAMP_UTC"));
 
         return sql;
     }
@@ -303,8 +303,8 @@ public class DbServiceBase
             }
         }
 
-        string sql2 = "SELECT count(*) FROM sqlite_master WHERE type='table';";
-        bool tableExists = ExecuteScalar(sql2) > 0;
+        string countTablesSql = "SELECT count(*) FROM sqlite_master WHERE type='table';";
+        bool tableExists = ExecuteScalar(countTablesSql) > 0;
 
         Console.WriteLine($"BaseHandler: GetUserVersionIOS tableExists: {tableExists}");
 
@@ -382,18 +382,18 @@ public class DbServiceBase
             // V6
             sql.Add("ALTER TABLE DOG ADD ISDELETED BOOLEAN");
 
-            foreach (string sql2 in new[]
+            foreach (string fixDateSql in new[]
                      {
                          "UPDATE {0} SET {1} = REPLACE({1}, ';', ':');", "UPDATE {0} SET {1} = REPLACE({1}, '-', '');",
                          "UPDATE {0} SET {1} = SUBSTR({1}, 1, 4) || '-' || SUBSTR({1}, 5, 2) || '-' || SUBSTR({1}, 7);"
                      })
             {
-                sql.Add(string.Format(sql2, "TRACK", "STARTDATE_PERSON"));
-                sql.Add(string.Format(sql2, "TRACK", "ENDDATE_PERSON"));
-                sql.Add(string.Format(sql2, "TRACK", "STARTDATE_DOG"));
-                sql.Add(string.Format(sql2, "TRACK", "ENDDATE_DOG"));
-                sql.Add(string.Format(sql2, "TRACKLOCATION", "TIMESTAMP"));
-                sql.Add(string.Format(sql2, "TRACKFLAG", "TIMESTAMP"));
+                sql.Add(string.Format(fixDateSql, "TRACK", "STARTDATE_PERSON"));
+                sql.Add(string.Format(fixDateSql, "TRACK", "ENDDATE_PERSON"));
+                sql.Add(string.Format(fixDateSql, "TRACK", "STARTDATE_DOG"));
+                sql.Add(string.Format(fixDateSql, "TRACK", "ENDDATE_DOG"));
+                sql.Add(string.Format(fixDateSql, "TRACKLOCATION", "TIMESTAMP"));
+                sql.Add(string.Format(fixDateSql, "TRACKFLAG", "TIMESTAMP"));
             }
         }
 
@@ -401,23 +401,22 @@ public class DbServiceBase
         {
 
             // V7
-            string sql7;
-            sql7 = "ALTER TABLE TRACK ADD COLUMN VISIBILITY TEXT DEFAULT 'NORMAL'";
-            Console.WriteLine("BaseHandler: UpdateDatabaseSql " + sql7);
-            sql.Add(sql7);
+            string addVisibilitySql = "ALTER TABLE TRACK ADD COLUMN VISIBILITY TEXT DEFAULT 'NORMAL'";
+            Console.WriteLine("BaseHandler: UpdateDatabaseSql " + addVisibilitySql);
+            sql.Add(addVisibilitySql);
         }
 
         if (oldVersion < 8)
         {
             // V8		'2012-07-28 09:51:30.0000000'
             // => 		'2012-07-28 09:51:30'
-            string SQL = "UPDATE {0} SET {1} = SUBSTR({1}, 1, 13) || ':' || SUBSTR({1}, 15, 2) || ':' || SUBSTR({1}, 18);";
-            sql.Add(string.Format(SQL, "TRACK", "STARTDATE_PERSON"));
-            sql.Add(string.Format(SQL, "TRACK", "ENDDATE_PERSON"));
-            sql.Add(string.Format(SQL, "TRACK", "STARTDATE_DOG"));
-            sql.Add(string.Format(SQL, "TRACK", "ENDDATE_DOG"));
-            sql.Add(string.Format(SQL, "TRACKLOCATION", "TIMESTAMP"));
-            sql.Add(string.Format(SQL, "TRACKFLAG", "TIMESTAMP"));
+            string fixTimeSql = "UPDATE {0} SET {1} = SUBSTR({1}, 1, 13) || ':' || SUBSTR({1}, 15, 2) || ':' || SUBSTR({1}, 18);";
+            sql.Add(string.Format(fixTimeSql, "TRACK", "STARTDATE_PERSON"));
+            sql.Add(string.Format(fixTimeSql, "TRACK", "ENDDATE_PERSON"));
+            sql.Add(string.Format(fixTimeSql, "TRACK", "STARTDATE_DOG"));
+            sql.Add(string.Format(fixTimeSql, "TRACK", "ENDDATE_DOG"));
+            sql.Add(string.Format(fixTimeSql, "TRACKLOCATION", "TIMESTAMP"));
+            sql.Add(string.Format(fixTimeSql, "TRACKFLAG", "TIMESTAMP"));
         }
 
         if (oldVersion < 9)
