@@ -137,7 +137,7 @@ namespace BrilaTix.DbServices
             int colModifiedUTC = reader.GetOrdinal("MODIFIED_UTC");
             int colDeletedUTC = reader.GetOrdinal("DELETED_UTC");
 
-            int webIdord = reader.GetOrdinal("WEB_ID");
+            int colWebId = reader.GetOrdinal("WEB_ID");
             int colWebCreatedUTC = reader.GetOrdinal("WEB_CREATED_UTC");
             int colWebModifiedUTC = reader.GetOrdinal("WEB_MODIFIED_UTC");
 
@@ -204,9 +204,9 @@ namespace BrilaTix.DbServices
             track.State = EnumHelper.ParseState(reader.GetString(reader.GetOrdinal("STATE")));
             track.Visibility = EnumHelper.ParseVisibility(reader.GetString(reader.GetOrdinal("VISIBILITY")));
 
-            if (!reader.IsDBNull(webIdord))
+            if (!reader.IsDBNull(colWebId))
             {
-                track.WebTrackId = reader.GetInt64(webIdord);
+                track.WebTrackId = reader.GetInt64(colWebId);
             }
 
             if (!reader.IsDBNull(colWebCreatedUTC))
@@ -781,10 +781,10 @@ WHERE
 
         public async Task<TrackLocation> GetLastTrackLocation(long trackId)
         {
-            string sqlDogTrack = "SELECT * FROM TRACKLOCATION WHERE TRACKID = :trackId ORDER BY TIMESTAMP_UTC DESC " +
+            string sql = "SELECT * FROM TRACKLOCATION WHERE TRACKID = :trackId ORDER BY TIMESTAMP_UTC DESC " +
                 " LIMIT 1";
 
-            var locations = await GetTrackLocations(trackId, sqlDogTrack);
+            var locations = await GetTrackLocations(trackId, sql);
 
             if (locations.Count > 0)
                 return locations[0];
