@@ -213,7 +213,7 @@ public class DbServiceBase
         string[] queryArray = new[]
         {
             string.Format("update TRACK set STARTDATE_PERSON_UTC = DATETIME(IFNULL(DATETIME(STARTDATE_PERSON_UTC), DATETIME('now')), '{0} minutes'), ENDDATE_PERSON_UTC = DATETIME(IFNULL(DATETIME(ENDDATE_PERSON_UTC), DATETIME('now')), '{0} minutes'), STARTDATE_DOG_UTC = DATETIME(STARTDATE_DOG_UTC, '{0} minutes'), ENDDATE_DOG_UTC = DATETIME(ENDDATE_DOG_UTC, '{0} minutes') ", timeZoneOffset)
-        }.ToArray();
+        };
 
         System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NegativeSign = nsNeg;
 

@@ -128,7 +128,7 @@ namespace BrilaTix.DbServices
                 modified
             });
 
-            return new Dog((long)id, webDogId, dogName, dogImagePath)
+            return new Dog(id, webDogId, dogName, dogImagePath)
             {
                 ModifiedUtc = modified
             };
