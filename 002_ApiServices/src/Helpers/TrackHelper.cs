@@ -55,8 +55,8 @@ public static class TrackHelper
     public static List<FlagLocation> Convert(FlagPointResponse[] flags)
     {
         var flagList = new List<FlagLocation>();
-        var flagArray = flags.OrderBy(f => f.Sequence).ThenBy(f => f.TimeStamp); ;
-        foreach (var flag in flagArray)
+        var orderedFlags = flags.OrderBy(f => f.Sequence).ThenBy(f => f.TimeStamp);
+        foreach (var flag in orderedFlags)
         {
 
             flagList.Add(Convert(flag));
@@ -105,12 +105,12 @@ public static class TrackHelper
 
     public static List<TrackLocation> Convert(TrackPointResponse[] trackPoints, TrackLocation.eTrackType trackType)
     {
-        var locArray = new List<TrackLocation>();
+        var locations = new List<TrackLocation>();
         foreach (var point in trackPoints.OrderBy(t => t.Sequence))
         {
-            locArray.Add(Convert(point, trackType));
+            locations.Add(Convert(point, trackType));
         }
-        return locArray;
+        return locations;
     }
 
     public static TrackLocation Convert(TrackPointResponse point, TrackLocation.eTrackType trackType)

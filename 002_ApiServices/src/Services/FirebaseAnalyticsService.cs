@@ -21,9 +21,9 @@ namespace BrilaTix.Services
             }
 
             var bundle = new Bundle();
-            foreach (var i in parameters)
+            foreach (var parameter in parameters)
             {
-                bundle.PutString(i.Key.ToString(), i.Value);            
+                bundle.PutString(parameter.Key.ToString(), parameter.Value);            
             }
 
             analytics.LogEvent(eventName.ToString(), bundle);

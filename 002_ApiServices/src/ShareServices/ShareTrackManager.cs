@@ -86,10 +86,10 @@ namespace BrilaTix.ShareServices
 
                 string value = reader.Value as string;
 
-                string rest = value.Substring(0, 19).Replace(".", ":");
-                string near = value.Substring(19);
+                string dateTime = value.Substring(0, 19).Replace(".", ":");
+                string fraction = value.Substring(19);
 
-                return DateTime.Parse(rest + near);
+                return DateTime.Parse(dateTime + fraction);
             }
 
             public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
