@@ -54,7 +54,7 @@ public static class EnumHelper
         {
             result = eTrackState.Completed;
         }
-        return result; ;
+        return result;
     }
 
     public static string ParseState(eTrackState state)
