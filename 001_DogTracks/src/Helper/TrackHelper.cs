@@ -81,19 +81,18 @@ public class TrackHelper
         if (location == null)
             return false;
         
-        var pithyResult = location.Accuracy <= AcceptableGpsAccuracy;
-        return pithyResult;
+        return location.Accuracy <= AcceptableGpsAccuracy;
     }
 
     public static DogTracks.Track.Weather ConvertToWeather(eWeather? weather)
     {
-        string temp = EnumHelper.ParseWeather(weather);
+        string weatherName = EnumHelper.ParseWeather(weather);
         string theme = Application.Current.RequestedTheme != AppTheme.Dark ? "light" : "dark";
         var result = new DogTracks.Track.Weather
         {
-            Key = $"WEATHER_{(temp ?? "none").ToUpper()}",
+            Key = $"WEATHER_{(weatherName ?? "none").ToUpper()}",
             Type = "WEATHER",
-            ImageSource = ImageSource.FromFile($"ic_weather_{(temp ?? "none").ToLower()}_{theme}.png"),
+            ImageSource = ImageSource.FromFile($"ic_weather_{(weatherName ?? "none").ToLower()}_{theme}.png"),
         };
 
         return result;
@@ -106,13 +105,13 @@ public class TrackHelper
 
     public static DogTracks.Track.Weather ConvertToWind(eWind? wind)
     {
-        string temp = EnumHelper.ParseWind(wind);
+        string windName = EnumHelper.ParseWind(wind);
         string theme = Application.Current.RequestedTheme != AppTheme.Dark ? "light" : "dark";
         var result = new DogTracks.Track.Weather
         {
-            Key = $"WIND_{(temp ?? "none").ToUpper()}",
+            Key = $"WIND_{(windName ?? "none").ToUpper()}",
             Type = "WIND",
-            ImageSource = ImageSource.FromFile($"ic_wind_{(temp ?? "none").ToLower()}_{theme}.png"),
+            ImageSource = ImageSource.FromFile($"ic_wind_{(windName ?? "none").ToLower()}_{theme}.png"),
         };
 
         return result;
@@ -125,13 +124,13 @@ public class TrackHelper
 
     public static DogTracks.Track.Weather ConvertToWindDirection(eWindDirection? windDirection)
     {
-        string temp = EnumHelper.ParseWindDirection(windDirection);
+        string windDirectionName = EnumHelper.ParseWindDirection(windDirection);
         string theme = Application.Current.RequestedTheme != AppTheme.Dark ? "light" : "dark";
         var result = new DogTracks.Track.Weather
         {
-            Key = $"WIND_DIRECTION_{(temp ?? "none").ToUpper()}",
+            Key = $"WIND_DIRECTION_{(windDirectionName ?? "none").ToUpper()}",
             Type = "WIND_DIRECTION",
-            ImageSource = ImageSource.FromFile($"ic_winddirection_{(temp ?? "none").ToLower()}_{theme}.png"),
+            ImageSource = ImageSource.FromFile($"ic_winddirection_{(windDirectionName ?? "none").ToLower()}_{theme}.png"),
         };
 
         return result;
@@ -149,7 +148,7 @@ public class TrackHelper
 
     public static T ConvertToTrackFeedViewModel<T>(BrilaTix.DbServices.Models.Track track)  where T : TrackListViewModel, new()
     {
-        TrackListViewModel result = new T
+        T result = new T
         {
             TrackId = track.TrackId,
             WebTrackId = track.WebTrackId,
@@ -184,7 +183,7 @@ public class TrackHelper
                         MapType.Street,
         };
 
-        return (T)result;
+        return result;
     }
 
     public static void SetMyTrackFeedViewModelDetails(IUserViewModel User, List<TrackListViewModel> trackFeedViewModels)
