@@ -421,30 +421,30 @@ public class CustomMap : Microsoft.Maui.Controls.Maps.Map
     /// <summary>
     /// convert a given article location to an article pin
     /// </summary>
-    /// <param name="obj">an ArticleLocation object</param>
+    /// <param name="item">an ArticleLocation object</param>
     /// <returns>a CustomArticlePin</returns>
-    public CustomArticlePin ConvertArticleToPin(object obj)
+    public CustomArticlePin ConvertArticleToPin(object item)
     {
-        if (obj is not ArticleLocation p)
+        if (item is not ArticleLocation articleLocation)
             return null;
 
-        var lat = p.Location.Latitude;
-        var lon = p.Location.Longitude;
+        var lat = articleLocation.Location.Latitude;
+        var lon = articleLocation.Location.Longitude;
 
         var loc = new Location(lat, lon);
 
-        var image = p.IsFound ? "ic_flag_found_light.png" : "ic_flag_notfound_light.png";
+        var image = articleLocation.IsFound ? "ic_flag_found_light.png" : "ic_flag_notfound_light.png";
 
         var pin = new CustomArticlePin
         {
-            ArticleId = p.ArticleId,
+            ArticleId = articleLocation.ArticleId,
             Location = loc,
             Label = string.Empty,
             ImageSource = ImageSource.FromFile(image),
         };
 
         // hook up events
-        pin.MarkerClicked += Cpin_MarkerClicked;
+        pin.MarkerClicked += ArticlePin_MarkerClicked;
 
         return pin;
     }
@@ -452,15 +452,15 @@ public class CustomMap : Microsoft.Maui.Controls.Maps.Map
     /// <summary>
     /// convert a given track point to a start pin
     /// </summary>
-    /// <param name="obj">a Location object</param>
+    /// <param name="trackPoint">a Location object</param>
     /// <returns>a CustomPersonStartPin</returns>
-    public CustomPersonStartPin ConvertLocationToPersonStartPin(object obj)
+    public CustomPersonStartPin ConvertLocationToPersonStartPin(object trackPoint)
     {
-        if (obj is not Location p)
+        if (trackPoint is not Location location)
             return null;
 
-        var lat = p.Latitude;
-        var lon = p.Longitude;
+        var lat = location.Latitude;
+        var lon = location.Longitude;
 
         var loc = new Location(lat, lon);
 
@@ -479,15 +479,15 @@ public class CustomMap : Microsoft.Maui.Controls.Maps.Map
     /// <summary>
     /// convert a given track point to a start pin
     /// </summary>
-    /// <param name="obj">a Location object</param>
+    /// <param name="trackPoint">a Location object</param>
     /// <returns>a CustomDogStartPin</returns>
-    public CustomDogStartPin ConvertLocationToDogStartPin(object obj)
+    public CustomDogStartPin ConvertLocationToDogStartPin(object trackPoint)
     {
-        if (obj is not Location p)
+        if (trackPoint is not Location location)
             return null;
 
-        var lat = p.Latitude;
-        var lon = p.Longitude;
+        var lat = location.Latitude;
+        var lon = location.Longitude;
 
         var loc = new Location(lat, lon);
 
@@ -503,7 +503,7 @@ public class CustomMap : Microsoft.Maui.Controls.Maps.Map
         return pin;
     }
 
-    private void Cpin_MarkerClicked(object sender, PinClickedEventArgs e)
+    private void ArticlePin_MarkerClicked(object sender, PinClickedEventArgs e)
     {
         if (sender is not CustomArticlePin articlePin)
             return;
