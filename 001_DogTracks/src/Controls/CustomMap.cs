@@ -28,13 +28,13 @@ public class CustomMap : Microsoft.Maui.Controls.Maps.Map
     Polyline CreateNewPersonPolyline() => new Polyline
     {
         StrokeColor = Colors.Blue,
-        StrokeWidth = 12
+        StrokeWidth = STROKE_WIDTH
     };
 
     Polyline CreateNewDogPolyline() => new Polyline
     {
         StrokeColor = Colors.Red,
-        StrokeWidth = 12
+        StrokeWidth = STROKE_WIDTH
     };
 
     private DateTime _zoomStartedAt = DateTime.Now;

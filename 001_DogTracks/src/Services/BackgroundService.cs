@@ -86,7 +86,7 @@ public class BackgroundService
     public void TriggerMidFrequentlyWork()
     {
         _timers.TryGetValue(TimerInterval.MID_FREQUENTLY, out var timer);
-        timer?.Change(TimeSpan.FromMicroseconds(1), TimeSpan.FromSeconds(30));
+        timer?.Change(TimeSpan.FromMicroseconds(1), TimeSpan.FromSeconds((int)TimerInterval.MID_FREQUENTLY));
     }
 
     private async Task DoRunOnceWork()

@@ -43,7 +43,7 @@ public class LocationService : Java.Lang.Object, ILocationListener, IDisposable
 		_locationManager = (LocationManager)Android.App.Application.Context.GetSystemService(Context.LocationService);
 		
 		_foregroundService = new Intent(Android.App.Application.Context, typeof(ForegroundService));
-		_foregroundService.SetAction("se.dogtracks.droid.action.startforeground");
+		_foregroundService.SetAction(ForegroundService.STARTFOREGROUND_ACTION);
 		Android.App.Application.Context.StartForegroundService(_foregroundService);
 
 		_locationManager.RequestLocationUpdates(LocationManager.GpsProvider, 100L, 0.5f, this);
