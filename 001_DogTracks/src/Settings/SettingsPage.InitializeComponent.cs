@@ -40,7 +40,7 @@ namespace DogTracks.Settings
                         HorizontalOptions = LayoutOptions.Start
                     });
                     {
-                        var layout = new Grid()
+                        var distanceGrid = new Grid()
                         {
                             ColumnDefinitions =
                               {
@@ -55,7 +55,7 @@ namespace DogTracks.Settings
                                 new RowDefinition(GridLength.Auto)
                               }
                         };
-                        layout.Add(new Label
+                        distanceGrid.Add(new Label
                         {
                             Style = (Style)GetStaticResource("SettingsValueLabel"),
                             Text = AppRes.Settings_DistanceOptionMetric,
@@ -64,8 +64,8 @@ namespace DogTracks.Settings
                         }, 0, 0);
                         var metricCheckBox = new CheckBox { HorizontalOptions = LayoutOptions.End, VerticalOptions = LayoutOptions.Center };
                         metricCheckBox.SetBinding(CheckBox.IsCheckedProperty, new Binding("SettingsModel.UseMetric"));
-                        layout.Add(metricCheckBox, 1, 0);
-                        layout.Add(new Label
+                        distanceGrid.Add(metricCheckBox, 1, 0);
+                        distanceGrid.Add(new Label
                         {
                             Style = (Style)GetStaticResource("SettingsValueLabel"),
                             Text = AppRes.Settings_DistanceOptionImperial,
@@ -75,8 +75,8 @@ namespace DogTracks.Settings
                         }, 0, 1);
                         var imperialCheckBox = new CheckBox { HorizontalOptions = LayoutOptions.End, VerticalOptions = LayoutOptions.Center };
                         imperialCheckBox.SetBinding(CheckBox.IsCheckedProperty, new Binding("SettingsModel.UseImperial"));
-                        layout.Add(imperialCheckBox, 1, 1);
-                        layout.Add(new Label
+                        distanceGrid.Add(imperialCheckBox, 1, 1);
+                        distanceGrid.Add(new Label
                         {
                             Style = (Style)GetStaticResource("SettingsValueLabel"),
                             Text = AppRes.Settings_DistanceOptionPaces,
@@ -86,8 +86,8 @@ namespace DogTracks.Settings
                         }, 0, 2);
                         var pacesCheckBox = new CheckBox { HorizontalOptions = LayoutOptions.End, VerticalOptions = LayoutOptions.Center };
                         pacesCheckBox.SetBinding(CheckBox.IsCheckedProperty, new Binding("SettingsModel.UsePaces"));
-                        layout.Add(pacesCheckBox, 1, 2);
-                        layout.Add(new Label
+                        distanceGrid.Add(pacesCheckBox, 1, 2);
+                        distanceGrid.Add(new Label
                         {
                             Style = (Style)GetStaticResource("SettingsValueLabel"),
                             Margin = new Thickness(5, -8, 0, 0),
@@ -96,7 +96,7 @@ namespace DogTracks.Settings
                             HorizontalOptions = LayoutOptions.Start,
                             VerticalTextAlignment = TextAlignment.Center
                         }, 0, 3);
-                        stackLayout.Children.Add(layout);
+                        stackLayout.Children.Add(distanceGrid);
                     }
                     stackLayout.Children.Add(new Label
                     {
@@ -106,7 +106,7 @@ namespace DogTracks.Settings
                         HorizontalOptions = LayoutOptions.Start
                     });
                     {
-                        var layout = new Grid()
+                        var temperatureGrid = new Grid()
                         {
                             ColumnDefinitions =
                               {
@@ -121,7 +121,7 @@ namespace DogTracks.Settings
                                 new RowDefinition(GridLength.Auto)
                               }
                         };
-                        layout.Add(new Label
+                        temperatureGrid.Add(new Label
                         {
                             Style = (Style)GetStaticResource("SettingsValueLabel"),
                             Text = "°C",
@@ -130,8 +130,8 @@ namespace DogTracks.Settings
                         }, 0, 0);
                         var centigradesCheckBox = new CheckBox { HorizontalOptions = LayoutOptions.End, VerticalOptions = LayoutOptions.Center };
                         centigradesCheckBox.SetBinding(CheckBox.IsCheckedProperty, new Binding("SettingsModel.UseCentigrades"));
-                        layout.Add(centigradesCheckBox, 1, 0);
-                        layout.Add(new Label
+                        temperatureGrid.Add(centigradesCheckBox, 1, 0);
+                        temperatureGrid.Add(new Label
                         {
                             Style = (Style)GetStaticResource("SettingsValueLabel"),
                             Text = "°F",
@@ -141,8 +141,8 @@ namespace DogTracks.Settings
                         }, 0, 1);
                         var fahrenheitCheckBox = new CheckBox { HorizontalOptions = LayoutOptions.End, VerticalOptions = LayoutOptions.Center };
                         fahrenheitCheckBox.SetBinding(CheckBox.IsCheckedProperty, new Binding("SettingsModel.UseFahrenheit"));
-                        layout.Add(fahrenheitCheckBox, 1, 1);
-                        stackLayout.Children.Add(layout);
+                        temperatureGrid.Add(fahrenheitCheckBox, 1, 1);
+                        stackLayout.Children.Add(temperatureGrid);
                     }
                     {
                         var horizontalStack = new HorizontalStackLayout()
@@ -168,7 +168,7 @@ namespace DogTracks.Settings
                         stackLayout.Children.Add(horizontalStack);
                     }
                     {
-                        var layout = new Grid()
+                        var audioIntervalGrid = new Grid()
                         {
                             ColumnDefinitions =
                               {
@@ -181,7 +181,7 @@ namespace DogTracks.Settings
                                 new RowDefinition(GridLength.Star)
                             }
                         };
-                        layout.Add(new Label
+                        audioIntervalGrid.Add(new Label
                         {
                             Style = (Style)GetStaticResource("SettingsValueLabel"),
                             Text = AppRes.Settings_AudioIntervalOptionOff,
@@ -190,7 +190,7 @@ namespace DogTracks.Settings
                         }, 0, 0);
                         var intervalOffCheckBox = new PremiumCheckbox { HorizontalOptions = LayoutOptions.End, VerticalOptions = LayoutOptions.Center };
                         intervalOffCheckBox.SetBinding(PremiumCheckbox.IsCheckedProperty, new Binding("SettingsModel.AudioIntervalOff", BindingMode.TwoWay));
-                        layout.Add(intervalOffCheckBox, 1, 0);
+                        audioIntervalGrid.Add(intervalOffCheckBox, 1, 0);
                         var interval50Label = new Label
                         {
                             Style = (Style)GetStaticResource("SettingsValueLabel"),
@@ -198,10 +198,10 @@ namespace DogTracks.Settings
                             VerticalTextAlignment = TextAlignment.Center
                         };
                         interval50Label.SetBinding(Label.TextProperty, new Binding("SettingsModel.UseMetric", converter: (IValueConverter)GetStaticResource("ToFormatDistanceLongConverter"), converterParameter: "50"));
-                        layout.Add(interval50Label, 0, 1);
+                        audioIntervalGrid.Add(interval50Label, 0, 1);
                         var interval50CheckBox = new PremiumCheckbox { HorizontalOptions = LayoutOptions.End, VerticalOptions = LayoutOptions.Center };
                         interval50CheckBox.SetBinding(PremiumCheckbox.IsCheckedProperty, new Binding("SettingsModel.AudioInterval50", BindingMode.TwoWay));
-                        layout.Add(interval50CheckBox, 1, 1);
+                        audioIntervalGrid.Add(interval50CheckBox, 1, 1);
                         var interval100Label = new Label
                         {
                             Style = (Style)GetStaticResource("SettingsValueLabel"),
@@ -209,11 +209,11 @@ namespace DogTracks.Settings
                             VerticalTextAlignment = TextAlignment.Center
                         };
                         interval100Label.SetBinding(Label.TextProperty, new Binding("SettingsModel.UseMetric", converter: (IValueConverter)GetStaticResource("ToFormatDistanceLongConverter"), converterParameter: "100"));
-                        layout.Add(interval100Label, 0, 2);
+                        audioIntervalGrid.Add(interval100Label, 0, 2);
                         var interval100CheckBox = new PremiumCheckbox { HorizontalOptions = LayoutOptions.End, VerticalOptions = LayoutOptions.Center };
                         interval100CheckBox.SetBinding(PremiumCheckbox.IsCheckedProperty, new Binding("SettingsModel.AudioInterval100", BindingMode.TwoWay));
-                        layout.Add(interval100CheckBox, 1, 2);
-                        stackLayout.Children.Add(layout);
+                        audioIntervalGrid.Add(interval100CheckBox, 1, 2);
+                        stackLayout.Children.Add(audioIntervalGrid);
                     }
                     stackLayout.Children.Add(new Label
                     {
@@ -223,7 +223,7 @@ namespace DogTracks.Settings
                         HorizontalOptions = LayoutOptions.Start
                     });
                     {
-                        var layout = new Grid()
+                        var mapStyleGrid = new Grid()
                         {
                             ColumnDefinitions =
                               {
@@ -236,7 +236,7 @@ namespace DogTracks.Settings
                                 new RowDefinition(GridLength.Star)
                             }
                         };
-                        layout.Add(new Label
+                        mapStyleGrid.Add(new Label
                         {
                             Style = (Style)GetStaticResource("SettingsValueLabel"),
                             Text = AppRes.Settings_MapStyleOptionStandard,
@@ -245,8 +245,8 @@ namespace DogTracks.Settings
                         }, 0, 0);
                         var standardMapCheckBox = new CheckBox { HorizontalOptions = LayoutOptions.End, VerticalOptions = LayoutOptions.Center };
                         standardMapCheckBox.SetBinding(CheckBox.IsCheckedProperty, new Binding("SettingsModel.UseStandardMap", BindingMode.TwoWay));
-                        layout.Add(standardMapCheckBox, 1, 0);
-                        layout.Add(new Label
+                        mapStyleGrid.Add(standardMapCheckBox, 1, 0);
+                        mapStyleGrid.Add(new Label
                         {
                             Style = (Style)GetStaticResource("SettingsValueLabel"),
                             Text = AppRes.Settings_MapStyleOptionSatellite,
@@ -255,8 +255,8 @@ namespace DogTracks.Settings
                         }, 0, 1);
                         var satelliteMapCheckBox = new CheckBox { HorizontalOptions = LayoutOptions.End, VerticalOptions = LayoutOptions.Center };
                         satelliteMapCheckBox.SetBinding(CheckBox.IsCheckedProperty, new Binding("SettingsModel.UseSatelliteMap", BindingMode.TwoWay));
-                        layout.Add(satelliteMapCheckBox, 1, 1);
-                        layout.Add(new Label
+                        mapStyleGrid.Add(satelliteMapCheckBox, 1, 1);
+                        mapStyleGrid.Add(new Label
                         {
                             Style = (Style)GetStaticResource("SettingsValueLabel"),
                             Text = AppRes.Settings_MapStyleOptionHybrid,
@@ -265,8 +265,8 @@ namespace DogTracks.Settings
                         }, 0, 2);
                         var hybridMapCheckBox = new CheckBox { HorizontalOptions = LayoutOptions.End, VerticalOptions = LayoutOptions.Center };
                         hybridMapCheckBox.SetBinding(CheckBox.IsCheckedProperty, new Binding("SettingsModel.UseHybridMap", BindingMode.TwoWay));
-                        layout.Add(hybridMapCheckBox, 1, 2);
-                        stackLayout.Children.Add(layout);
+                        mapStyleGrid.Add(hybridMapCheckBox, 1, 2);
+                        stackLayout.Children.Add(mapStyleGrid);
                     }
                     stackLayout.Children.Add(new Label
                     {
@@ -276,7 +276,7 @@ namespace DogTracks.Settings
                         HorizontalOptions = LayoutOptions.Start
                     });
                     {
-                        var layout = new Grid()
+                        var articleAutoFindGrid = new Grid()
                         {
                             ColumnDefinitions =
                               {
@@ -288,7 +288,7 @@ namespace DogTracks.Settings
                                 new RowDefinition(GridLength.Star)
                             }
                         };
-                        layout.Add(new Label
+                        articleAutoFindGrid.Add(new Label
                         {
                             Style = (Style)GetStaticResource("SettingsValueLabel"),
                             Text = AppRes.Settings_ArticleAutoFindOptionDistance,
@@ -297,11 +297,11 @@ namespace DogTracks.Settings
                         }, 0, 0);
                         var distanceSlider = new Slider { Margin = new Thickness(5, 0, 10, 0), Minimum = 4, Maximum = 10 };
                         distanceSlider.SetBinding(Slider.ValueProperty, new Binding("SettingsModel.ProximityDistanceLimit", BindingMode.TwoWay));
-                        layout.Add(distanceSlider, 1, 0);
+                        articleAutoFindGrid.Add(distanceSlider, 1, 0);
                         var distanceValueLabel = new Label { HorizontalOptions = LayoutOptions.End, VerticalOptions = LayoutOptions.Center };
                         distanceValueLabel.SetBinding(Label.TextProperty, new Binding("SettingsModel.ProximityDistanceLimit"));
-                        layout.Add(distanceValueLabel, 2, 0);
-                        layout.Add(new Label
+                        articleAutoFindGrid.Add(distanceValueLabel, 2, 0);
+                        articleAutoFindGrid.Add(new Label
                         {
                             Style = (Style)GetStaticResource("SettingsValueLabel"),
                             Text = AppRes.Settings_ArticleAutoFindOptionTime,
@@ -310,11 +310,11 @@ namespace DogTracks.Settings
                         }, 0, 1);
                         var timeSlider = new Slider { Margin = new Thickness(5, 0, 10, 0), Minimum = 5, Maximum = 20 };
                         timeSlider.SetBinding(Slider.ValueProperty, new Binding("SettingsModel.ProximityTimeLimit", BindingMode.TwoWay));
-                        layout.Add(timeSlider, 1, 1);
+                        articleAutoFindGrid.Add(timeSlider, 1, 1);
                         var timeValueLabel = new Label { HorizontalOptions = LayoutOptions.End, VerticalOptions = LayoutOptions.Center };
                         timeValueLabel.SetBinding(Label.TextProperty, new Binding("SettingsModel.ProximityTimeLimit"));
-                        layout.Add(timeValueLabel, 2, 1);
-                        stackLayout.Children.Add(layout);
+                        articleAutoFindGrid.Add(timeValueLabel, 2, 1);
+                        stackLayout.Children.Add(articleAutoFindGrid);
                     }
                     stackLayout.Children.Add(new Label
                     {
@@ -324,7 +324,7 @@ namespace DogTracks.Settings
                         HorizontalOptions = LayoutOptions.Start
                     });
                     {
-                        var layout = new Grid()
+                        var versionGrid = new Grid()
                         {
                             ColumnDefinitions =
                               {
@@ -336,7 +336,7 @@ namespace DogTracks.Settings
                                 new RowDefinition(GridLength.Star),
                             }
                         };
-                        layout.Add(new Label
+                        versionGrid.Add(new Label
                         {
                             Style = (Style)GetStaticResource("SettingsValueLabel"),
                             Text = AppRes.Settings_VersionAppLabel,
@@ -353,7 +353,7 @@ namespace DogTracks.Settings
                         var developerTap = new TapGestureRecognizer();
                         developerTap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("DeveloperCommand"));
                         appVersionLabel.GestureRecognizers.Add(developerTap);
-                        layout.Add(appVersionLabel, 1, 0);
+                        versionGrid.Add(appVersionLabel, 1, 0);
                         var osTypeLabel = new Label
                         {
                             Style = (Style)GetStaticResource("SettingsValueLabel"),
@@ -361,7 +361,7 @@ namespace DogTracks.Settings
                             VerticalTextAlignment = TextAlignment.Center
                         };
                         osTypeLabel.SetBinding(Label.TextProperty, new Binding("SettingsModel.OSType"));
-                        layout.Add(osTypeLabel, 0, 1);
+                        versionGrid.Add(osTypeLabel, 0, 1);
                         var osVersionLabel = new Label
                         {
                             Style = (Style)GetStaticResource("SettingsValueLabel"),
@@ -369,8 +369,8 @@ namespace DogTracks.Settings
                             VerticalTextAlignment = TextAlignment.Center
                         };
                         osVersionLabel.SetBinding(Label.TextProperty, new Binding("SettingsModel.OSVersion"));
-                        layout.Add(osVersionLabel, 1, 1);
-                        stackLayout.Children.Add(layout);
+                        versionGrid.Add(osVersionLabel, 1, 1);
+                        stackLayout.Children.Add(versionGrid);
                     }
                     stackLayout.Children.Add(new Label
                     {
@@ -380,7 +380,7 @@ namespace DogTracks.Settings
                         HorizontalOptions = LayoutOptions.Start
                     });
                     {
-                        var layout = new Grid()
+                        var subscriptionGrid = new Grid()
                         {
                             ColumnDefinitions =
                               {
@@ -392,7 +392,7 @@ namespace DogTracks.Settings
                                 new RowDefinition(GridLength.Star)
                               }
                         };
-                        layout.Add(new Label
+                        subscriptionGrid.Add(new Label
                         {
                             Style = (Style)GetStaticResource("SettingsValueLabel"),
                             Text = AppRes.Settings_SubscriptionExpirationLabel,
@@ -406,8 +406,8 @@ namespace DogTracks.Settings
                             VerticalTextAlignment = TextAlignment.Center
                         };
                         expiresLabel.SetBinding(Label.TextProperty, new Binding("SettingsModel.SubscriptionExpires", BindingMode.TwoWay));
-                        layout.Add(expiresLabel, 1, 0);
-                        stackLayout.Children.Add(layout);
+                        subscriptionGrid.Add(expiresLabel, 1, 0);
+                        stackLayout.Children.Add(subscriptionGrid);
                     }
                     stackLayout.Children.Add(new Label
                     {
@@ -436,7 +436,7 @@ namespace DogTracks.Settings
                     developerTitle.SetBinding(VisualElement.IsVisibleProperty, new Binding("SettingsModel.Developer"));
                     stackLayout.Children.Add(developerTitle);
                     {
-                        var layout = new Grid()
+                        var developerGrid = new Grid()
                         {
                             ColumnDefinitions =
                               {
@@ -450,8 +450,8 @@ namespace DogTracks.Settings
                                 new RowDefinition(GridLength.Star)
                               }
                         };
-                        layout.SetBinding(VisualElement.IsVisibleProperty, new Binding("SettingsModel.Developer"));
-                        layout.Add(new Label
+                        developerGrid.SetBinding(VisualElement.IsVisibleProperty, new Binding("SettingsModel.Developer"));
+                        developerGrid.Add(new Label
                         {
                             Style = (Style)GetStaticResource("SettingsValueLabel"),
                             Text = "Developer",
@@ -465,8 +465,8 @@ namespace DogTracks.Settings
                             VerticalTextAlignment = TextAlignment.Center
                         };
                         developerValueLabel.SetBinding(Label.TextProperty, new Binding("SettingsModel.Developer", BindingMode.TwoWay));
-                        layout.Add(developerValueLabel, 1, 0);
-                        layout.Add(new Label
+                        developerGrid.Add(developerValueLabel, 1, 0);
+                        developerGrid.Add(new Label
                         {
                             Style = (Style)GetStaticResource("SettingsValueLabel"),
                             Text = "BaseUrl",
@@ -480,9 +480,9 @@ namespace DogTracks.Settings
                             VerticalTextAlignment = TextAlignment.Center
                         };
                         baseUrlLabel.SetBinding(Label.TextProperty, new Binding("SettingsModel.BaseUrl"));
-                        layout.Add(baseUrlLabel, 1, 1);
+                        developerGrid.Add(baseUrlLabel, 1, 1);
                         {
-                            var layout1 = new Grid()
+                            var baseUrlButtonsGrid = new Grid()
                             {
                                 Margin = new Thickness(0, 10, 0, 0),
                                 ColumnDefinitions =
@@ -497,7 +497,7 @@ namespace DogTracks.Settings
                                 new RowDefinition(GridLength.Star)
                               }
                             };
-                            Grid.SetColumnSpan(layout1, 2);
+                            Grid.SetColumnSpan(baseUrlButtonsGrid, 2);
 
                             var prodButton = new Button()
                             {
@@ -516,7 +516,7 @@ namespace DogTracks.Settings
                                 Value = Microsoft.Maui.Graphics.Colors.Green
                             });
                             prodButton.Triggers.Add(prodTrigger);
-                            layout1.Add(prodButton, 0, 0);
+                            baseUrlButtonsGrid.Add(prodButton, 0, 0);
 
                             var testButton = new Button()
                             {
@@ -535,7 +535,7 @@ namespace DogTracks.Settings
                                 Value = Microsoft.Maui.Graphics.Colors.Green
                             });
                             testButton.Triggers.Add(testTrigger);
-                            layout1.Add(testButton, 1, 0);
+                            baseUrlButtonsGrid.Add(testButton, 1, 0);
 
                             var customButton = new Button()
                             {
@@ -554,11 +554,11 @@ namespace DogTracks.Settings
                                 Value = Microsoft.Maui.Graphics.Colors.Green
                             });
                             customButton.Triggers.Add(customTrigger);
-                            layout1.Add(customButton, 2, 0);
+                            baseUrlButtonsGrid.Add(customButton, 2, 0);
 
-                            layout.Add(layout1, 0, 2);
+                            developerGrid.Add(baseUrlButtonsGrid, 0, 2);
                         }
-                        stackLayout.Children.Add(layout);
+                        stackLayout.Children.Add(developerGrid);
                     }
                     scrollView.Content = stackLayout;
                     Content = scrollView;
