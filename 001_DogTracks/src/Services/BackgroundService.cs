@@ -36,10 +36,10 @@ public class BackgroundService
 
     private bool _paused;
 
-    public BackgroundService(IUserViewModel userViewModel, AccountApiService newAccountApiService, SocialService socialService, TrackService trackService, DogService dogService, NotificationService notificationService, IMessageService messageService, SubscriptionService subscriptionService)
+    public BackgroundService(IUserViewModel userViewModel, AccountApiService accountApiService, SocialService socialService, TrackService trackService, DogService dogService, NotificationService notificationService, IMessageService messageService, SubscriptionService subscriptionService)
     {
         _userViewModel = userViewModel;
-        _accountApiService = newAccountApiService;
+        _accountApiService = accountApiService;
         _socialService = socialService;
         _trackService = trackService;
         _dogService = dogService;
