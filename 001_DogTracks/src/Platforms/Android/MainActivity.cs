@@ -90,9 +90,7 @@ namespace DogTracks
         {
             try
             {
-                var sourceUri = uri;
-
-                var inputStream = ApplicationContext.ContentResolver.OpenInputStream(sourceUri);
+                var inputStream = ApplicationContext.ContentResolver.OpenInputStream(uri);
 
                 string filename = $"{Guid.NewGuid()}.trx";
                 var tempPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), filename);
