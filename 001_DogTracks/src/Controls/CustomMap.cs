@@ -323,7 +323,7 @@ public class CustomMap : Microsoft.Maui.Controls.Maps.Map
     {
         var locations = new List<Location>();
 
-        var start = Pins.Where(pin => pin is CustomPersonStartPin).FirstOrDefault(); ;
+        var start = Pins.Where(pin => pin is CustomPersonStartPin).FirstOrDefault();
         var stop = Pins.Where(pin => pin is CustomDogStartPin).FirstOrDefault();
 
         if (start != null)
