@@ -42,6 +42,7 @@ public class ShareTests
         // the receiver opens the attachment with the app
         var import = await ImportPage(email.Files.Single());
         Assert.Equal((name, blind), (import.Track.Name, import.Track.IsBlind));
+        File.Open(email.Files.Single(), FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose(); // the app closed the shared file
         var copy = await Import(import, t => t.TrackName == name && t.TrackId != laidId);
         Assert.Equal(blind, copy.IsBlindTrack);
     }

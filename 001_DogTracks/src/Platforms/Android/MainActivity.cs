@@ -74,6 +74,8 @@ namespace DogTracks
             if(intent.Scheme == "content")
             {
                 var path = WriteOctetStreamAsyncToDisc(intent?.Data);
+                if (path == null)
+                    return;
                 var uri = new Uri(CreateUri(path));
                 Microsoft.Maui.Controls.Application.Current.SendOnAppLinkRequestReceived(uri);
             }
@@ -90,7 +92,7 @@ namespace DogTracks
         {
             try
             {
-                var inputStream = ApplicationContext.ContentResolver.OpenInputStream(uri);
+                using var inputStream = ApplicationContext.ContentResolver.OpenInputStream(uri);
 
                 string filename = $"{Guid.NewGuid()}.trx";
                 var tempPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), filename);
