@@ -43,7 +43,7 @@ public class LocationService_old
 
         if (IsSignificantlyBetterLocation(loc))
         {
-            OnLocationChanged.Invoke(this, new LocationChangedEventArgs { Location = loc });
+            OnLocationChanged?.Invoke(this, new LocationChangedEventArgs { Location = loc });
         }
 
         _prevLocation = loc;
