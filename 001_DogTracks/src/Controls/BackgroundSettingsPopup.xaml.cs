@@ -8,6 +8,7 @@ public partial class BackgroundSettingsPopup : CommunityToolkit.Maui.Views.Popup
 	private System.Timers.Timer _statusLoop;
 	private bool locationStatusOk = false;
 	private bool batteryStatusOk = false;
+	private bool _closed;
 
 	private ImageSource _iconOk;
 	private ImageSource _iconNotOk;
@@ -33,7 +34,7 @@ public partial class BackgroundSettingsPopup : CommunityToolkit.Maui.Views.Popup
 		_statusLoop.Interval = 1000;
 		_statusLoop.Elapsed += UpdateStatus;
 		_statusLoop.Enabled = true;
-		UpdateStatus(null, null);
+		Task.Run(() => UpdateStatus(null, null)); // the permission check is awaited off the UI thread
 	}
 
 	private void UpdateStatus(object source, ElapsedEventArgs e)
@@ -42,7 +43,11 @@ public partial class BackgroundSettingsPopup : CommunityToolkit.Maui.Views.Popup
 
 		if ((locationStatusOk && batteryStatusOk))
 		{
-			_statusLoop.Dispose();
+			lock (_statusLoop)
+			{
+				_closed = true;
+				_statusLoop.Dispose();
+			}
 			MainThread.BeginInvokeOnMainThread(() => { Close(); });
 			return;
 		}
@@ -70,7 +75,11 @@ public partial class BackgroundSettingsPopup : CommunityToolkit.Maui.Views.Popup
 		});
 
 
-		_statusLoop.Start();
+		lock (_statusLoop)
+		{
+			if (!_closed)
+				_statusLoop.Start();
+		}
 	}
 
 	private void LocationButton_Clicked(object? sender, EventArgs e)
@@ -88,8 +97,12 @@ public partial class BackgroundSettingsPopup : CommunityToolkit.Maui.Views.Popup
 
 	private void CloseButton_Clicked(object? sender, EventArgs e)
 	{
-		_statusLoop.Stop();
-		_statusLoop.Dispose();
+		lock (_statusLoop)
+		{
+			_closed = true;
+			_statusLoop.Stop();
+			_statusLoop.Dispose();
+		}
 		Close();
 	}
 }
