@@ -16,6 +16,7 @@ namespace DogTracks.Controls;
 public class CustomMapHandler : MapHandler
 {
 	public List<Marker> Markers { get; } = new List<Marker>();
+	private int _pinsVersion;
 	
     public static readonly IPropertyMapper<IMap, IMapHandler> CustomMapper = new PropertyMapper<IMap, IMapHandler>(Mapper)
     {
@@ -71,6 +72,7 @@ public class CustomMapHandler : MapHandler
             return;
         }
 		
+        var pinsVersion = ++_pinsVersion; // a later pins change drops the image loads of this one
         foreach (var pin in mapPins)
         { 
             var markerHandler = pin.ToHandler(MauiContext) as IMapPinHandler;
@@ -90,7 +92,8 @@ public class CustomMapHandler : MapHandler
                             markerOption.Anchor(0.100f, 1.0f); // Moves arrow so it displays the correct pin
                         }
 
-                        AddMarker(Map, pin, Markers, markerOption);
+                        if (pinsVersion == _pinsVersion)
+                            AddMarker(Map, pin, Markers, markerOption);
                     });
                     
 	            } 
@@ -105,7 +108,8 @@ public class CustomMapHandler : MapHandler
 	                        markerOption.SetIcon(BitmapDescriptorFactory.FromBitmap(drawable.Bitmap));
 	                    }
 
-	                    AddMarker(Map, pin, Markers, markerOption);
+	                    if (pinsVersion == _pinsVersion)
+	                        AddMarker(Map, pin, Markers, markerOption);
 	                });
 	                
 	            }
@@ -119,7 +123,8 @@ public class CustomMapHandler : MapHandler
 	                        markerOption.SetIcon(BitmapDescriptorFactory.FromBitmap(drawable.Bitmap));
 	                    }
 
-	                    AddMarker(Map, pin, Markers, markerOption);
+	                    if (pinsVersion == _pinsVersion)
+	                        AddMarker(Map, pin, Markers, markerOption);
 	                });
 	                
 	            }					
