@@ -90,13 +90,14 @@ public class AudioService
         }
 
         _cancellationSource = new CancellationTokenSource();
+        var cancellationToken = _cancellationSource.Token;
 
         var speechOptions = new SpeechOptions()
         {
             Locale = _specificLocale
         };
 
-        Task.Factory.StartNew(async () => { await TextToSpeech.SpeakAsync(textToSpeak, speechOptions, _cancellationSource.Token);
+        Task.Factory.StartNew(async () => { await TextToSpeech.SpeakAsync(textToSpeak, speechOptions, cancellationToken);
         });
     }
 }
