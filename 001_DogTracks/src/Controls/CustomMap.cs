@@ -413,9 +413,9 @@ public class CustomMap : Microsoft.Maui.Controls.Maps.Map
     void OnArticlesCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
     {
         e.Apply(
-            (item, _, _) => Pins.Add(ConvertArticleToPin(item)),
-            (_, _) => { },
-            () => { });
+            (item, _, _) => { if (!ShowAsBlindTrack) Pins.Add(ConvertArticleToPin(item)); },
+            (_, _) => OnArticlesPropertyChanged(Articles, Articles),
+            () => OnArticlesPropertyChanged(Articles, Articles));
     }
 
     /// <summary>
