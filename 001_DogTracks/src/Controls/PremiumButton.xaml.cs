@@ -17,7 +17,7 @@ public partial class PremiumButton : ContentView
 
     public static BindableProperty UserProperty =
         BindableProperty.Create("User", typeof(IUserViewModel),
-            typeof(IUserViewModel), default(IUserViewModel));
+            typeof(PremiumButton), default(IUserViewModel));
     public IUserViewModel User
     {
         get => (IUserViewModel)GetValue(UserProperty);
@@ -78,8 +78,8 @@ public partial class PremiumButton : ContentView
             if (OnCommandComplete?.CanExecute(null) == true)
             {
                 OnCommandComplete.Execute(null);
-                OnCommandCompleteEvent?.Invoke(this, EventArgs.Empty);
             }
+            OnCommandCompleteEvent?.Invoke(this, EventArgs.Empty);
         }
     }
 }
