@@ -281,7 +281,8 @@ namespace DogTracks.Settings
                             ColumnDefinitions =
                               {
                                 new ColumnDefinition(GridLength.Star),
-                                new ColumnDefinition(GridLength.Star)
+                                new ColumnDefinition(GridLength.Star),
+                                new ColumnDefinition(GridLength.Auto)
                               },
                             RowDefinitions = {
                                 new RowDefinition(GridLength.Star),
