@@ -52,7 +52,8 @@ public class ShareTests
         // a GPX from a device that wrote its local time (UTC+9) as UTC, just now: the track seems to start in the future
         var local = DateTime.UtcNow.AddHours(9);
         var points = string.Concat(Enumerable.Range(0, 3).Select(i =>
-            $"<trkpt lat=\"57.70{i}\" lon=\"11.97\"><ele>12</ele><time>{local.AddMinutes(i):yyyy-MM-ddTHH:mm:ss}Z</time></trkpt>"));
+            $"<trkpt lat=\"57.70{i}\" lon=\"11.97\"><ele>12</ele><time>{local.AddMinutes(i):yyyy-MM-ddTHH:mm:ss}Z</time></trkpt>"))
+            + "<trkpt lat=\"57.703\" lon=\"11.97\"><ele>12</ele></trkpt>"; // and a last point without a time
         var gpx = Path.Combine(FileSystem.AppDataDirectory, "walk.gpx");
         File.WriteAllText(gpx, $"<gpx version=\"1.1\"><metadata><name>Walk</name></metadata><trk><name>Person</name><trkseg>{points}</trkseg></trk>" +
                                "<wpt lat=\"57.701\" lon=\"11.97\"><ele>12</ele><name>Flag 1</name></wpt></gpx>");

@@ -124,7 +124,7 @@ namespace BrilaTix.ShareServices
                         Latitude = ParseDouble(point.GetAttribute("lat")).Value,
                         Longitude = ParseDouble(point.GetAttribute("lon")).Value,
                         Altitude = ParseDouble(point["ele"]?.InnerText) ?? 0,
-                        TimeStampUtc = DateTime.Parse(point["time"].InnerText, CultureInfo.CurrentCulture,
+                        TimeStampUtc = point["time"] == null ? DateTime.UtcNow : DateTime.Parse(point["time"].InnerText, CultureInfo.CurrentCulture,
                             DateTimeStyles.AssumeLocal | DateTimeStyles.AdjustToUniversal)
                     };
                     set.Length += set.LastTrackLocation?.DistanceTo(location) ?? 0;
