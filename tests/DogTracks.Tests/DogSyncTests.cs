@@ -56,6 +56,9 @@ public class DogSyncTests
         Assert.NotNull(Row(2).Deleted);
         Assert.NotNull((await dogs.GetDog((int)local[3].DogId!)).DeletedUtc);
         Assert.Null(Row(1).Deleted);
+        var gone = new DogRow { Id = store.NextId(), Owner = owner, Name = "Gone", Modified = before, Deleted = DateTime.UtcNow };
+        lock (store) store.Dogs.Add(gone); // a track's dog deleted on the server, not yet on this phone
+        Assert.NotNull((await dogs.GetOrCreateDogForWebId(gone.Id, "Gone")).DeletedUtc);
         await db.PurgeLocalSyncedDogs();
     }
 }

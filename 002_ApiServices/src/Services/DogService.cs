@@ -267,7 +267,13 @@ public class DogService
 
     public async Task<Dog> AddDog(Dog dog)
     {
-        return await AddDog(dog.WebDogId, dog.Name, dog.ImagePath, dog.ModifiedUtc);
+        var addedDog = await AddDog(dog.WebDogId, dog.Name, dog.ImagePath, dog.ModifiedUtc);
+        if (dog.DeletedUtc.HasValue)
+        {
+            await _dogDbService.SoftDeleteDog(addedDog.DogId!.Value);
+            addedDog = await _dogDbService.GetDog(addedDog.DogId.Value);
+        }
+        return addedDog;
     }
 
     public async Task<Dog> AddDog(long? webDogId, string dogName, string? dogImagePath, DateTime? modifiedUtc)
