@@ -212,7 +212,9 @@ public class DbServiceBase
 
         string[] queryArray = new[]
         {
-            string.Format("update TRACK set STARTDATE_PERSON_UTC = DATETIME(IFNULL(DATETIME(STARTDATE_PERSON_UTC), DATETIME('now')), '{0} minutes'), ENDDATE_PERSON_UTC = DATETIME(IFNULL(DATETIME(ENDDATE_PERSON_UTC), DATETIME('now')), '{0} minutes'), STARTDATE_DOG_UTC = DATETIME(STARTDATE_DOG_UTC, '{0} minutes'), ENDDATE_DOG_UTC = DATETIME(ENDDATE_DOG_UTC, '{0} minutes') ", timeZoneOffset)
+            string.Format("update TRACK set STARTDATE_PERSON_UTC = DATETIME(IFNULL(DATETIME(STARTDATE_PERSON_UTC), DATETIME('now')), '{0} minutes'), ENDDATE_PERSON_UTC = DATETIME(IFNULL(DATETIME(ENDDATE_PERSON_UTC), DATETIME('now')), '{0} minutes'), STARTDATE_DOG_UTC = DATETIME(STARTDATE_DOG_UTC, '{0} minutes'), ENDDATE_DOG_UTC = DATETIME(ENDDATE_DOG_UTC, '{0} minutes') ", timeZoneOffset),
+            string.Format("update TRACKLOCATION set TIMESTAMP_UTC = DATETIME(TIMESTAMP_UTC, '{0} minutes')", timeZoneOffset),
+            string.Format("update TRACKFLAG set TIMESTAMP_UTC = DATETIME(TIMESTAMP_UTC, '{0} minutes')", timeZoneOffset)
         };
 
         System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NegativeSign = nsNeg;
