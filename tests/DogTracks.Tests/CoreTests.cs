@@ -1,10 +1,12 @@
 using System.Globalization;
+using System.Text.RegularExpressions;
 using BrilaTix.DbServices;
 using BrilaTix.DbServices.Models;
 using BrilaTix.Enums;
 using BrilaTix.Services;
 using BrilaTix.ShareServices;
 using Microsoft.Data.Sqlite;
+using Newtonsoft.Json;
 using MauiLocation = Microsoft.Maui.Devices.Sensors.Location;
 
 namespace DogTracks.Tests;
@@ -126,6 +128,13 @@ public class CoreTests
         Assert.Equal(laid.PersonTrack.StartTimeUtc, track.PersonTrack.StartTimeUtc);
         var flag = Assert.Single(track.Flags);
         Assert.Equal((laid.Flags[0].Latitude, laid.Flags[0].GetDistanceFromStart()), (flag.Latitude, flag.GetDistanceFromStart()));
+
+        // times written with dots (an older app's) read as the same UTC-marked time; a time written as null reads as none
+        var converter = new ShareTrackManager.MyIsoDateTimeConverter();
+        var (colons, dots) = (JsonConvert.DeserializeObject<DateTime>("\"2024-05-01T08:00:10.000Z\"", converter),
+            JsonConvert.DeserializeObject<DateTime>("\"2024-05-01T08.00.10.000Z\"", converter));
+        Assert.Equal((colons, colons.Kind), (dots, dots.Kind));
+        Assert.Null(_tracks.GetTrackFromTrx(Regex.Replace(trx, "\"EndTime\":\"[^\"]*\"", "\"EndTime\":null")).PersonTrack.EndTimeUtc);
     }
 
     [Fact]

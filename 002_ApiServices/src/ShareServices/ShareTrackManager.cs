@@ -5,6 +5,7 @@ using Newtonsoft.Json.Converters;
 using BrilaTix.DbServices.Models;
 using Newtonsoft.Json.Schema;
 using System.Collections.Generic;
+using System.Globalization;
 using BrilaTix.ShareServices.Models;
 
 namespace BrilaTix.ShareServices
@@ -79,7 +80,7 @@ namespace BrilaTix.ShareServices
         {
             public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
             {
-                if (reader.Value is DateTime)
+                if (reader.Value is not string { Length: >= 19 })
                 {
                     return base.ReadJson(reader, objectType, existingValue, serializer);
                 }
@@ -89,7 +90,7 @@ namespace BrilaTix.ShareServices
                 string dateTime = value.Substring(0, 19).Replace(".", ":");
                 string fraction = value.Substring(19);
 
-                return DateTime.Parse(dateTime + fraction);
+                return DateTime.Parse(dateTime + fraction, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);
             }
 
             public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
