@@ -64,6 +64,8 @@ namespace BrilaTix.ShareServices
             {
                 JsonSerializer serializer = new JsonSerializer();
                 serializer.Converters.Add(new MyIsoDateTimeConverter() { DateTimeFormat = DATE_FORMAT2 });
+                jsonReader = new JsonValidatingReader(new JsonTextReader(new StringReader(trackFile))) { Schema = jsonReader.Schema };
+                jsonReader.ValidationEventHandler += (o, a) => messages.Add(a.Message);
                 file = serializer.Deserialize<TrackFile>(jsonReader);
             }
 
