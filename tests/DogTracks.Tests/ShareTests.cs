@@ -77,11 +77,13 @@ public class ShareTests
         }
     }
 
-    [Fact]
-    public async Task Broken_file_gets_the_import_error()
+    [Theory]
+    [InlineData("{\"Version\": 1, \"Track\": ")]
+    [InlineData("{\"name\": \"Rex\"}")] // a JSON file that holds no track
+    public async Task Broken_file_gets_the_import_error(string content)
     {
         var broken = Path.Combine(FileSystem.AppDataDirectory, "broken.trx");
-        File.WriteAllText(broken, "{\"Version\": 1, \"Track\": ");
+        File.WriteAllText(broken, content);
 
         var import = await ImportPage(broken, waitForTrack: false);
 

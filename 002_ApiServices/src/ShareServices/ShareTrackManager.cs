@@ -37,18 +37,13 @@ namespace BrilaTix.ShareServices
 
         public static Track Deserialize(string trackFile)
         {
-            string schemaJson = "{\r\n\t  \t\t\t'description': 'A person',\r\n\t   \t\t\t'type': 'object',\r\n\t   \t\t\t'properties': {\r\n\t     \t\t\t\t'name': {'type':'string'},\r\n\t     \t\t\t\t'hobbies': {\r\n\t       \t\t\t\t\t'type': 'array',\r\n\t       \t\t\t\t\t'items': {'type':'string'}\r\n\t    \t\t\t\t}\r\n\t\t  \t\t\t}\r\n\t\t\t\t}";
+            string schemaJson = "{'description': 'A track file', 'type': 'object', 'properties': {'Track': {'type': 'object', 'required': true}}}";
 
             JsonValidatingReader jsonReader = new JsonValidatingReader(new JsonTextReader(new StringReader(trackFile)));
             jsonReader.Schema = JsonSchema.Parse(schemaJson);
 
             IList<string> messages = new List<string>();
             jsonReader.ValidationEventHandler += (o, a) => messages.Add(a.Message);
-
-            if (messages.Count != 0)
-            {
-                throw new InvalidJsonFileFormatException();
-            }
 
             TrackFile file = null;
 
@@ -67,6 +62,11 @@ namespace BrilaTix.ShareServices
                 jsonReader = new JsonValidatingReader(new JsonTextReader(new StringReader(trackFile))) { Schema = jsonReader.Schema };
                 jsonReader.ValidationEventHandler += (o, a) => messages.Add(a.Message);
                 file = serializer.Deserialize<TrackFile>(jsonReader);
+            }
+
+            if (messages.Count != 0)
+            {
+                throw new InvalidJsonFileFormatException();
             }
 
             int targetVersionId = 0;
