@@ -160,7 +160,7 @@ public class SocialTests
     public async Task Feed_loads_more_notices_new_tracks_opens_one_and_the_friend_list_rejects_cancels_removes()
     {
         Launch();
-        var (ann, bob, cid) = (await Account(), await Account(), await Account());
+        var (ann, bob, cid) = (await Account(), await Account(), await Account(family: "L+")); // Cid's address has a plus
         var pack = "P" + Guid.NewGuid().ToString("N")[..6]; // eleven users the search finds, ten a page
         for (var i = 0; i < 11; i++) await Account(false, pack);
         foreach (var who in new[] { cid, ann })
@@ -197,7 +197,7 @@ public class SocialTests
 
         page = await Friends();
         Assert.Equal(FriendStatus.None, await Tap(page, bob.Id, "FriendsList_UnFollowButton"));
-        await Type(All(page).OfType<Entry>().Single(), cid.Name);
+        await Type(All(page).OfType<Entry>().Single(), cid.Email);
         Assert.Equal(FriendStatus.RequestSent, await Tap(page, cid.Id, "FriendsList_FollowButton"));
         Assert.Equal(FriendStatus.None, await Tap(page, cid.Id, "FriendsList_SentRequestButton"));
         Assert.DoesNotContain(_store.Friendships, f => f.From.Id == ann.Id || f.To.Id == ann.Id);

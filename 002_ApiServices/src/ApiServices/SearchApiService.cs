@@ -20,7 +20,7 @@ namespace BrilaTix.ApiServices
         {
             var response =
                 await _httpService.Post<CollectionResponse<UserResponse>, GenericErrorResponse>(
-                    $"{Path}/Search?q={q}&skip={skip}&take={take}");
+                    $"{Path}/Search?q={Uri.EscapeDataString(q)}&skip={skip}&take={take}");
             return (response.Item1, response.Item2);
         }
     }
