@@ -70,11 +70,10 @@ public class HttpService : IHttpService
             return (default, new TErrorResponse {InternalError = true});
         }
         
-        HttpClient.DefaultRequestHeaders.Authorization =
-            new AuthenticationHeaderValue("Bearer", _userViewModel.AccessToken);
         try
         {
-            var response = await HttpClient.PostAsync(BaseUrl + path, data);
+            var response = await HttpClient.SendAsync(new HttpRequestMessage(HttpMethod.Post, BaseUrl + path)
+                { Content = data, Headers = { Authorization = new AuthenticationHeaderValue("Bearer", _userViewModel.AccessToken) } });
             var responseData = await response.Content.ReadAsStringAsync();
             if (!response.IsSuccessStatusCode)
             {
@@ -118,8 +117,6 @@ public class HttpService : IHttpService
             return (default, new TErrorResponse {InternalError = true});
         }
         
-        HttpClient.DefaultRequestHeaders.Authorization =
-            new AuthenticationHeaderValue("Bearer", _userViewModel.AccessToken);
         StringContent content = null;
         if (data != null)
         {
@@ -128,7 +125,8 @@ public class HttpService : IHttpService
         }
         try
         {
-            var response = await HttpClient.PostAsync(BaseUrl + path, content);
+            var response = await HttpClient.SendAsync(new HttpRequestMessage(HttpMethod.Post, BaseUrl + path)
+                { Content = content, Headers = { Authorization = new AuthenticationHeaderValue("Bearer", _userViewModel.AccessToken) } });
             var responseData = await response.Content.ReadAsStringAsync();
             if (!response.IsSuccessStatusCode)
             {
@@ -167,11 +165,10 @@ public class HttpService : IHttpService
         bool refreshed, bool subscriptionRefreshed) where TResponse : Models.Response.Response 
         where TErrorResponse : ErrorBaseResponse, new()
     {
-        HttpClient.DefaultRequestHeaders.Authorization =
-            new AuthenticationHeaderValue("Bearer", _userViewModel.AccessToken);
         try
         {
-            var response = await HttpClient.GetAsync(BaseUrl + path);
+            var response = await HttpClient.SendAsync(new HttpRequestMessage(HttpMethod.Get, BaseUrl + path)
+                { Headers = { Authorization = new AuthenticationHeaderValue("Bearer", _userViewModel.AccessToken) } });
             var responseData = await response.Content.ReadAsStringAsync();
             if (!response.IsSuccessStatusCode)
             {
@@ -226,8 +223,6 @@ public class HttpService : IHttpService
         var type =  DeviceInfo.Current.Platform == DevicePlatform.Android ? BrilaTix.Models.PurchaseType.Android :
             BrilaTix.Models.PurchaseType.Ios;
 
-        HttpClient.DefaultRequestHeaders.Authorization =
-            new AuthenticationHeaderValue("Bearer", _userViewModel.AccessToken);
         var content = new StringContent(JsonConvert.SerializeObject(new ApiServices.Models.Request.RefreshSubscriptionRequest
         {
             Token = token,
@@ -239,7 +234,8 @@ public class HttpService : IHttpService
         System.Net.Http.HttpResponseMessage response;
         try
         {
-            response = await HttpClient.PostAsync(BaseUrl + "Account/RefreshSubscription", content);
+            response = await HttpClient.SendAsync(new HttpRequestMessage(HttpMethod.Post, BaseUrl + "Account/RefreshSubscription")
+                { Content = content, Headers = { Authorization = new AuthenticationHeaderValue("Bearer", _userViewModel.AccessToken) } });
         }
         catch (Exception)
         {
