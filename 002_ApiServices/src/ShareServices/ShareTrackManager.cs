@@ -5,6 +5,7 @@ using Newtonsoft.Json.Converters;
 using BrilaTix.DbServices.Models;
 using Newtonsoft.Json.Schema;
 using System.Collections.Generic;
+using System.Globalization;
 using BrilaTix.ShareServices.Models;
 
 namespace BrilaTix.ShareServices
@@ -36,18 +37,13 @@ namespace BrilaTix.ShareServices
 
         public static Track Deserialize(string trackFile)
         {
-            string schemaJson = "{\r\n\t  \t\t\t'description': 'A person',\r\n\t   \t\t\t'type': 'object',\r\n\t   \t\t\t'properties': {\r\n\t     \t\t\t\t'name': {'type':'string'},\r\n\t     \t\t\t\t'hobbies': {\r\n\t       \t\t\t\t\t'type': 'array',\r\n\t       \t\t\t\t\t'items': {'type':'string'}\r\n\t    \t\t\t\t}\r\n\t\t  \t\t\t}\r\n\t\t\t\t}";
+            string schemaJson = "{'description': 'A track file', 'type': 'object', 'properties': {'Track': {'type': 'object', 'required': true}}}";
 
             JsonValidatingReader jsonReader = new JsonValidatingReader(new JsonTextReader(new StringReader(trackFile)));
             jsonReader.Schema = JsonSchema.Parse(schemaJson);
 
             IList<string> messages = new List<string>();
             jsonReader.ValidationEventHandler += (o, a) => messages.Add(a.Message);
-
-            if (messages.Count != 0)
-            {
-                throw new InvalidJsonFileFormatException();
-            }
 
             TrackFile file = null;
 
@@ -63,7 +59,14 @@ namespace BrilaTix.ShareServices
             {
                 JsonSerializer serializer = new JsonSerializer();
                 serializer.Converters.Add(new MyIsoDateTimeConverter() { DateTimeFormat = DATE_FORMAT2 });
+                jsonReader = new JsonValidatingReader(new JsonTextReader(new StringReader(trackFile))) { Schema = jsonReader.Schema };
+                jsonReader.ValidationEventHandler += (o, a) => messages.Add(a.Message);
                 file = serializer.Deserialize<TrackFile>(jsonReader);
+            }
+
+            if (messages.Count != 0)
+            {
+                throw new InvalidJsonFileFormatException();
             }
 
             int targetVersionId = 0;
@@ -79,7 +82,7 @@ namespace BrilaTix.ShareServices
         {
             public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
             {
-                if (reader.Value is DateTime)
+                if (reader.Value is not string { Length: >= 19 })
                 {
                     return base.ReadJson(reader, objectType, existingValue, serializer);
                 }
@@ -89,7 +92,7 @@ namespace BrilaTix.ShareServices
                 string dateTime = value.Substring(0, 19).Replace(".", ":");
                 string fraction = value.Substring(19);
 
-                return DateTime.Parse(dateTime + fraction);
+                return DateTime.Parse(dateTime + fraction, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);
             }
 
             public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
