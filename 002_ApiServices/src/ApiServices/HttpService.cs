@@ -223,6 +223,8 @@ public class HttpService : IHttpService
         var type =  DeviceInfo.Current.Platform == DevicePlatform.Android ? BrilaTix.Models.PurchaseType.Android :
             BrilaTix.Models.PurchaseType.Ios;
 
+        HttpClient.DefaultRequestHeaders.Authorization =
+            new AuthenticationHeaderValue("Bearer", _userViewModel.AccessToken);
         var content = new StringContent(JsonConvert.SerializeObject(new ApiServices.Models.Request.RefreshSubscriptionRequest
         {
             Token = token,
@@ -234,8 +236,7 @@ public class HttpService : IHttpService
         System.Net.Http.HttpResponseMessage response;
         try
         {
-            response = await HttpClient.SendAsync(new HttpRequestMessage(HttpMethod.Post, BaseUrl + "Account/RefreshSubscription")
-                { Content = content, Headers = { Authorization = new AuthenticationHeaderValue("Bearer", _userViewModel.AccessToken) } });
+            response = await HttpClient.PostAsync(BaseUrl + "Account/RefreshSubscription", content);
         }
         catch (Exception)
         {
