@@ -100,9 +100,12 @@ public partial class TrackListLaidViewModel : BasePageViewModel, IRecipient<Laid
 
         _layTimeTimer.Elapsed += (sender, e) =>
         {
-            Tracks.ToList().ForEach(t => t.LayTime = (t.PersonStartDateTime != null)
-                ? (DateTime.UtcNow - t.PersonStartDateTime)
-                : null);
+            MainThread.BeginInvokeOnMainThread(() =>
+            {
+                Tracks.ToList().ForEach(t => t.LayTime = (t.PersonStartDateTime != null)
+                    ? (DateTime.UtcNow - t.PersonStartDateTime)
+                    : null);
+            });
         };
 
         _layTimeTimer.Start();
