@@ -12,6 +12,7 @@ using DogTracks.Controls;
 using DogTracks.Track.ImportTrack;
 using DogTracks.Track.TrackListLaid;
 using DogTracksApi;
+using Firebase.Analytics;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Controls;
@@ -34,8 +35,10 @@ public class ShareTests
     {
         var name = $"Shared {Guid.NewGuid():N}";
         var (_, list, laidId, _) = await BottomSheetOfNewLaidTrack(name);
+        var events = FirebaseAnalytics.GetInstance(null).LoggedEvents.Count;
         await (blind ? list.ShareBlindTrackCommand : list.ShareNormalTrackCommand).ExecuteAsync(null);
         Assert.False(list.ShowBottomSheetBool);
+        Assert.Contains("share", FirebaseAnalytics.GetInstance(null).LoggedEvents.Skip(events).Select(e => e.Name)); // logged as a share
         var email = PhoneOutbox.Items.Last();
         Assert.StartsWith(blind ? "Blind track from DogTracks" : "Track from DogTracks", email.Text);
 

@@ -241,7 +241,7 @@ public partial class TrackListLaidViewModel : BasePageViewModel, IRecipient<Laid
             : Resources.Localization.AppRes.Track_TrackListLaid_NormalTrackEmailBody;
         await EmailHelper.CreateEmail(subject, body, filePath);
         
-        _firebaseAnalyticsService.Log(EventName.select_content, ParamName.content_type, "success");
+        _firebaseAnalyticsService.Log(EventName.share, ParamName.content_type, "success");
     }
     
     private async Task CloneTrack(TrackListViewModel track)
@@ -251,7 +251,7 @@ public partial class TrackListLaidViewModel : BasePageViewModel, IRecipient<Laid
         Tracks.Add(TrackHelper.ConvertToTrackFeedViewModel<TrackListViewModel>(clonedTrack));
         _loaded = Tracks.Count;
         
-        _firebaseAnalyticsService.Log(EventName.share, ParamName.content_type, "success");
+        _firebaseAnalyticsService.Log(EventName.select_content, ParamName.content_type, "success");
     }
 
     private async Task LoadTracks()
