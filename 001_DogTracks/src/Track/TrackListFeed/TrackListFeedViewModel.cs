@@ -268,6 +268,7 @@ public partial class TrackListFeedViewModel : BasePageViewModel,
                 if (trackIndex >= 0)
                 {
                     Tracks.RemoveAt(trackIndex);
+                    _loaded = Tracks.Count;
                     await _trackService.RefreshWebTracks();
                 }
             }
