@@ -212,5 +212,9 @@ public class SocialTests
             if (!friends.IsRefreshing) results.SendScrolled(new ItemsViewScrolledEventArgs { LastVisibleItemIndex = 9 });
         }
         Assert.Equal(11, friends.Friends.Count);
+        await Eventually(() => !friends.IsRefreshing);
+        SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
+        await friends.RefreshCommand.ExecuteAsync(null); // pulled down: done once the first page is back
+        Assert.Equal(10, friends.Friends.Count);
     }
 }

@@ -177,7 +177,7 @@ public partial class FriendListViewModel(IUserViewModel userViewModel, IMessageS
                     await SearchFriends();
                 }, CancellationToken.None,
                         TaskContinuationOptions.OnlyOnRanToCompletion,
-                        TaskScheduler.FromCurrentSynchronizationContext());
+                        TaskScheduler.FromCurrentSynchronizationContext()).Unwrap();
         }
         catch (OperationCanceledException)
         {
