@@ -86,18 +86,22 @@ public partial class TrackListMyTracksViewModel : BasePageViewModel, IRecipient<
     [RelayCommand]
     public async Task Refresh()
     {
-        if (_loadingTracks) return;
+        if (_loadingTracks)
+        {
+            IsRefreshing = false;
+            return;
+        }
 
         _loadingTracks = true;
         try
         {
             await _trackService.RefreshLocalTracks();
             await LoadTracks();
-            IsRefreshing = false;
         }
         finally
         {
             _loadingTracks = false;
+            IsRefreshing = false;
             NewTracksExists = false;
         }
     }
