@@ -247,6 +247,7 @@ namespace DogTracks.Account
                 catch (Exception ex)
                 {
                     Console.WriteLine(ex);
+                    await _messageService.AlertAsync(_localizer.GetString(nameof(AppRes.Core_ErrorTitleLabel)), _localizer.GetString(nameof(AppRes.Core_ErrorMessageLabel)), _localizer.GetString(nameof(AppRes.Core_CloseButton)));
                     return;
                 }
                 finally
