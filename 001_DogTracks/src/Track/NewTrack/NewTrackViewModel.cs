@@ -419,6 +419,7 @@ public partial class NewTrackViewModel : BasePageViewModel, IDisposable
         }
         catch (Exception ex) 
         {
+            await _messageService.AlertAsync(_localizer.GetString("Core_ErrorTitleLabel"), _localizer.GetString("Core_ErrorMessageLabel"));
         }
     }
 
