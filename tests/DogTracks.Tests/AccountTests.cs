@@ -151,8 +151,10 @@ public class AccountTests : IDisposable
         var vm = await On<EditProfileViewModel>();
         await vm.StartupCommand.ExecutionTask;
         Type("EditProfile_FirstNamePlaceholder", "Anna", "EditProfile_LastNamePlaceholder", "Berg");
-        MediaPicker.PickedFile = Path.GetTempFileName() + ".gone.png"; // a photo the phone can't read: nothing changes
+        MediaPicker.PickedFile = Path.GetTempFileName() + ".gone.png"; // a photo the phone can't read: the user is told, nothing changes
+        vm.ShowBottomSheetCommand.Execute(null);
         vm.UploadImageCommand.Execute(null);
+        Assert.Equal(new[] { Res("Core_ErrorMessageLabel") }, await Run(Eventually(() => !vm.ShowBottomSheetBool)));
         Assert.Null(vm.EditProfileModel.ImageUrl);
         using (var photo = new SKBitmap(40, 30)) // the file the phone's picker hands over
             File.WriteAllBytes(MediaPicker.PickedFile = Path.GetTempFileName() + ".png", photo.Encode(SKEncodedImageFormat.Png, 90).ToArray());

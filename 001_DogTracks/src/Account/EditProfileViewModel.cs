@@ -114,7 +114,10 @@ public partial class EditProfileViewModel : BasePageViewModel
             FileResult file = await MediaPicker.PickPhotoAsync();
             await ChangeImage(file);
         }
-        catch { }
+        catch
+        {
+            await _messageService.AlertAsync(_localizer.GetString("Core_ErrorTitleLabel"), _localizer.GetString("Core_ErrorMessageLabel"));
+        }
 
         ShowBottomSheetBool = false;
     }
@@ -127,7 +130,10 @@ public partial class EditProfileViewModel : BasePageViewModel
             FileResult file = await MediaPicker.CapturePhotoAsync();
             await ChangeImage(file);
         }
-        catch { }
+        catch
+        {
+            await _messageService.AlertAsync(_localizer.GetString("Core_ErrorTitleLabel"), _localizer.GetString("Core_ErrorMessageLabel"));
+        }
 
         ShowBottomSheetBool = false;
     }
