@@ -381,11 +381,19 @@ sealed class UiLoop : SynchronizationContext
         catch (Exception ex) { Console.WriteLine($"[phone] the app threw: {ex}"); }
     }
 
-    /// <summary>Runs queued work until none comes for a moment (answers to async HTTP calls included), at most maxMs.</summary>
+    /// <summary>Runs queued work until none comes for a moment (answers to async HTTP calls included), at most maxMs.
+    /// The same app action posted over and over (a timer's tick on the main thread) runs too, but keeps no command waiting.</summary>
     public void Drain(int minMs = 0, int idleMs = 700, int maxMs = 15000)
     {
         var clock = Stopwatch.StartNew();
-        while (clock.ElapsedMilliseconds < maxMs && Work.TryTake(out var action, Math.Max(idleMs, minMs - (int)clock.ElapsedMilliseconds)))
+        var (lastWork, runs) = (0L, new Dictionary<System.Reflection.MethodInfo, int>());
+        while (clock.ElapsedMilliseconds < maxMs
+               && Work.TryTake(out var action, (int)Math.Max(0, Math.Max(lastWork + idleMs, minMs) - clock.ElapsedMilliseconds)))
+        {
             Run(action);
+            if (action.Method.DeclaringType?.DeclaringType != typeof(UiLoop) && (runs[action.Method] = runs.GetValueOrDefault(action.Method) + 1) > 3)
+                continue;
+            lastWork = clock.ElapsedMilliseconds;
+        }
     }
 }
