@@ -161,8 +161,18 @@ public class AccountTests : IDisposable
         vm.UploadImageCommand.Execute(null);
         await Eventually(() => vm.EditProfileModel.ImageUrl != null);
         Assert.False(await _services.GetRequiredService<IAccountService>().UpdateProfileImage(Path.GetTempFileName() + ".gone.png"));
+        var picked = MediaPicker.PickedFile; // then one it can't read, which drops the first: Save still works
+        MediaPicker.PickedFile = Path.GetTempFileName() + ".gone.png";
+        vm.ShowBottomSheetCommand.Execute(null);
+        vm.UploadImageCommand.Execute(null);
+        await Run(Eventually(() => !vm.ShowBottomSheetBool));
 
         SettingsHelper.BaseUrl = "http://127.0.0.1:1/"; // the phone is offline: the photo is not saved, the user stays
+        await Run(vm.SaveCommand.ExecuteAsync(null));
+        MediaPicker.PickedFile = picked;
+        vm.ShowBottomSheetCommand.Execute(null);
+        vm.UploadImageCommand.Execute(null);
+        await Eventually(() => !vm.ShowBottomSheetBool);
         await Run(vm.SaveCommand.ExecuteAsync(null));
         Assert.IsType<EditProfilePage>(_shell.CurrentPage);
         SettingsHelper.BaseUrl = Server.Value.Url;

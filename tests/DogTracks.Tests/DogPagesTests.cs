@@ -49,11 +49,11 @@ public class DogPagesTests
         return edit;
     }
 
-    private async Task<DogListModel> AddDog(DogListViewModel list, string name, string photo = null)
+    private async Task<DogListModel> AddDog(DogListViewModel list, string name, params string[] photos)
     {
         var edit = await Edit(p => p.ToolbarItems[0].SendClicked());
         All<Entry>(_shell.CurrentPage).Single().Text = name;
-        if (photo != null)
+        foreach (var photo in photos)
         {
             MediaPicker.PickedFile = photo;
             All<ImageButton>(_shell.CurrentPage).Single().SendClicked(); // the camera button opens the sheet
@@ -69,7 +69,7 @@ public class DogPagesTests
     public async Task DogsAreAddedFromTheListOneWithAPhoto()
     {
         var list = await OpenDogs();
-        var plain = await AddDog(list, "Rex " + Guid.NewGuid(), Path.Combine(FileSystem.AppDataDirectory, "gone.jpg")); // unreadable: none
+        var plain = await AddDog(list, "Rex " + Guid.NewGuid(), Photo(800, 600), Path.Combine(FileSystem.AppDataDirectory, "gone.jpg")); // then unreadable: none
         var photo = await AddDog(list, "Bella " + Guid.NewGuid(), Photo(800, 600));
 
         Assert.Null(plain.ImageUrl);

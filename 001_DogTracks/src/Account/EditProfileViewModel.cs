@@ -144,6 +144,8 @@ public partial class EditProfileViewModel : BasePageViewModel
         if (file == null) return;
 
         ImageHelper.RemoveLocalFiles(TEMP_FILE_NAME); // Temp image to be replaced
+        if (!File.Exists(_tempImageFile))
+            _tempImageFile = null; // it was that temp image: nothing is left to save
 
         string guid = Guid.NewGuid().ToString();
         string localPath = ImageHelper.GetLocalPathToImage($"{TEMP_FILE_NAME}_{guid}{Path.GetExtension(file.FileName)}");

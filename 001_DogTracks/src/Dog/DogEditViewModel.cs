@@ -182,6 +182,8 @@ public partial class DogEditViewModel : BasePageViewModel, IQueryAttributable
 
         // remove old temp image
         ImageHelper.RemoveLocalFiles(TEMP_FILE_NAME);
+        if (!File.Exists(_tempImageFile))
+            _tempImageFile = null; // it was that temp image: nothing is left to save
 
         // create new image path
         string uniqueFileName = $"{TEMP_FILE_NAME}_{Guid.NewGuid().ToString()}{Path.GetExtension(file.FileName)}";
