@@ -213,7 +213,7 @@ public class SocialTests
         }
         Assert.Equal(11, friends.Friends.Count);
         await Eventually(() => !friends.IsRefreshing);
-        SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
+        SynchronizationContext.SetSynchronizationContext(new SynchronizationContext()); // (the phone's UI thread, as in Type)
         await friends.RefreshCommand.ExecuteAsync(null); // pulled down: done once the first page is back
         Assert.Equal(10, friends.Friends.Count);
     }
